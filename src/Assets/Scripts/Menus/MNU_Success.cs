@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class MNU_Success : MonoBehaviour
+{
+	//-------------------------------------------------------------------------
+	// CALLBACKS
+	//-------------------------------------------------------------------------
+	
+	void OnBackButton()
+	{
+		Application.LoadLevel("Title");
+	}
+	
+}

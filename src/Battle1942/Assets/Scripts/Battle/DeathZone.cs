@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DeathZone {
+
+	public DeathZone () {
+	}
+
+}

@@ -1,0 +1,59 @@
+using UnityEngine;
+
+public class LogoButtonScript : MonoBehaviour 
+{
+	public const float TIMEBEFORESKIP = 2.0f;
+	private float m_nTimer = -1.0f;
+	public bool bIsLoadScene = false;
+	
+	void Start()
+	{
+		StartTimer();
+	}
+	
+	void Update()
+	{
+		if(m_nTimer != -1)
+		{
+			if(gameObject.active)
+			{
+				if(Time.time - m_nTimer > TIMEBEFORESKIP)
+				{
+					Reset();
+					if(bIsLoadScene)
+					{
+						UIBtnLoadScene Btn = gameObject.GetComponent<UIBtnLoadScene>();
+						if(Btn != null)
+							Application.LoadLevel(Btn.scene);
+					}
+					else
+					{
+						UIBtnChangePanel Btn = gameObject.GetComponent<UIBtnChangePanel>();
+						if(Btn != null)
+							UIPanelManager.instance.BringIn(Btn.panel, UIPanelManager.MENU_DIRECTION.Forwards);
+					}
+				}
+			}
+		}
+	}
+	
+	void Reset()
+	{
+		m_nTimer = -1;
+	}
+	
+	void StartTimer()
+	{
+		m_nTimer = Time.time;
+	}
+	
+	void OnEnable()
+	{
+		StartTimer();
+	}
+	
+	void OnDisable()
+	{
+		Reset();
+	}
+}

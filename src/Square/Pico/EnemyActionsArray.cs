@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class EnemyActionsArray
+{
+	protected int m_nEnemyCount = 0;
+
+	public EnemyActionsArray()
+	{
+	}
+
+	public virtual void Destroy()
+	{	
+		m_nEnemyCount = 0;
+	}
+
+	public virtual void UpdateActions()
+	{
+	}
+}

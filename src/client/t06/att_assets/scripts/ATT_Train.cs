@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ATT_Train
+{
+	public ATT_Train()
+	{
+
+	}
+}
