@@ -1,7 +1,5 @@
 using UnityEngine;
 
-public delegate void DelegateOnCreditFinished ();
-
 public class CreditsScript : MonoBehaviour 
 {
 	public SpriteText creditsText;

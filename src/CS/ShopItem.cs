@@ -1,20 +1,6 @@
 using UnityEngine;
 
 //---------------------------------------------------------
-public enum ShopItemList
-{
-    SI_CannonAmmunition = 0,
-    SI_ShootSpeed = 1,
-    SI_LiveUp = 2,
-    SI_Gag1 = 3,
-    SI_Gag2 = 4,
-    SI_Gag3 = 5,
-    SI_Count = 6,
-    SI_None = 7,
-};
-//---------------------------------------------------------
-public delegate void DelegateOnShopDone (ShopItemList shopClicked);
-//---------------------------------------------------------
 public class ShopItem : MonoBehaviour 
 {
 	public PackedSprite ShopItemSpritePrefab;
@@ -279,14 +265,14 @@ public class ShopItem : MonoBehaviour
                 break;
         }
 
-        GameSingleton.Instance.ShowInfoText(true, OnHelpBack, sInfoText);
+        GameSingleton.Instance.ShowInfoText(true, OnHelpBack, sInfoText, false);
 
         // set left align
         GameSingleton.Instance.infoPopup.SetTextAlignement(SpriteText.Alignment_Type.Left);
     }
     public void OnHelpBack()
     {
-        GameSingleton.Instance.ShowInfoText(false);
+        GameSingleton.Instance.ShowInfoText(false, null, string.Empty, false);
     }
 
 	public void BuyItem()
@@ -353,9 +339,9 @@ public class ShopItem : MonoBehaviour
 	}
 	public void UpdateForArmy (ARMY_SIDE As)
 	{
-		if (m_ItemType < ShopItemList.SI_Gag1)
+		if (m_ItemType < ShopItemList.SI_LiveUp)
 		{
-			int nAnim = (int)m_ItemType + ((As == ARMY_SIDE.ARMY_1)?0:((int)ShopItemList.SI_Count));
+			int nAnim = (int)m_ItemType + ((As == ARMY_SIDE.AS_North)?0:((int)ShopItemList.SI_Count));
 			if(m_Shopsprite != null)
 			{
 				m_Shopsprite.PlayAnim(nAnim);

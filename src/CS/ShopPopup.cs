@@ -81,7 +81,7 @@ public class ShopPopup : MonoBehaviour
                 NewPos.x = fStartX + (-(m_Box.size.x / 2.0f));
                 m_PopupAnim.SetClosePosition(NewPos);
 
-                newState = (bIsShow ? POPUP_ANIM_STATE.POPST_OPENED : POPUP_ANIM_STATE.POPST_CLOSED);
+                newState = (bIsShow ? POPUP_ANIM_STATE.POPST_OPEN : POPUP_ANIM_STATE.POPST_CLOSE);
 			}
 			else
 			{
@@ -152,12 +152,12 @@ public class ShopPopup : MonoBehaviour
 			for (int nIndx = 0; nIndx < Cfg.MapBonusInfoArray.Length; nIndx++)
 			{
 				// WindMill specific
-				if (Cfg.MapBonusInfoArray[nIndx].nMaskId == (int)ShopItemList.SI_Gag2 && !bIsWindMill)
+				if (Cfg.MapBonusInfoArray[nIndx].nMaskId == (int)ShopItemList.SI_Umbrella && !bIsWindMill)
 				{
 					continue;
 				}
 				// Bridge specific
-				if (Cfg.MapBonusInfoArray[nIndx].nMaskId == (int)ShopItemList.SI_Gag3 && !bIsBridge)
+				if (Cfg.MapBonusInfoArray[nIndx].nMaskId == (int)ShopItemList.SI_IndianProtect && !bIsBridge)
 				{
 					continue;
 				}

@@ -274,18 +274,6 @@ public class MapEvent
 
 }
 
-public struct SpecialSound
-{
-	public	int		nChannel;
-	public	bool	bIsPlaying;
-	
-	public SpecialSound(int channel)
-	{
-		nChannel = channel;
-		bIsPlaying = false;
-	}
-}
-
 
 public class BlinkButtonInfo
 {

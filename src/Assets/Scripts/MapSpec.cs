@@ -111,6 +111,8 @@ public enum MapAudio
 	Aud_BoatLeftEnd,
 	Aud_BoatRight,
 	Aud_BoatRightEnd,
+	Snd_TrumpetNorth,
+	Snd_TrumpetDiskaunt,
 
 	Aud_Count
 }
@@ -494,11 +496,11 @@ public class MapSpec : MonoBehaviour
 			ControllerMode cMod = GameSingleton.Instance.GetArmyController((ARMY_SIDE)i);
 			switch(cMod)
 			{
-				case ControllerMode.CM_IA:
+				case ControllerMode.Ctrl_IA:
 					m_MapcontrollerArray[i] = new MapControllerIA();
 					((MapControllerIA)(m_MapcontrollerArray[i])).SetMapSpec(this, (ARMY_SIDE)i); 
 					break;
-				case ControllerMode.CM_Player:
+				case ControllerMode.Ctrl_P1:
 				default:
 					m_MapcontrollerArray[i] = new MapControllerPlayer();
 					break;
@@ -1645,7 +1647,7 @@ public class MapSpec : MonoBehaviour
 		m_MoveInfo.nDestinationInfoMask = 0;
 		GameSingleton gameInst = GameSingleton.Instance;
 		int ndx = -1;
-		ARMY_SIDE As = gameInst.GetArmyOnMapId(end.m_Infos.m_nId, out ndx);
+		ARMY_SIDE As = gameInst.GetArmyOnMapId(end.m_Infos.m_nId, ref ndx);
 		if(As != ARMY_SIDE.AS_Neutral)
 			m_MoveInfo.nDestinationInfoMask |= (As != m_PlayingArmy.AInfo.nSide ) ? DestOpponentArmyPresent : DestAllyArmyPresent;
 		if(IsRailSation(end.m_Infos.m_nId, m_PlayingArmy.AInfo.nSide))
@@ -1711,7 +1713,7 @@ public class MapSpec : MonoBehaviour
 	public bool LoadFile(string sFileName)
 	{
 		bool bIsDirectory = true;
-		string str = Tools.LoadTextFile(sFileName, ".xml", out bIsDirectory);
+		string str = Tools.LoadTextFile(sFileName, ".xml", ref bIsDirectory);
 		if(str != string.Empty)
 		{
 			StringReader txtReader = new StringReader(str);
@@ -2658,7 +2660,7 @@ public class MapSpec : MonoBehaviour
 			int ndx = -1;
 			foreach(int nCountry in country.m_Infos.m_nNeighbourgArray)
 			{
-				ARMY_SIDE armySide = gameInfo.GetArmyOnMapId(nCountry, out ndx);
+				ARMY_SIDE armySide = gameInfo.GetArmyOnMapId(nCountry, ref ndx);
 				if(armySide != ARMY_SIDE.AS_Neutral && armySide != As)
 				{
 					return true;
@@ -2675,7 +2677,7 @@ public class MapSpec : MonoBehaviour
 		int ndx = -1;
 		foreach(Country ctry in countryArray)
 		{
-			ARMY_SIDE armySide = gameInfo.GetArmyOnMapId(ctry.m_Infos.m_nId, out ndx);
+			ARMY_SIDE armySide = gameInfo.GetArmyOnMapId(ctry.m_Infos.m_nId, ref ndx);
 			if(armySide == ARMY_SIDE.AS_Neutral || armySide == As)
 			{
 				countryList.Add(ctry);
@@ -2691,7 +2693,7 @@ public class MapSpec : MonoBehaviour
 	{
 		MapInfo gameInfo = GameSingleton.Instance.GetMapInfo();
 		int ndx = -1;
-		ARMY_SIDE armySide = gameInfo.GetArmyOnMapId(nMapId, out ndx);
+		ARMY_SIDE armySide = gameInfo.GetArmyOnMapId(nMapId, ref ndx);
 		if(armySide != ARMY_SIDE.AS_Neutral)
 		{
 			int nSize = gameInfo.ArmyArray[ndx].GetArmySize();
@@ -2785,7 +2787,7 @@ public class MapSpec : MonoBehaviour
 		m_ShopPopup.EnableShop(bEnable);
 	}
 	
-	public static int PlaySfx(MapAudio MAud, bool bLoop)
+	public static int PlaySfx(MapAudio MAud, bool bLoop = false)
 	{
 		GameSingleton gameInst = GameSingleton.Instance;
 		AssetHolder assHolder = gameInst.AssetHolder;

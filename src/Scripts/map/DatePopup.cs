@@ -58,7 +58,7 @@ public class DatePopup : MonoBehaviour
     {
         if (m_PsFlagTurn != null)
         {
-            if ( As == ARMY_SIDE.AS_Allies ) {
+            if ( As == ARMY_SIDE.AS_North ) {
                 m_PsFlagTurn.PlayAnimInReverse(0);
             } else {
                 m_PsFlagTurn.PlayAnim(0);

@@ -47,7 +47,7 @@ public class MapControllerIA : MapController
 						if ( m_bIsShoppingDone )
 						{
 							ShopPop.BuyItem(m_WantedItem);
-							ShopPop.ShowHide(false);
+							ShopPop.ShowHide(false, false);
 							m_bIsShoppingOpen = false;
 							m_bIsShoppingDone = false;
 						}
@@ -460,7 +460,7 @@ public class MapControllerIA : MapController
 		bool bBonusAvailable = m_WantedItem == ShopItemList.SI_NewUnit ? GSing.IsFreeCountry(m_As) : GSing.IsBonusAvailable(m_As, m_WantedItem);
 		if ( m_nWantedItemPrice<=nMoney && bBonusAvailable ) {
 			ShopPopup ShopPop = m_MapSpec.GetShopPopup();
-			ShopPop.ShowHide(true);
+			ShopPop.ShowHide(true, false);
 			ShopPop.SetBtnAnim();
 			return true;
 		}

@@ -188,7 +188,7 @@ public class MenuPopup : MonoBehaviour {
         // Play button sound
         MapSpec.PlaySfx( MapAudio.Aud_Btn );
 		
-		m_MapSpec.LaunchBattle( -1, Random.Range( 0, 25 ) );
+		m_MapSpec.LaunchBattle( -1, Random.Range( 0, 25 ), false, -1 );
 		
 		ShowHide( false );
 	}

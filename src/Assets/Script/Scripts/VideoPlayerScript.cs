@@ -1,10 +1,5 @@
 using UnityEngine;
 
-// ---------------------------
-// Callback delegate on player stop
-// ---------------------------
-public delegate void DelegateOnVideoStop();
-
 public class VideoPlayerScript : MonoBehaviour 
 {
 	public DelegateOnVideoStop m_EndCbk;

@@ -67,14 +67,14 @@ public class MNU_End : MonoBehaviour
         MapInfo mi = GameSingleton.Instance.GetMapInfo();
         GameContext gc = GameSingleton.Instance.gameContext;
         // N/S
-        string cur_ns = (gc.m_EndInfo.ArmySide == ARMY_SIDE.SIDE_NORTH) ? "N" : "S";
+        string cur_ns = (gc.m_EndInfo.ArmySide == ARMY_SIDE.AS_North) ? "N" : "S";
 
         LangManager lm = LangManager.GetInstance();
         // For month
         int nbMonths = GameSingleton.Instance.GetWarTime();
         // For difficulty
         string diffstr = string.Empty;
-        GameDifficulty gdiff = (gc.m_EndInfo.ArmySide == ARMY_SIDE.SIDE_NORTH)?mi.NorthDifficulty:mi.SouthDifficulty;
+        GameDifficulty gdiff = (gc.m_EndInfo.ArmySide == ARMY_SIDE.AS_North)?mi.NorthDifficulty:mi.SouthDifficulty;
 
         string title = string.Empty;
 
@@ -90,7 +90,7 @@ public class MNU_End : MonoBehaviour
                 string sfn = "BKG_Win_"+cur_ns+"_Front";
                 Tools.SetSpriteLoadedTexture(FgSprite, sfn);
             }
-            if(gc.m_EndInfo.ArmySide == ARMY_SIDE.SIDE_NORTH)
+            if(gc.m_EndInfo.ArmySide == ARMY_SIDE.AS_North)
                 title = lm.GetString("str_end_north_win");
             else
                 title = lm.GetString("str_end_south_win");
@@ -105,7 +105,7 @@ public class MNU_End : MonoBehaviour
             if(FgSprite != null)
                 FgSprite.gameObject.SetActiveRecursively(false);
 
-            if(gc.m_EndInfo.ArmySide == ARMY_SIDE.SIDE_NORTH)
+            if(gc.m_EndInfo.ArmySide == ARMY_SIDE.AS_North)
                 title = lm.GetString("str_end_north_lose");
             else
                 title = lm.GetString("str_end_south_lose");
@@ -151,15 +151,15 @@ public class MNU_End : MonoBehaviour
                 switch(i%3)
                 {
                     case 0: // Cavalrymen
-                        m_ASArray[i].m_Ps = Instantiate((army==ARMY_SIDE.SIDE_NORTH)?NorthCav:SouthCav) as PackedSprite;
+                        m_ASArray[i].m_Ps = Instantiate((army==ARMY_SIDE.AS_North)?NorthCav:SouthCav) as PackedSprite;
                         ak.fDuration = 20.0f+UnityEngine.Random.Range(-5.0f,5.0f);
                         break;
                     case 1: // Fg Infantryman
-                        m_ASArray[i].m_Ps = Instantiate((army==ARMY_SIDE.SIDE_NORTH)?NorthInfFg:SouthInfFg) as PackedSprite;
+                        m_ASArray[i].m_Ps = Instantiate((army==ARMY_SIDE.AS_North)?NorthInfFg:SouthInfFg) as PackedSprite;
                         ak.fDuration = 40.0f+UnityEngine.Random.Range(-5.0f,5.0f);
                         break;
                     case 2: // Bkg Infantryman
-                        m_ASArray[i].m_Ps = Instantiate((army==ARMY_SIDE.SIDE_NORTH)?NorthInfBkg:SouthInfBkg) as PackedSprite;
+                        m_ASArray[i].m_Ps = Instantiate((army==ARMY_SIDE.AS_North)?NorthInfBkg:SouthInfBkg) as PackedSprite;
                         ak.fDuration = 50.0f+UnityEngine.Random.Range(-5.0f,5.0f);
                         break;
                 }
@@ -182,7 +182,7 @@ public class MNU_End : MonoBehaviour
             int nbAS = 1 + nbBirds;
             m_ASArray = new AnimatedSprite[nbAS];
             m_ASArray[0] = new AnimatedSprite();
-            m_ASArray[0].m_Ss = Instantiate((army==ARMY_SIDE.SIDE_NORTH)?NorthLoser:SouthLoser) as SuperSprite;
+            m_ASArray[0].m_Ss = Instantiate((army==ARMY_SIDE.AS_North)?NorthLoser:SouthLoser) as SuperSprite;
             if(MainCamera != null)
                 m_ASArray[0].m_Ss.transform.parent = MainCamera.transform;
             ak.fDuration = 10.0f;
@@ -237,7 +237,7 @@ public class MNU_End : MonoBehaviour
         GameContext gc = gs.gameContext;
         MapInfo mi = gs.GetMapInfo();
         ARMY_SIDE ark = gc.m_EndInfo.ArmySide;
-        bool bHard = (((ark==ARMY_SIDE.SIDE_NORTH)?mi.SouthDifficulty:mi.NorthDifficulty)==GameDifficulty.GDiff_Hard);
+        bool bHard = (((ark==ARMY_SIDE.AS_North)?mi.SouthDifficulty:mi.NorthDifficulty)==GameDifficulty.GDiff_Hard);
         if(bWin)
         {
             gs.AddAchievement(GameCenterAchievement.GC_GameWon,1);
@@ -245,13 +245,13 @@ public class MNU_End : MonoBehaviour
             if(bHard)
                 gs.AddAchievement(GameCenterAchievement.GC_HardGameWon,1);
 
-            if(ark==ARMY_SIDE.SIDE_NORTH)
+            if(ark==ARMY_SIDE.AS_North)
                 gs.AddAchievement(GameCenterAchievement.GC_NorthGameWon,1);
             else
                 gs.AddAchievement(GameCenterAchievement.GC_SoutGameWon,1);
 
 
-            int dif = ((ark==ARMY_SIDE.SIDE_NORTH)?0:3) + (int)((ark==ARMY_SIDE.SIDE_NORTH)?mi.NorthDifficulty:mi.SouthDifficulty);
+            int dif = ((ark==ARMY_SIDE.AS_North)?0:3) + (int)((ark==ARMY_SIDE.AS_North)?mi.NorthDifficulty:mi.SouthDifficulty);
             gs.AddAchievement(GameCenterAchievement.GC_DifficultyWon, dif);
         }
 

@@ -77,7 +77,7 @@ public class MNU_Options : MNU_Common
         GameSingleton gs = GameSingleton.Instance;
         gs.Save();
         iOSTools.ShowActivityIndicator(true);
-        if(gs.gameContext.m_FromScene == SceneFrom.From_Title)
+        if(gs.gameContext.m_FromScene == SceneFrom.From_Menu)
             Application.LoadLevel("Title");
         else
         {

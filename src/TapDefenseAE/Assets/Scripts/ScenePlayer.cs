@@ -150,7 +150,7 @@ public class ScenePlayer : MonoBehaviour
 		PackedSprite Ps = InstantiatePs(Sce_Ps.Sce_PsBank);
 		Ps.PlayAnim(0);
 		m_PsList.Add(Ps);
-		Ps = InstantiatePs(As == ARMY_SIDE.ARMY_ATTACK ? Sce_Ps.Sce_PsBankSol1 : Sce_Ps.Sce_PsBankSol2);
+		Ps = InstantiatePs(As == ARMY_SIDE.AS_South ? Sce_Ps.Sce_PsSoldierS : Sce_Ps.Sce_PsSoldierN);
 		m_PsList.Add(Ps);
 		Ps = InstantiatePs(Sce_Ps.Sce_PsBankBkg);
 		m_PsList.Add(Ps);
@@ -231,7 +231,7 @@ public class ScenePlayer : MonoBehaviour
 	{
 		m_PsList.Clear();
 		
-		PackedSprite Ps = InstantiatePs(As == ARMY_SIDE.ARMY_ATTACK ? Sce_Ps.Sce_PsTrain2 : Sce_Ps.Sce_PsTrain1);
+		PackedSprite Ps = InstantiatePs(As == ARMY_SIDE.AS_South ? Sce_Ps.Sce_PsTrainAttackSVsN : Sce_Ps.Sce_PsTrainAttackNVsS);
 		Ps.PlayAnim(0);
 		m_PsList.Add(Ps);
 		
@@ -258,7 +258,7 @@ public class ScenePlayer : MonoBehaviour
 	{
 		m_PsList.Clear();
 		
-		PackedSprite Ps = InstantiatePs(As == ARMY_SIDE.ARMY_ATTACK ? Sce_Ps.Sce_PsTroopAttack : Sce_Ps.Sce_PsTroopDefense);
+		PackedSprite Ps = InstantiatePs(As == ARMY_SIDE.AS_South ? Sce_Ps.Sce_PsBattleSVsN : Sce_Ps.Sce_PsBattleNVsS);
 		Ps.PlayAnim(0);
 		m_PsList.Add(Ps);
 		
@@ -285,7 +285,7 @@ public class ScenePlayer : MonoBehaviour
 		Ps = InstantiatePs(Sce_Ps.Sce_FortFg);
 		m_PsList.Add(Ps);
 		Ps = InstantiatePs(Sce_Ps.Sce_FortFlag);
-		Ps.PlayAnim(As == ARMY_SIDE.ARMY_ATTACK ? 1 : 0);
+		Ps.PlayAnim(As == ARMY_SIDE.AS_South ? 1 : 0);
 		m_fStartY = Ps.transform.position.y;
 		m_PsList.Add(Ps);
 		

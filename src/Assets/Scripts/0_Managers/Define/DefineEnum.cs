@@ -153,18 +153,6 @@ public enum RiverSide
 	RS_OnBridge,
 };
 
-public enum MapState
-{
-	Map_Intro = 0,
-	Map_Play,
-	Map_Pause,
-	Map_Tempo,
-	Map_Transition,
-	Map_Sce,
-	Map_Count,
-	Map_help,
-}
-
 public enum MapReactor
 {
 	MapR_Normal = 0,
@@ -306,23 +294,6 @@ public enum TrainResult
 	TR_Count,
 }
 
-public enum MapTurnStep
-{
-	Step_Start = 0,
-	Step_SelectTrain = 1,
-	Step_MoveTrain,
-	Step_MoneyGain,
-	Step_SelectArmy,
-	Step_SelectMove,
-	Step_MoveArmy,
-	Step_SelectWeather,
-	Step_MoveWeather,
-	Step_MapEvent,
-	Step_EndTurn,
-	Step_AnimPlaying,
-	StepCount,
-}
-
 public enum MapEventInfo
 {
 	Me_Attack = 0,
@@ -348,39 +319,6 @@ public enum MapEventType
 	Evt_Renfort,
 }
 
-public enum MapAudio
-{
-	Aud_BoatArrive = 0,
-	Aud_BoatLeft,	
-	Aud_CloudRain,
-	Aud_ConquestNorth,
-	Aud_ConquestSouth,
-	Aud_SelectNorth,
-	Aud_SelectSouth,
-	Aud_Attack,
-	Aud_Move,
-	Aud_TrainMoney,
-	Aud_TrainMove,
-	Aud_TrainStop,
-	Aud_IndianDance,
-	Aud_IndianFly,
-	Aud_IndianHurt,
-	Aud_MexStand,
-	Aud_MexMove,
-	Aud_MexThrow,
-	Aud_MexExplode,
-	Aud_Btn,
-	Aud_Bonus_00,
-	Aud_Bonus_01,
-	Aud_Bonus_02,
-	Aud_Bonus_03,
-	Aud_Bonus_04,
-	Aud_Bonus_05,
-	Aud_DeathUnit,
-	Aud_Shop,
-	Aud_Count,
-}
-
 public enum IA_Tactic
 {
 	IA_Random = 0,
@@ -390,29 +328,6 @@ public enum IA_Tactic
 	IA_Fight,
 	IA_Renforcement,
 	IA_Count,
-}
-
-public enum SceneFrom
-{
-	From_Menu = 0,
-	From_Map,
-	From_Battle,
-	From_Fort,
-	From_Train,
-	From_Options,
-	From_Count,
-}
-
-public enum Sce_Type
-{
-	Sce_BankOpen = 0,
-	Sce_BankClose,
-	Sce_TrainMove,
-	Sce_TrainAttack,
-	Sce_FortAttack,
-	Sce_FortComplete,
-	Sce_Battle,
-	Sce_Count,	
 }
 
 public enum Sce_Ps

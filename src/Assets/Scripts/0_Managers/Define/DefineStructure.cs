@@ -87,25 +87,6 @@ public struct TrainInfo
 	public int nRwId;
 }
 
-public struct MoveInfo
-{
-	public bool bIsEnable;
-	public Vector2 vStart;
-	public Vector2 vEnd;
-	public float fStartTime;
-	public float fTotalTime;
-	public int nTargetMapId;
-	public int nActualGoldBag;    
-	public int nTotalGoldBag;
-	public int nActualMoney;
-	public ARMY_SIDE GoldSide;
-	public int nDestinationInfoMask;
-	public int nRwId;
-	public bool bIsReverse;
-	public float fSplineStart;
-	public float fSplineEnd;
-}
-
 public struct SceneSound
 {
 	public int nSndId;

@@ -1,0 +1,168 @@
+// The start program's side of the engine: where the game's data lives, the commands, and `show`.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using UnityEngine;
+
+public static class Host
+{
+	public const string FIRST_SCENE = "Boot";
+
+	// Points the engine at the game's Assets folder, registers scenes and prefabs, loads the first scene
+	public static void Start()
+	{
+		Application.dataPath = FindAssets();
+		Scenes.Register();
+		Engine.LoadLevelNow(FIRST_SCENE);
+		Frame();
+	}
+
+	static string FindAssets()
+	{
+		for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+		{
+			string path = Path.Combine(dir.FullName, "src", "Assets");
+			if (Directory.Exists(Path.Combine(path, "Resources"))) return path;
+		}
+		throw new DirectoryNotFoundException("src/Assets not found above " + AppContext.BaseDirectory);
+	}
+
+	// Runs one command; returns what it prints (Debug.Log lines print as they come)
+	public static string Run(string line)
+	{
+		string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		string arg = words.Length > 1 ? line.Trim().Substring(words[0].Length).Trim() : "";
+		switch (words[0].ToLowerInvariant())
+		{
+			case "load":
+				if (!Engine.HasScene(arg)) return "Unknown scene: " + arg + "\n";
+				Engine.LoadLevelNow(arg);
+				Frame();
+				return "";
+			case "click":
+				return Click(arg);
+			case "tap":
+			case "press":
+			case "release":
+				return Pointer(words);
+			case "key":
+				if (arg.Length == 0) return "Usage: key NAME\n";
+				Input.SetKey(arg, true);
+				Frame();
+				Input.SetKey(arg, false);
+				Frame();
+				return "";
+			case "wait":
+				float fSeconds;
+				if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out fSeconds)) return "Usage: wait SECONDS\n";
+				for (float t = 0f; t < fSeconds - 1e-4f && !Engine.QuitRequested; t += Engine.FRAME_TIME) Frame();
+				return "";
+			case "show":
+				return Show();
+			default:
+				return "Unknown command: " + words[0] + " (load, click, tap, press, release, key, wait, show)\n";
+		}
+	}
+
+	static string Click(string name)
+	{
+		AutoSpriteControlBase control = AutoSpriteControlBase.FindActive(name);
+		if (control != null)
+		{
+			if (!control.Press()) return name + " is disabled\n";
+		}
+		else if (!GUI.Press(name))
+		{
+			return "No active button " + name + "\n";
+		}
+		Frame();
+		return "";
+	}
+
+	// Runs a frame; when it loaded a scene, runs that scene's first frame too, as the screen shows it
+	static void Frame()
+	{
+		int nLoads = Engine.LevelLoads;
+		Engine.Step(Engine.FRAME_TIME);
+		if (Engine.LevelLoads != nLoads) Engine.Step(Engine.FRAME_TIME);
+	}
+
+	static string Pointer(string[] words)
+	{
+		float x = 0f, y = 0f;
+		bool bHasPoint = words.Length >= 3
+			&& float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+			&& float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+		string cmd = words[0].ToLowerInvariant();
+		if (!bHasPoint && cmd != "release") return "Usage: " + cmd + " X Y\n";
+		Vector2 point = bHasPoint ? new Vector2(x, y) : (Vector2)Input.mousePosition;
+		if (cmd != "release")
+		{
+			Input.SetMouse(point, 0, true);
+			Frame();
+		}
+		if (cmd != "press")
+		{
+			Input.SetMouse(point, 0, false);
+			Frame();
+		}
+		return "";
+	}
+
+	// The screen: the scene, then each active object that shows something, with its text, animation and position
+	public static string Show()
+	{
+		StringBuilder sb = new StringBuilder();
+		sb.Append("Scene: ").Append(Application.loadedLevelName).Append('\n');
+		foreach (GameObject go in Engine.SceneObjects())
+		{
+			if (go.transform.parent == null) ShowObject(go, 1, sb);
+		}
+		foreach (string gui in GUI.LastFrame) sb.Append("  GUI ").Append(gui).Append('\n');
+		return sb.ToString();
+	}
+
+	static void ShowObject(GameObject go, int depth, StringBuilder sb)
+	{
+		if (!go.activeInHierarchy) return;
+		string desc = Describe(go);
+		if (desc != null)
+		{
+			Vector3 pos = go.transform.position;
+			sb.Append(' ', depth * 2).Append(go.name).Append(desc)
+				.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0}, {1:0})", pos.x, pos.y)).Append('\n');
+			depth++;
+		}
+		foreach (Transform child in go.transform) ShowObject(child.gameObject, depth, sb);
+	}
+
+	static string Describe(GameObject go)
+	{
+		StringBuilder sb = new StringBuilder();
+		Transform parent = go.transform.parent;
+		AutoSpriteControlBase owner = parent != null ? parent.GetComponent<AutoSpriteControlBase>() : null;
+		if (owner != null && owner.spriteText != null && owner.spriteText.gameObject == go) return null;
+		Renderer screen = go.GetComponent<Renderer>();
+		MovieTexture movie = screen != null && screen.material != null ? screen.material.mainTexture as MovieTexture : null;
+		if (movie != null) sb.Append(movie.isPlaying ? " [movie playing]" : " [movie stopped]");
+		AutoSpriteControlBase control = go.GetComponent<AutoSpriteControlBase>();
+		UISlider slider = control as UISlider;
+		if (slider != null) sb.Append(string.Format(CultureInfo.InvariantCulture, " [slider {0:0.00}]", slider.Value));
+		else if (control != null) sb.Append(control.controlIsEnabled ? " [button]" : " [button, disabled]");
+		UIStateToggleBtn toggle = control as UIStateToggleBtn;
+		if (toggle != null) sb.Append(" state ").Append(toggle.StateNum);
+		SpriteText text = go.GetComponent<SpriteText>();
+		if (text == null && control != null && control.spriteText != null) text = control.spriteText;
+		if (text != null && !string.IsNullOrEmpty(text.Text))
+			sb.Append(" \"").Append(Regex.Replace(text.Text, @"RGBA\([^)]*\)", "").Trim().Replace("\n", " / ")).Append('"');
+		SpriteBase sprite = go.GetComponent<SpriteBase>();
+		if (sprite != null && sprite.GetCurAnim() != null && !string.IsNullOrEmpty(sprite.GetCurAnim().name))
+			sb.Append(" anim ").Append(sprite.GetCurAnim().name).Append(sprite.IsAnimating() ? " (playing)" : "");
+		if (sprite != null && sprite.IsHidden()) sb.Append(" hidden");
+		if (sb.Length == 0 && go.GetComponent<SpriteRoot>() == null) return null;
+		return sb.ToString();
+	}
+}

@@ -1,0 +1,52 @@
+// Runs the game from its boot scene through the start program's scene building, in a folder of its own
+using System;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class Game : IDisposable
+{
+	readonly StringWriter m_Log = new StringWriter();
+	public readonly string Folder;
+
+	// bNewMachine: a save folder of its own; else the one of the last game (a second run of the program)
+	public Game(string sFolder = null)
+	{
+		Folder = sFolder ?? Path.Combine(Path.GetTempPath(), "nvs-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Folder);
+		SaveLoad.currentFilePath = Path.Combine(Folder, "SavedData.cjc");
+		PlayerPrefs.FilePath = Path.Combine(Folder, "PlayerPrefs.txt");
+		Engine.Reset();
+		Debug.Output = m_Log;
+		LangManager.GetInstance().ChangeCurrentLanguage("EN");
+		Host.Start();
+	}
+
+	// Runs commands, one a line; returns what they print
+	public string Run(params string[] commands)
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (string command in commands) sb.Append(Host.Run(command));
+		return sb.ToString();
+	}
+
+	public string Show() { return Host.Show(); }
+	public string Scene { get { return Application.loadedLevelName; } }
+	public string Log { get { return m_Log.ToString(); } }
+
+	// From the title menu to a chosen scene, as a player goes
+	public void ToTitle()
+	{
+		Run("wait 6", "tap 500 400", "wait 3");
+		Assert.Equal("Title", Scene);
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		Debug.Output = Console.Out;
+	}
+}
