@@ -116,7 +116,8 @@ public static class Host
 	public static string Show()
 	{
 		StringBuilder sb = new StringBuilder();
-		sb.Append("Scene: ").Append(Application.loadedLevelName).Append('\n');
+		sb.Append("Scene: ").Append(Application.loadedLevelName)
+			.Append(" (screen ").Append(Screen.width).Append('x').Append(Screen.height).Append(Screen.fullScreen ? ", full screen)" : ", windowed)").Append('\n');
 		foreach (GameObject go in Engine.SceneObjects())
 		{
 			if (go.transform.parent == null) ShowObject(go, 1, sb);
@@ -157,7 +158,10 @@ public static class Host
 		SpriteText text = go.GetComponent<SpriteText>();
 		if (text == null && control != null && control.spriteText != null) text = control.spriteText;
 		if (text != null && !string.IsNullOrEmpty(text.Text))
-			sb.Append(" \"").Append(Regex.Replace(text.Text, @"RGBA\([^)]*\)", "").Trim().Replace("\n", " / ")).Append('"');
+		{
+			string shown = Regex.Replace(text.Text, @"RGBA\([^)]*\)", "").Trim().Replace("\n", " / ");
+			sb.Append(" \"").Append(shown.Length > 120 ? shown.Substring(0, 117) + "..." : shown).Append('"');
+		}
 		SpriteBase sprite = go.GetComponent<SpriteBase>();
 		if (sprite != null && sprite.GetCurAnim() != null && !string.IsNullOrEmpty(sprite.GetCurAnim().name))
 			sb.Append(" anim ").Append(sprite.GetCurAnim().name).Append(sprite.IsAnimating() ? " (playing)" : "");

@@ -221,7 +221,7 @@ public static class Scenes
 
 		menu.m_creditsPanel = Panel("CreditsPanel", menu.gameObject, false);
 		GameObject credits = menu.m_creditsPanel.gameObject;
-		menu.m_creditsScript = credits.AddComponent<CreditsScript>();
+		menu.m_creditsScript = menu.gameObject.AddComponent<CreditsScript>();
 		menu.m_creditsScript.creditsText = Text("CreditsText", credits, 0f, -400f, "");
 		Button("EndCreditsButton", credits, 440f, -330f, menu, "OnEndCredits", "str_btn_back");
 	}

@@ -12,7 +12,7 @@ public sealed class Game : IDisposable
 	readonly StringWriter m_Log = new StringWriter();
 	public readonly string Folder;
 
-	// bNewMachine: a save folder of its own; else the one of the last game (a second run of the program)
+	// A save folder of its own, or the one of an earlier game (a second run of the program)
 	public Game(string sFolder = null)
 	{
 		Folder = sFolder ?? Path.Combine(Path.GetTempPath(), "nvs-tests-" + Guid.NewGuid().ToString("N"));
@@ -21,8 +21,8 @@ public sealed class Game : IDisposable
 		PlayerPrefs.FilePath = Path.Combine(Folder, "PlayerPrefs.txt");
 		Engine.Reset();
 		Debug.Output = m_Log;
-		LangManager.GetInstance().ChangeCurrentLanguage("EN");
 		Host.Start();
+		LangManager.GetInstance().ChangeCurrentLanguage("EN");
 	}
 
 	// Runs commands, one a line; returns what they print
@@ -37,7 +37,20 @@ public sealed class Game : IDisposable
 	public string Scene { get { return Application.loadedLevelName; } }
 	public string Log { get { return m_Log.ToString(); } }
 
-	// From the title menu to a chosen scene, as a player goes
+	// A folder whose save file holds a war in progress in profile 2 (index 1)
+	public static string FolderWithSavedWar()
+	{
+		string sFolder = Path.Combine(Path.GetTempPath(), "nvs-tests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(sFolder);
+		SaveData data = new SaveData();
+		data.m_MapInfoArray[1].nStartDate = 2;
+		data.m_MapInfoArray[1].nDate = 9;
+		data.m_MapInfoArray[1].SouthDifficulty = GameDifficulty.GDiff_Hard;
+		SaveLoad.Save(data, Path.Combine(sFolder, "SavedData.cjc"));
+		return sFolder;
+	}
+
+	// Through the splash, the video and the logos to the title menu, as a player goes
 	public void ToTitle()
 	{
 		Run("wait 6", "tap 500 400", "wait 3");

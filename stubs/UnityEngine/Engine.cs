@@ -44,15 +44,15 @@ namespace UnityEngine
 		// Loads a scene now (the engine's first scene, or a level asked for by LoadLevel)
 		public static void LoadLevelNow(string name)
 		{
-			foreach (GameObject go in s_Objects.ToArray())
-				if (!go.m_bIsAsset && !go.transform.root.gameObject.m_bKeepOnLoad) Destroy(go);
-			FlushDestroy();
 			Action builder;
 			if (!s_SceneBuilders.TryGetValue(name, out builder))
 			{
 				Debug.LogError("Level '" + name + "' couldn't be loaded: the start program has no such scene");
 				return;
 			}
+			foreach (GameObject go in s_Objects.ToArray())
+				if (!go.m_bIsAsset && !go.transform.root.gameObject.m_bKeepOnLoad) Destroy(go);
+			FlushDestroy();
 			LoadedLevelName = name;
 			LevelLoads++;
 			LoadedLevel = new List<string>(s_SceneBuilders.Keys).IndexOf(name);
