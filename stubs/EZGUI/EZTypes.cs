@@ -43,22 +43,12 @@ public struct EZDragDropParams
 // Anything that can be dragged and dropped.
 public interface IEZDragDrop
 {
-	bool IsDraggable { get; set; }
-	void SetDragDropDelegate(EZDragDropDelegate del);
 }
 
 // Any GUI control: buttons, sliders, lists, panels.
 public interface IUIObject
 {
-	bool controlIsEnabled { get; set; }
-	object Data { get; set; }
 	GameObject gameObject { get; }
-	void SetValueChangedDelegate(EZValueChangedDelegate del);
-	void AddValueChangedDelegate(EZValueChangedDelegate del);
-	void RemoveValueChangedDelegate(EZValueChangedDelegate del);
-	void AddInputDelegate(EZInputDelegate del);
-	void RemoveInputDelegate(EZInputDelegate del);
-	void OnInput(ref POINTER_INFO ptr);
 }
 
 // A control that takes keyboard text.

@@ -157,30 +157,6 @@ public abstract class SpriteRoot : MonoBehaviour
 	protected Material m_Material;
 	protected Rect3D m_ClippingRect;
 
-	// Which object the run-time state (animation, delegates) belongs to: Instantiate copies
-	// every field, so a copy finds another's id here and drops that state, as Unity would.
-	[NonSerialized] private int m_nStateOwner = 0;
-
-	protected void CheckClone()
-	{
-		int id = GetInstanceID();
-		if (m_nStateOwner == id)
-			return;
-		if (m_nStateOwner != 0)
-			OnCloned();
-		m_nStateOwner = id;
-	}
-
-	// Drops the run-time state copied from the original.
-	protected virtual void OnCloned()
-	{
-	}
-
-	protected virtual void Awake()
-	{
-		CheckClone();
-	}
-
 	public virtual void SetSize(float w, float h)
 	{
 		width = w;
@@ -315,31 +291,17 @@ public abstract class SpriteBase : SpriteRoot, ISpriteAnimatable
 
 	public bool IsAnimating()
 	{
-		CheckClone();
 		return animating;
 	}
 
 	public void SetAnimCompleteDelegate(AnimCompleteDelegate del)
 	{
-		CheckClone();
 		animCompleteDelegate = del;
 	}
 
 	public void SetAnimFrameDelegate(AnimFrameDelegate del)
 	{
-		CheckClone();
 		animFrameDelegate = del;
-	}
-
-	protected override void OnCloned()
-	{
-		curAnim = null;
-		curAnimIndex = -1;
-		animating = false;
-		animEnded = false;
-		timeSinceLastFrame = 0f;
-		animCompleteDelegate = null;
-		animFrameDelegate = null;
 	}
 
 	public virtual void PlayAnim(int index)
@@ -379,7 +341,6 @@ public abstract class SpriteBase : SpriteRoot, ISpriteAnimatable
 
 	public void UnpauseAnim()
 	{
-		CheckClone();
 		if (curAnim != null && !animEnded)
 			animating = true;
 	}
@@ -410,7 +371,6 @@ public abstract class SpriteBase : SpriteRoot, ISpriteAnimatable
 
 	protected void StartAnim(UVAnimation anim, int index, int frame, bool reverse)
 	{
-		CheckClone();
 		anim.index = index;
 		if (anim.framerate <= 0f)
 			anim.framerate = BLANK_FRAMERATE;
@@ -465,7 +425,6 @@ public abstract class SpriteBase : SpriteRoot, ISpriteAnimatable
 
 	protected virtual void Update()
 	{
-		CheckClone();
 		if (animating)
 			StepAnim(Time.deltaTime);
 	}

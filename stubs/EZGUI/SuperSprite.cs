@@ -129,74 +129,11 @@ public class SuperSprite : MonoBehaviour
 	[NonSerialized] private bool m_bAnimating = false;
 	[NonSerialized] private bool m_bPaused = false;
 	[NonSerialized] private float m_fBlankTimeLeft = 0f;
-	[NonSerialized] private int m_nStateOwner = 0;
-
-	// Instantiate copies every field as it is: a copy would share the original's animations,
-	// whose steps point at the original's sprites. The first time an object sees its animations
-	// it makes them its own, pointing at the same sprites in its own hierarchy.
-	private void CheckClone()
-	{
-		int id = GetInstanceID();
-		if (m_nStateOwner == id)
-			return;
-		m_nStateOwner = id;
-		m_curAnim = null;
-		m_bAnimating = false;
-		m_bPaused = false;
-		if (animations == null)
-			return;
-		SuperSpriteAnim[] copy = new SuperSpriteAnim[animations.Length];
-		for (int i = 0; i < animations.Length; i++)
-		{
-			SuperSpriteAnim a = animations[i];
-			if (a == null)
-				continue;
-			copy[i] = new SuperSpriteAnim();
-			copy[i].name = a.name;
-			copy[i].loopCycles = a.loopCycles;
-			int count = a.spriteAnims == null ? 0 : a.spriteAnims.Length;
-			copy[i].spriteAnims = new SuperSpriteAnimElement[count];
-			for (int j = 0; j < count; j++)
-			{
-				SuperSpriteAnimElement e = a.spriteAnims[j];
-				if (e == null)
-					continue;
-				SuperSpriteAnimElement c = new SuperSpriteAnimElement();
-				c.sprite = MySprite(e.sprite);
-				c.animName = e.animName;
-				c.playInReverse = e.playInReverse;
-				copy[i].spriteAnims[j] = c;
-			}
-		}
-		animations = copy;
-	}
-
-	// The sprite of this hierarchy that stands where the given one stands in the original's.
-	private SpriteBase MySprite(SpriteBase s)
-	{
-		if (s == null || s.transform.IsChildOf(transform))
-			return s;
-		SuperSprite orig = null;
-		for (Transform t = s.transform; t != null && orig == null; t = t.parent)
-			orig = t.GetComponent<SuperSprite>();
-		if (orig == null)
-			return s;
-		SpriteBase[] theirs = orig.GetComponentsInChildren<SpriteBase>(true);
-		SpriteBase[] mine = GetComponentsInChildren<SpriteBase>(true);
-		int index = Array.IndexOf(theirs, s);
-		return (index >= 0 && index < mine.Length) ? mine[index] : s;
-	}
-
-	private void Awake()
-	{
-		CheckClone();
-	}
 
 	public SpriteBase CurrentSprite
 	{
 		get
 		{
-			CheckClone();
 			if (m_curAnim == null || m_curAnim.CurrentElement == null)
 				return null;
 			return m_curAnim.CurrentElement.sprite;
@@ -205,7 +142,6 @@ public class SuperSprite : MonoBehaviour
 
 	public SuperSpriteAnim GetAnim(int index)
 	{
-		CheckClone();
 		if (animations == null || index < 0 || index >= animations.Length)
 			return null;
 		return animations[index];
@@ -213,7 +149,6 @@ public class SuperSprite : MonoBehaviour
 
 	public SuperSpriteAnim GetAnim(string animName)
 	{
-		CheckClone();
 		if (animations != null)
 			for (int i = 0; i < animations.Length; i++)
 				if (animations[i] != null && animations[i].name == animName)
@@ -223,20 +158,17 @@ public class SuperSprite : MonoBehaviour
 
 	public SuperSpriteAnim GetCurAnim()
 	{
-		CheckClone();
 		return m_curAnim;
 	}
 
 	public bool IsAnimating()
 	{
-		CheckClone();
 		return m_bAnimating && !m_bPaused;
 	}
 
 	// Plays the named animation; a name it doesn't define plays as a blank animation.
 	public void PlayAnim(string animName)
 	{
-		CheckClone();
 		SuperSpriteAnim anim = GetAnim(animName);
 		if (anim == null)
 		{
@@ -262,7 +194,6 @@ public class SuperSprite : MonoBehaviour
 
 	public void StopAnim()
 	{
-		CheckClone();
 		if (m_curAnim != null)
 			m_curAnim.Stop();
 		m_bAnimating = false;
@@ -271,7 +202,6 @@ public class SuperSprite : MonoBehaviour
 
 	public void PauseAnim()
 	{
-		CheckClone();
 		if (m_curAnim != null)
 			m_curAnim.Pause();
 		m_bPaused = true;
@@ -279,7 +209,6 @@ public class SuperSprite : MonoBehaviour
 
 	public void UnpauseAnim()
 	{
-		CheckClone();
 		if (m_curAnim != null)
 			m_curAnim.Unpause();
 		m_bPaused = false;
@@ -288,7 +217,6 @@ public class SuperSprite : MonoBehaviour
 	// The steps' sprites animate themselves; this watches them end and goes on to the next.
 	private void Update()
 	{
-		CheckClone();
 		if (!m_bAnimating || m_bPaused || m_curAnim == null)
 			return;
 		SpriteBase sprite = CurrentSprite;

@@ -31,46 +31,14 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 		set { m_bControlIsEnabled = value; }
 	}
 
-	public object Data
-	{
-		get { return data; }
-		set { data = value; }
-	}
-
 	public virtual void SetValueChangedDelegate(EZValueChangedDelegate del)
 	{
-		CheckClone();
 		changeDelegate = del;
-	}
-
-	public virtual void AddValueChangedDelegate(EZValueChangedDelegate del)
-	{
-		CheckClone();
-		changeDelegate += del;
-	}
-
-	public virtual void RemoveValueChangedDelegate(EZValueChangedDelegate del)
-	{
-		CheckClone();
-		changeDelegate -= del;
-	}
-
-	public virtual void SetInputDelegate(EZInputDelegate del)
-	{
-		CheckClone();
-		inputDelegate = del;
 	}
 
 	public virtual void AddInputDelegate(EZInputDelegate del)
 	{
-		CheckClone();
 		inputDelegate += del;
-	}
-
-	public virtual void RemoveInputDelegate(EZInputDelegate del)
-	{
-		CheckClone();
-		inputDelegate -= del;
 	}
 
 	public virtual void OnInput(ref POINTER_INFO ptr)
@@ -84,7 +52,6 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 	// Returns false when the control refused the click.
 	public bool Press()
 	{
-		CheckClone();
 		if (!controlIsEnabled && !bCallbackWhenDisable)
 			return false;
 		bool bEnabled = controlIsEnabled;
@@ -97,13 +64,6 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 		if (bEnabled)
 			AfterPressed();
 		return true;
-	}
-
-	protected override void OnCloned()
-	{
-		base.OnCloned();
-		changeDelegate = null;
-		inputDelegate = null;
 	}
 
 	// What the control itself does on a click, before and after telling the others.

@@ -8,13 +8,6 @@ using UnityEngine;
 // A group of controls that comes in (activates) and is dismissed (deactivates) as a whole.
 public abstract class UIPanelBase : MonoBehaviour, IUIContainer
 {
-	public object data;
-
-	protected bool m_bControlIsEnabled = true;
-	[NonSerialized] protected EZValueChangedDelegate changeDelegate;
-	[NonSerialized] protected EZInputDelegate inputDelegate;
-	[NonSerialized] protected EZDragDropDelegate dragDropDelegate;
-
 	// The panel's controls keep the states the scripts gave them
 	public virtual void BringIn()
 	{
@@ -45,62 +38,6 @@ public abstract class UIPanelBase : MonoBehaviour, IUIContainer
 
 	public void RemoveSubject(GameObject go)
 	{
-	}
-
-	// IEZDragDrop
-	public bool IsDraggable
-	{
-		get { return false; }
-		set { }
-	}
-
-	public void SetDragDropDelegate(EZDragDropDelegate del)
-	{
-		dragDropDelegate = del;
-	}
-
-	// IUIObject
-	public virtual bool controlIsEnabled
-	{
-		get { return m_bControlIsEnabled; }
-		set { m_bControlIsEnabled = value; }
-	}
-
-	public object Data
-	{
-		get { return data; }
-		set { data = value; }
-	}
-
-	public void SetValueChangedDelegate(EZValueChangedDelegate del)
-	{
-		changeDelegate = del;
-	}
-
-	public void AddValueChangedDelegate(EZValueChangedDelegate del)
-	{
-		changeDelegate += del;
-	}
-
-	public void RemoveValueChangedDelegate(EZValueChangedDelegate del)
-	{
-		changeDelegate -= del;
-	}
-
-	public void AddInputDelegate(EZInputDelegate del)
-	{
-		inputDelegate += del;
-	}
-
-	public void RemoveInputDelegate(EZInputDelegate del)
-	{
-		inputDelegate -= del;
-	}
-
-	public void OnInput(ref POINTER_INFO ptr)
-	{
-		if (inputDelegate != null)
-			inputDelegate(ref ptr);
 	}
 }
 
@@ -196,13 +133,8 @@ public class UIScrollList : MonoBehaviour, IUIObject
 	public float itemHeight = 50f;		// height of an item that has none of its own
 	public float itemSpacing = 0f;
 	public float scrollWheelFactor = 100f;
-	public object data;
-
-	protected bool m_bControlIsEnabled = true;
 	[NonSerialized] private List<IUIListObject> m_Items = new List<IUIListObject>();
 	[NonSerialized] private float m_fScrollPos = 0f;
-	[NonSerialized] protected EZValueChangedDelegate changeDelegate;
-	[NonSerialized] protected EZInputDelegate inputDelegate;
 
 	public int Count
 	{
@@ -308,50 +240,6 @@ public class UIScrollList : MonoBehaviour, IUIObject
 			item.gameObject.transform.localPosition = pos;
 			y += h + itemSpacing;
 		}
-	}
-
-	// IUIObject
-	public virtual bool controlIsEnabled
-	{
-		get { return m_bControlIsEnabled; }
-		set { m_bControlIsEnabled = value; }
-	}
-
-	public object Data
-	{
-		get { return data; }
-		set { data = value; }
-	}
-
-	public void SetValueChangedDelegate(EZValueChangedDelegate del)
-	{
-		changeDelegate = del;
-	}
-
-	public void AddValueChangedDelegate(EZValueChangedDelegate del)
-	{
-		changeDelegate += del;
-	}
-
-	public void RemoveValueChangedDelegate(EZValueChangedDelegate del)
-	{
-		changeDelegate -= del;
-	}
-
-	public void AddInputDelegate(EZInputDelegate del)
-	{
-		inputDelegate += del;
-	}
-
-	public void RemoveInputDelegate(EZInputDelegate del)
-	{
-		inputDelegate -= del;
-	}
-
-	public void OnInput(ref POINTER_INFO ptr)
-	{
-		if (inputDelegate != null)
-			inputDelegate(ref ptr);
 	}
 }
 

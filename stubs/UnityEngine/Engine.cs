@@ -317,8 +317,9 @@ namespace UnityEngine
 			c.gameObject.m_Components.Remove(c);
 		}
 
-		// Instantiate: clones the hierarchy with its components' field values;
-		// references inside the cloned hierarchy point at the clones, as Unity does
+		// Instantiate: clones the hierarchy; each component is made anew and gets the original's serialised
+		// fields (public or [SerializeField], not [NonSerialized]), deep-copied; references to objects of the
+		// cloned hierarchy point at the clones, as Unity does
 		internal static Object Clone(Object original)
 		{
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -327,9 +328,8 @@ namespace UnityEngine
 			List<MonoBehaviour> created = new List<MonoBehaviour>();
 			GameObject root = CloneObject(srcRoot, null, map, created);
 			root.name = srcRoot.name + "(Clone)";
-			root.m_bKeepOnLoad = false;
-			foreach (KeyValuePair<Object, Object> pair in map)
-				if (pair.Value is Component) Remap((Component)pair.Value, map);
+			foreach (KeyValuePair<Object, Object> pair in new List<KeyValuePair<Object, Object>>(map))
+				if (pair.Value is Component && !(pair.Value is Transform)) CopyFields(pair.Key, pair.Value, map, 0);
 			foreach (MonoBehaviour mb in created) if (!root.m_bIsAsset) WakeOrDefer(mb);
 			return map[original];
 		}
@@ -341,79 +341,68 @@ namespace UnityEngine
 			go.layer = src.layer;
 			go.m_bActive = src.m_bActive;
 			go.transform.SetParentKeepLocal(parent);
+			go.transform.localPosition = src.transform.localPosition;
+			go.transform.localScale = src.transform.localScale;
+			go.transform.localRotation = src.transform.localRotation;
 			map[src] = go;
+			map[src.transform] = go.transform;
 			foreach (Component c in src.m_Components)
 			{
-				if (c.m_bDestroyed) continue;
-				if (c is Transform)
-				{
-					Transform t = go.transform;
-					t.localPosition = src.transform.localPosition;
-					t.localScale = src.transform.localScale;
-					t.localRotation = src.transform.localRotation;
-					map[c] = t;
-					continue;
-				}
-				Component copy = (Component)s_MemberwiseClone.Invoke(c, null);
-				copy.m_InstanceId = new Object().m_InstanceId;
+				if (c.m_bDestroyed || c is Transform) continue;
+				Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
 				copy.m_GameObject = go;
 				go.m_Components.Add(copy);
 				map[c] = copy;
-				MonoBehaviour mb = copy as MonoBehaviour;
-				if (mb != null)
-				{
-					mb.m_bAwoken = mb.m_bStarted = mb.m_bEnabledCalled = false;
-					mb.m_Coroutines = new List<Coroutine>();
-					mb.m_Invokes = new List<KeyValuePair<float, string>>();
-					created.Add(mb);
-				}
-				copy.OnCloned();
+				if (copy is MonoBehaviour) created.Add((MonoBehaviour)copy);
 			}
 			foreach (Transform child in src.transform.m_Children.ToArray()) CloneObject(child.gameObject, go.transform, map, created);
 			return go;
 		}
 
-		static MethodInfo s_MemberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
-
-		// Fields that hold objects of the cloned hierarchy, arrays and lists of them, are pointed at the clones;
-		// arrays and lists are copied, as serialised fields are
-		static void Remap(Component c, Dictionary<Object, Object> map)
+		static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth)
 		{
-			for (Type t = c.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
-			{
+			for (Type t = src.GetType(); t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.DeclaringType.Assembly == typeof(Engine).Assembly) continue;
-					object v = f.GetValue(c);
-					if (v == null || f.IsInitOnly) continue;
-					if (v is Object)
-					{
-						Object o;
-						if (map.TryGetValue((Object)v, out o)) f.SetValue(c, o);
-					}
-					else if (v is Array && !(v is string))
-					{
-						Array a = (Array)((Array)v).Clone();
-						if (typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))
-							for (int i = 0; i < a.Length; i++)
-							{
-								Object o, e = a.GetValue(i) as Object;
-								if (!ReferenceEquals(e, null) && map.TryGetValue(e, out o)) a.SetValue(o, i);
-							}
-						f.SetValue(c, a);
-					}
-					else if (v is IList && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
-					{
-						IList l = (IList)Activator.CreateInstance(v.GetType(), v);
-						for (int i = 0; i < l.Count; i++)
-						{
-							Object o, e = l[i] as Object;
-							if (!ReferenceEquals(e, null) && map.TryGetValue(e, out o)) l[i] = o;
-						}
-						f.SetValue(c, l);
-					}
+					if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))) continue;
+					object value;
+					if (CopyValue(f.GetValue(src), f.FieldType, map, depth, out value)) f.SetValue(dst, value);
 				}
+		}
+
+		// False for what Unity doesn't serialise (the new object keeps its own value)
+		static bool CopyValue(object v, Type type, Dictionary<Object, Object> map, int depth, out object copy)
+		{
+			copy = v;
+			if (typeof(Delegate).IsAssignableFrom(type) || depth > 7) return false;
+			if (v == null || type.IsPrimitive || type.IsEnum || type == typeof(string)) return true;
+			if (v is Object)
+			{
+				Object o;
+				if (map.TryGetValue((Object)v, out o)) copy = o;
+				return true;
 			}
+			Type element = type.IsArray ? type.GetElementType()
+				: (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null);
+			if (element != null)
+			{
+				IList source = (IList)v;
+				IList list = type.IsArray ? (IList)Array.CreateInstance(element, source.Count) : (IList)Activator.CreateInstance(type);
+				for (int i = 0; i < source.Count; i++)
+				{
+					object item;
+					if (!CopyValue(source[i], element, map, depth + 1, out item)) return false;
+					if (type.IsArray) list[i] = item; else list.Add(item);
+				}
+				copy = list;
+				return true;
+			}
+			if (type.IsValueType) return true;
+			if (!type.IsDefined(typeof(SerializableAttribute), false) || v.GetType().Assembly == typeof(object).Assembly) return false;
+			bool bHasDefault = v.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+			copy = bHasDefault ? Activator.CreateInstance(v.GetType(), true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(v.GetType());
+			CopyFields(v, copy, map, depth + 1);
+			return true;
 		}
 	}
 }

@@ -229,8 +229,6 @@ namespace UnityEngine
 
 		// Called by the frame loop once a frame while the object is active
 		internal virtual void EngineUpdate() { }
-		// Called on the copy that Instantiate makes
-		internal virtual void OnCloned() { }
 	}
 
 	public class Transform : Component, IEnumerable
