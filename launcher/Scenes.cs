@@ -75,13 +75,14 @@ public static class Scenes
 	static void Boot()
 	{
 		MainCamera();
+		// The splash first: its Start holds the video back while it shows
+		SplashScript splash = Sprite<Sprite>("Splash", null, 0f, 0f).gameObject.AddComponent<SplashScript>();
 		GameObject video = Obj("IntroVideo", null, 0f, 0f);
 		VideoPlayerScript player = video.AddComponent<VideoPlayerScript>();
 		Material movie = new Material();
 		movie.mainTexture = new MovieTexture();
 		video.AddComponent<Renderer>().material = movie;
 		video.AddComponent<AudioSource>().clip = Clip("IntroVideo");
-		SplashScript splash = Sprite<Sprite>("Splash", null, 0f, 0f).gameObject.AddComponent<SplashScript>();
 		splash.videoPlayer = player;
 	}
 

@@ -9,7 +9,9 @@ public class MenuTests
 	{
 		using (Game game = new Game())
 		{
-			Assert.Contains("Splash", game.Show());
+			game.Run("wait 0.1");
+			Assert.Contains("Splash at", game.Show());
+			Assert.Contains("IntroVideo [movie stopped]", game.Show());
 			game.Run("wait 6");
 			Assert.Contains("IntroVideo [movie playing]", game.Show());
 			game.Run("tap 500 400");

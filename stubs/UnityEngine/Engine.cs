@@ -76,14 +76,14 @@ namespace UnityEngine
 			AwakePending();
 			foreach (GameObject go in s_Objects.ToArray())
 			{
-				if (go.m_bDestroyed || !go.activeInHierarchy) continue;
+				if (go.m_bDestroyed || go.m_bIsAsset || !go.activeInHierarchy) continue;
 				foreach (Component c in go.m_Components.ToArray())
 					if (!c.m_bDestroyed && go.activeInHierarchy) c.EngineUpdate();
 			}
 			GUI.BeginFrame();
 			foreach (GameObject go in s_Objects.ToArray())
 			{
-				if (go.m_bDestroyed || !go.activeInHierarchy) continue;
+				if (go.m_bDestroyed || go.m_bIsAsset || !go.activeInHierarchy) continue;
 				foreach (Component c in go.m_Components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
