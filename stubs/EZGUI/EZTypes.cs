@@ -7,37 +7,12 @@ using UnityEngine;
 // What a pointer (mouse or touch) did to a control; handed to the input delegates.
 public struct POINTER_INFO
 {
-	public enum INPUT_EVENT
-	{
-		NO_CHANGE,
-		PRESS,
-		RELEASE,
-		TAP,
-		MOVE,
-		DRAG,
-		RELEASE_OFF
-	}
-
-	public INPUT_EVENT evt;
-	public Vector3 devicePos;		// screen pixels, y up
 	public Vector3 inputDelta;		// move since last time; z carries the scroll wheel
-	public bool isTap;
-	public IUIObject targetObj;
 }
 
 // What a drag and drop event carries.
 public struct EZDragDropParams
 {
-	public EZDragDropEvent evt;
-	public IUIObject dragObj;
-	public POINTER_INFO ptr;
-
-	public EZDragDropParams(EZDragDropEvent e, IUIObject obj, POINTER_INFO p)
-	{
-		evt = e;
-		dragObj = obj;
-		ptr = p;
-	}
 }
 
 // Anything that can be dragged and dropped.
@@ -65,28 +40,14 @@ public interface IUIListObject : IUIObject
 	string Text { get; set; }
 }
 
-// One frame of a packed sprite: where it lies in the atlas.
-[Serializable]
+// One frame of a packed sprite (named by the game's ISpriteAggregator).
 public class CSpriteFrame
 {
-	public Rect uvs = new Rect(0f, 0f, 1f, 1f);
-	public Vector2 scaleFactor = new Vector2(0.5f, 0.5f);
-	public Vector2 topLeftOffset = new Vector2(-1f, 1f);
-	public Vector2 bottomRightOffset = new Vector2(1f, -1f);
-
-	public CSpriteFrame()
-	{
-	}
-
-	public CSpriteFrame(Rect uv)
-	{
-		uvs = uv;
-	}
 }
 
 // An animation of a packed sprite, as set up in the editor (or by the host building a scene).
 // loopCycles: 0 plays once, n repeats n more times, -1 loops for ever.
-// Without frames (missing art) it plays frameCount blank frames.
+// Missing art: it plays frameCount blank frames.
 [Serializable]
 public class TextureAnim
 {
@@ -94,7 +55,6 @@ public class TextureAnim
 	public int loopCycles = 0;
 	public float framerate = 10f;
 	public int frameCount = 4;
-	public CSpriteFrame[] spriteFrames = new CSpriteFrame[0];
 
 	public TextureAnim()
 	{
@@ -110,8 +70,6 @@ public class TextureAnim
 
 	public int GetFrameCount()
 	{
-		if (spriteFrames != null && spriteFrames.Length > 0)
-			return spriteFrames.Length;
 		return Math.Max(1, frameCount);
 	}
 
@@ -148,5 +106,4 @@ public struct Rect3D
 public class EZCameraSettings
 {
 	public Camera camera;
-	public float rayDepth = float.PositiveInfinity;
 }

@@ -457,7 +457,6 @@ public class Sprite : SpriteBase
 {
 	public UVAnimation_Multi[] animations = new UVAnimation_Multi[0];
 	public Vector2 lowerLeftPixel;
-	public Vector2 pixelDimensions;
 
 	public void SetLowerLeftPixel(int x, int y)
 	{

@@ -55,8 +55,7 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 		if (!controlIsEnabled && !bCallbackWhenDisable)
 			return false;
 		bool bEnabled = controlIsEnabled;
-		POINTER_INFO ptr = MakePointer(POINTER_INFO.INPUT_EVENT.TAP);
-		ptr.isTap = true;
+		POINTER_INFO ptr = new POINTER_INFO();
 		OnInput(ref ptr);
 		if (bEnabled)
 			OnPressed();
@@ -73,16 +72,6 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 
 	protected virtual void AfterPressed()
 	{
-	}
-
-	protected POINTER_INFO MakePointer(POINTER_INFO.INPUT_EVENT evt)
-	{
-		POINTER_INFO ptr = new POINTER_INFO();
-		ptr.evt = evt;
-		ptr.devicePos = Input.mousePosition;
-		ptr.inputDelta = Vector3.zero;
-		ptr.targetObj = this;
-		return ptr;
 	}
 
 	protected void FireValueChanged()
@@ -186,18 +175,6 @@ public class UIButton : AutoSpriteControlBase
 	{
 		m_ctrlState = s;
 		m_bControlIsEnabled = (s != CONTROL_STATE.DISABLED);
-	}
-
-	// Holds the button down (ACTIVE) or lets it go (NORMAL), for the controls the game
-	// polls through controlState; only while enabled. The input delegates get a press or a release.
-	public bool Hold(bool down)
-	{
-		if (!controlIsEnabled)
-			return false;
-		m_ctrlState = down ? CONTROL_STATE.ACTIVE : CONTROL_STATE.NORMAL;
-		POINTER_INFO ptr = MakePointer(down ? POINTER_INFO.INPUT_EVENT.PRESS : POINTER_INFO.INPUT_EVENT.RELEASE);
-		OnInput(ref ptr);
-		return true;
 	}
 }
 

@@ -57,7 +57,6 @@ public class UIPanelManager : MonoBehaviour
 
 	private static UIPanelManager s_Instance;
 
-	[NonSerialized] private UIPanelBase m_CurPanel;
 
 	public static UIPanelManager instance
 	{
@@ -67,11 +66,6 @@ public class UIPanelManager : MonoBehaviour
 				s_Instance = FindObjectOfType(typeof(UIPanelManager)) as UIPanelManager;
 			return s_Instance;
 		}
-	}
-
-	public UIPanelBase CurrentPanel
-	{
-		get { return m_CurPanel; }
 	}
 
 	private void Awake()
@@ -102,26 +96,13 @@ public class UIPanelManager : MonoBehaviour
 		return false;
 	}
 
-	public bool BringIn(string panelName)
-	{
-		return BringIn(panelName, MENU_DIRECTION.Forwards);
-	}
-
 	public void BringIn(UIPanelBase panel, MENU_DIRECTION dir)
 	{
 		UIPanelBase[] panels = GetPanels();
 		for (int i = 0; i < panels.Length; i++)
 			if (panels[i] != panel && panels[i].gameObject.active)
 				panels[i].Dismiss();
-		m_CurPanel = panel;
 		panel.BringIn();
-	}
-
-	public void DismissCurrentPanel()
-	{
-		if (m_CurPanel != null)
-			m_CurPanel.Dismiss();
-		m_CurPanel = null;
 	}
 }
 
@@ -149,13 +130,6 @@ public class UIScrollList : MonoBehaviour, IUIObject
 				m_Items = new List<IUIListObject>();
 			return m_Items;
 		}
-	}
-
-	public IUIListObject GetItem(int index)
-	{
-		if (index < 0 || index >= Items.Count)
-			return null;
-		return Items[index];
 	}
 
 	public float ScrollPosition

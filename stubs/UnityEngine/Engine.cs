@@ -338,7 +338,6 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject(src.name);
 			go.tag = src.tag;
-			go.layer = src.layer;
 			go.m_bActive = src.m_bActive;
 			go.transform.SetParentKeepLocal(parent);
 			go.transform.localPosition = src.transform.localPosition;

@@ -19,7 +19,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public bool loop;
 		public bool ignoreListenerVolume;
-		public bool playOnAwake;
 		float m_fEndTime = -1f;
 		public bool isPlaying { get { return m_fEndTime >= 0f && (loop || Time.time < m_fEndTime); } }
 		public void Play()
@@ -32,14 +31,12 @@ namespace UnityEngine
 
 	public class AudioListener : Behaviour
 	{
-		public static float volume = 1f;
 	}
 
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 384f;
 		public bool isOrthoGraphic = true;
-		public bool orthographic { get { return isOrthoGraphic; } set { isOrthoGraphic = value; } }
 		public static Camera main
 		{
 			get
@@ -56,15 +53,11 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material material;
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 	}
 
 	public class Material : Object
 	{
 		public Texture mainTexture;
-		public Color color = Color.white;
-		public Material() { }
-		public Material(Material source) { mainTexture = source.mainTexture; color = source.color; }
 	}
 
 	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
@@ -84,7 +77,6 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 		public Color GetPixel(int x, int y) { return blankColor; }
-		public void Apply() { }
 	}
 
 	// A blank movie: it plays for its length, then stops
@@ -112,7 +104,6 @@ namespace UnityEngine
 			else error = "Couldn't open file " + path;
 		}
 		public int size { get { return bytes.Length; } }
-		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 		public AudioClip audioClip { get { return GetAudioClip(false); } }
 		public AudioClip GetAudioClip(bool threeD)
 		{

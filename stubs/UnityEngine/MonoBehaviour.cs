@@ -34,11 +34,7 @@ namespace UnityEngine
 			Step(co);
 			return co;
 		}
-		public void StopAllCoroutines() { m_Coroutines.Clear(); }
 		public void Invoke(string methodName, float time) { m_Invokes.Add(new KeyValuePair<float, string>(Time.time + time, methodName)); }
-		public void CancelInvoke() { m_Invokes.Clear(); }
-		public bool IsInvoking(string methodName) { return m_Invokes.Exists(i => i.Value == methodName); }
-		public static void print(object message) { Debug.Log(message); }
 
 		// Runs a coroutine until its next yield that waits
 		internal void Step(Coroutine co)

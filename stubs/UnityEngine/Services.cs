@@ -14,10 +14,9 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return time; } }
 		public static int frameCount { get; private set; }
-		public static float timeScale = 1f;
 		internal static void Advance(float dt)
 		{
-			deltaTime = dt * timeScale;
+			deltaTime = dt;
 			time += deltaTime;
 			frameCount++;
 		}
@@ -26,7 +25,6 @@ namespace UnityEngine
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
@@ -85,8 +83,6 @@ namespace UnityEngine
 		}
 
 		public static bool GetKey(KeyCode key) { return s_Held.Contains(key.ToString()); }
-		public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key.ToString()); }
-		public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key.ToString()); }
 		public static bool GetButton(string name) { return s_Held.Contains(name); }
 		public static bool GetButtonDown(string name) { return s_Down.Contains(name); }
 		public static bool GetButtonUp(string name) { return s_Up.Contains(name); }
@@ -101,7 +97,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return s_MouseUp[button]; }
 		public static int touchCount { get { return s_Touches.Count; } }
 		public static Touch[] touches { get { return s_Touches.ToArray(); } }
-		public static Touch GetTouch(int index) { return s_Touches[index]; }
 	}
 
 	public static class Screen
@@ -110,7 +105,6 @@ namespace UnityEngine
 		public static int height = 768;
 		public static bool showCursor = true;
 		public static bool fullScreen = true;
-		public static void SetResolution(int w, int h, bool bFullScreen) { width = w; height = h; fullScreen = bFullScreen; }
 	}
 
 	// Kept between runs in a file of key=value lines
@@ -143,7 +137,6 @@ namespace UnityEngine
 			int n;
 			return Values().TryGetValue(key, out v) && int.TryParse(v, out n) ? n : defaultValue;
 		}
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static float GetFloat(string key, float defaultValue)
 		{
 			string v;
@@ -187,7 +180,6 @@ namespace UnityEngine
 		// The game's Assets folder: set by the host
 		public static string dataPath = "Assets";
 		public static string loadedLevelName { get { return Engine.LoadedLevelName; } }
-		public static int loadedLevel { get { return Engine.LoadedLevel; } }
 		public static void LoadLevel(string name) { Engine.RequestLevel(name); }
 		public static void Quit() { Engine.QuitRequested = true; }
 	}
@@ -240,16 +232,10 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.All)]
 	public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.All)]
-	public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
 		internal Type m_Type;
 		public RequireComponent(Type requiredComponent) { m_Type = requiredComponent; }
 	}
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
 }
