@@ -16,7 +16,7 @@ public static class Host
 	{
 		Application.dataPath = FindAssets();
 		Scenes.Register();
-		Engine.LoadLevelNow(FIRST_SCENE);
+		UnityEngine.Engine.LoadLevelNow(FIRST_SCENE);
 		Frame();
 	}
 
@@ -38,8 +38,8 @@ public static class Host
 		switch (words[0].ToLowerInvariant())
 		{
 			case "load":
-				if (!Engine.HasScene(arg)) return "Unknown scene: " + arg + "\n";
-				Engine.LoadLevelNow(arg);
+				if (!UnityEngine.Engine.HasScene(arg)) return "Unknown scene: " + arg + "\n";
+				UnityEngine.Engine.LoadLevelNow(arg);
 				Frame();
 				return "";
 			case "click":
@@ -58,7 +58,7 @@ public static class Host
 			case "wait":
 				float fSeconds;
 				if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out fSeconds)) return "Usage: wait SECONDS\n";
-				for (float t = 0f; t < fSeconds - 1e-4f && !Engine.QuitRequested; t += Engine.FRAME_TIME) Frame();
+				for (float t = 0f; t < fSeconds - 1e-4f && !UnityEngine.Engine.QuitRequested; t += UnityEngine.Engine.FRAME_TIME) Frame();
 				return "";
 			case "show":
 				return Show();
@@ -85,9 +85,9 @@ public static class Host
 	// Runs a frame; when it loaded a scene, runs that scene's first frame too, as the screen shows it
 	static void Frame()
 	{
-		int nLoads = Engine.LevelLoads;
-		Engine.Step(Engine.FRAME_TIME);
-		if (Engine.LevelLoads != nLoads) Engine.Step(Engine.FRAME_TIME);
+		int nLoads = UnityEngine.Engine.LevelLoads;
+		UnityEngine.Engine.Step(UnityEngine.Engine.FRAME_TIME);
+		if (UnityEngine.Engine.LevelLoads != nLoads) UnityEngine.Engine.Step(UnityEngine.Engine.FRAME_TIME);
 	}
 
 	static string Pointer(string[] words)
@@ -118,10 +118,12 @@ public static class Host
 		StringBuilder sb = new StringBuilder();
 		sb.Append("Scene: ").Append(Application.loadedLevelName)
 			.Append(" (screen ").Append(Screen.width).Append('x').Append(Screen.height).Append(Screen.fullScreen ? ", full screen)" : ", windowed)").Append('\n');
-		foreach (GameObject go in Engine.SceneObjects())
+		foreach (GameObject go in UnityEngine.Engine.SceneObjects())
 		{
 			if (go.transform.parent == null) ShowObject(go, 1, sb);
 		}
+		Func<string> part;
+		if (Application.loadedLevelName != null && Scenes.ShowParts.TryGetValue(Application.loadedLevelName, out part)) sb.Append(part());
 		foreach (string gui in GUI.LastFrame) sb.Append("  GUI ").Append(gui).Append('\n');
 		return sb.ToString();
 	}

@@ -11,14 +11,14 @@ public static class Program
 		Host.Start();
 		Console.WriteLine("North vs South: scene " + Application.loadedLevelName + " (type a command; 'show' prints the screen)");
 		string line;
-		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+		while (!UnityEngine.Engine.QuitRequested && (line = Console.ReadLine()) != null)
 		{
 			if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
 			Console.WriteLine("> " + line.Trim());
 			try { Console.Write(Host.Run(line)); }
 			catch (Exception e) { Console.WriteLine("Error: " + e); }
 		}
-		Console.WriteLine(Engine.QuitRequested ? "The game quit." : "End of input.");
+		Console.WriteLine(UnityEngine.Engine.QuitRequested ? "The game quit." : "End of input.");
 		return 0;
 	}
 }

@@ -1,27 +1,31 @@
 // What each scene file holds, built the way the scene would be: the scene's scripts, the objects they
 // read, and the buttons wired by name to the callbacks the scene's buttons call. Art is blank placeholders.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using static SceneKit;
 
-public static class Scenes
+public static partial class Scenes
 {
+	// Each scene's own part of `show`: what its game objects hold that the object list does not tell
+	public static readonly Dictionary<string, Func<string>> ShowParts = new Dictionary<string, Func<string>>();
+
 	public static void Register()
 	{
 		RegisterPrefabs();
-		Engine.RegisterScene("Boot", Boot);
-		Engine.RegisterScene("Logo", Logo);
-		Engine.RegisterScene("Title", Title);
-		Engine.RegisterScene("Settings", Settings);
-		Engine.RegisterScene("Options", Options);
-		Engine.RegisterScene("Loading", Loading);
-		Engine.RegisterScene("Success", Success);
+		UnityEngine.Engine.RegisterScene("Boot", Boot);
+		UnityEngine.Engine.RegisterScene("Logo", Logo);
+		UnityEngine.Engine.RegisterScene("Title", Title);
+		UnityEngine.Engine.RegisterScene("Settings", Settings);
+		UnityEngine.Engine.RegisterScene("Options", Options);
+		UnityEngine.Engine.RegisterScene("Loading", Loading);
+		UnityEngine.Engine.RegisterScene("Success", Success);
 	}
 
 	// The prefabs that scripts load by Resources path
 	static void RegisterPrefabs()
 	{
-		using (Engine.BuildingAssets())
+		using (UnityEngine.Engine.BuildingAssets())
 		{
 			AssetHolder holder = new GameObject("AssetHolder").AddComponent<AssetHolder>();
 			holder.HelpPopupPrefab = HelpPopupPrefab();

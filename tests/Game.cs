@@ -19,7 +19,7 @@ public sealed class Game : IDisposable
 		Directory.CreateDirectory(Folder);
 		SaveLoad.currentFilePath = Path.Combine(Folder, "SavedData.cjc");
 		PlayerPrefs.FilePath = Path.Combine(Folder, "PlayerPrefs.txt");
-		Engine.Reset();
+		UnityEngine.Engine.Reset();
 		Debug.Output = m_Log;
 		Host.Start();
 		LangManager.GetInstance().ChangeCurrentLanguage("EN");
@@ -59,7 +59,7 @@ public sealed class Game : IDisposable
 
 	public void Dispose()
 	{
-		Engine.Reset();
+		UnityEngine.Engine.Reset();
 		Debug.Output = Console.Out;
 	}
 }

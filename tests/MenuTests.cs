@@ -83,7 +83,7 @@ public class MenuTests
 		{
 			game.ToTitle();
 			game.Run("click QuitButton");
-			Assert.True(Engine.QuitRequested);
+			Assert.True(UnityEngine.Engine.QuitRequested);
 		}
 	}
 }

@@ -51,7 +51,7 @@ public class RuleTests
 				Assert.Equal("Boot", game.Scene);
 				Assert.Contains("GUI Label: Your screen is too small", game.Show());
 				game.Run("click Quit");
-				Assert.True(Engine.QuitRequested);
+				Assert.True(UnityEngine.Engine.QuitRequested);
 			}
 		}
 		finally

@@ -76,7 +76,7 @@ public class Player : MonoBehaviour
     {
         m_fShootDelay = fInitialShootDelay;
         ARMY_SIDE side = ARMY_SIDE.AS_North;
-        if (GameSingleton.Instance.GetArmyController(ARMY_SIDE.AS_North) == ARMY_CONTROLLER.AC_Ai)
+        if (GameSingleton.Instance.GetArmyController(ARMY_SIDE.AS_North) == ControllerMode.Ctrl_IA)
         {
             side = ARMY_SIDE.AS_South;
         }
