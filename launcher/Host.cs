@@ -102,14 +102,37 @@ public static class Host
 		if (cmd != "release")
 		{
 			Input.SetMouse(point, 0, true);
+			s_HeldButton = ButtonAt(point);
+			if (s_HeldButton != null) s_HeldButton.SetControlState(UIButton.CONTROL_STATE.ACTIVE);
 			Frame();
 		}
 		if (cmd != "press")
 		{
 			Input.SetMouse(point, 0, false);
+			if (s_HeldButton != null && s_HeldButton.controlState == UIButton.CONTROL_STATE.ACTIVE) s_HeldButton.SetControlState(UIButton.CONTROL_STATE.NORMAL);
+			s_HeldButton = null;
 			Frame();
 		}
 		return "";
+	}
+
+	// The button that the mouse holds down: ACTIVE until the mouse comes up, as the GUI kit kept it
+	static UIButton s_HeldButton;
+
+	// The enabled button of an active object under a screen point (the camera looks at the screen's centre)
+	static UIButton ButtonAt(Vector2 point)
+	{
+		Camera cam = Camera.main;
+		Vector3 eye = cam != null ? cam.transform.position : Vector3.zero;
+		Vector2 world = new Vector2(point.x - Screen.width / 2f + eye.x, point.y - Screen.height / 2f + eye.y);
+		foreach (AutoSpriteControlBase control in AutoSpriteControlBase.FindAllActive())
+		{
+			UIButton button = control as UIButton;
+			if (button == null || !button.controlIsEnabled || !button.gameObject.activeInHierarchy) continue;
+			Vector3 pos = button.transform.position, tl = button.TopLeft, br = button.BottomRight;
+			if (world.x >= pos.x + tl.x && world.x <= pos.x + br.x && world.y <= pos.y + tl.y && world.y >= pos.y + br.y) return button;
+		}
+		return null;
 	}
 
 	// The screen: the scene, then each active object that shows something, with its text, animation and position
