@@ -70,6 +70,8 @@ public static class Host
 	static string Click(string name)
 	{
 		AutoSpriteControlBase control = AutoSpriteControlBase.FindActive(name);
+		if (control == null)
+			control = Array.Find(AutoSpriteControlBase.FindAllActive(), c => c.spriteText != null && c.spriteText.Text == name && c.gameObject.activeInHierarchy);
 		if (control != null)
 		{
 			if (!control.Press()) return name + " is disabled\n";
@@ -109,8 +111,11 @@ public static class Host
 		if (cmd != "press")
 		{
 			Input.SetMouse(point, 0, false);
-			if (s_HeldButton != null && s_HeldButton.controlState == UIButton.CONTROL_STATE.ACTIVE) s_HeldButton.SetControlState(UIButton.CONTROL_STATE.NORMAL);
+			UIButton held = s_HeldButton;
 			s_HeldButton = null;
+			if (held != null && held.controlState == UIButton.CONTROL_STATE.ACTIVE) held.SetControlState(UIButton.CONTROL_STATE.NORMAL);
+			// Released over the button it went down on: the button is pressed (a tap)
+			if (held != null && held == ButtonAt(point)) held.Press();
 			Frame();
 		}
 		return "";
@@ -119,12 +124,19 @@ public static class Host
 	// The button that the mouse holds down: ACTIVE until the mouse comes up, as the GUI kit kept it
 	static UIButton s_HeldButton;
 
-	// The enabled button of an active object under a screen point (the camera looks at the screen's centre)
-	static UIButton ButtonAt(Vector2 point)
+	// Where a world position shows on the screen (the point a tap uses): the camera looks at the screen's centre
+	public static Vector2 ScreenPoint(Vector3 world)
 	{
 		Camera cam = Camera.main;
 		Vector3 eye = cam != null ? cam.transform.position : Vector3.zero;
-		Vector2 world = new Vector2(point.x - Screen.width / 2f + eye.x, point.y - Screen.height / 2f + eye.y);
+		return new Vector2(world.x - eye.x + Screen.width / 2f, world.y - eye.y + Screen.height / 2f);
+	}
+
+	// The enabled button of an active object under a screen point
+	static UIButton ButtonAt(Vector2 point)
+	{
+		Vector2 eye = ScreenPoint(Vector3.zero);
+		Vector2 world = point - eye;
 		foreach (AutoSpriteControlBase control in AutoSpriteControlBase.FindAllActive())
 		{
 			UIButton button = control as UIButton;
@@ -157,7 +169,7 @@ public static class Host
 		string desc = Describe(go);
 		if (desc != null)
 		{
-			Vector3 pos = go.transform.position;
+			Vector3 pos = ScreenPoint(go.transform.position);
 			sb.Append(' ', depth * 2).Append(go.name).Append(desc)
 				.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0}, {1:0})", pos.x, pos.y)).Append('\n');
 			depth++;

@@ -20,6 +20,9 @@ public static partial class Scenes
 		UnityEngine.Engine.RegisterScene("Options", Options);
 		UnityEngine.Engine.RegisterScene("Loading", Loading);
 		UnityEngine.Engine.RegisterScene("Success", Success);
+		UnityEngine.Engine.RegisterScene("Map", Map);
+		UnityEngine.Engine.RegisterScene("Ending", Ending);
+		ShowParts["Map"] = ShowMap;
 	}
 
 	// The prefabs that scripts load by Resources path
@@ -35,7 +38,12 @@ public static partial class Scenes
 			holder.BattleAmbArray = Array.ConvertAll(new string[] { "BattleAmb1", "BattleAmb2" }, Clip);
 			holder.MapSfxArray = Array.ConvertAll(Enum.GetNames(typeof(MapAudio)), Clip);
 			Resources.RegisterPrefab("AssetHolder", holder.gameObject);
-			Resources.RegisterPrefab("GameConfig", new GameObject("GameConfig").AddComponent<GameConfig>().gameObject);
+			GameConfig config = new GameObject("GameConfig").AddComponent<GameConfig>();
+			// The shop's bonuses: new unit, cannon ammunition, shoot speed, life up, umbrella, Indian protection
+			config.MapBonusInfoArray = new MapBonusInfo[] { new MapBonusInfo(0, 3), new MapBonusInfo(1, 4), new MapBonusInfo(2, 2), new MapBonusInfo(3, 5), new MapBonusInfo(4, 2), new MapBonusInfo(5, 3) };
+			Resources.RegisterPrefab("GameConfig", config.gameObject);
+			MapPrefabs();
+			EndPrefabs();
 		}
 	}
 

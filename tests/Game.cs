@@ -57,6 +57,28 @@ public sealed class Game : IDisposable
 		Assert.Equal("Title", Scene);
 	}
 
+	// A war in progress in the first profile: a year's start file as the test changes it, continued from the title menu
+	public void ContinueWar(int nYear, Action<MapInfo> setup)
+	{
+		MapInfo mapInfo = GameSingleton.Instance.GetMapInfo();
+		mapInfo.LoadFile("Map/MapSave_" + nYear);
+		if (setup != null) setup(mapInfo);
+		ToTitle();
+		Run("click PlayButton", "click ContinueButton");
+		Assert.Equal("Map", Scene);
+	}
+
+	// Runs frames until the screen shows a text (false when it doesn't within the time)
+	public bool WaitFor(string sText, float fSeconds)
+	{
+		for (float t = 0f; t <= fSeconds; t += 0.25f)
+		{
+			if (Show().Contains(sText)) return true;
+			Run("wait 0.25");
+		}
+		return false;
+	}
+
 	public void Dispose()
 	{
 		UnityEngine.Engine.Reset();

@@ -25,8 +25,13 @@ public class MenuTests
 	[Fact]
 	public void TitleProfilesSayEmptyOrInProgressAndContinueLoadsTheMap()
 	{
-		using (Game game = new Game(Game.FolderWithSavedWar()))
+		using (Game game = new Game())
 		{
+			// Profile 2: the war of 1862, seven months on, against a strong South
+			MapInfo war = GameSingleton.Instance.saveData.m_MapInfoArray[1];
+			war.LoadFile("Map/MapSave_1862");
+			war.nDate += 7;
+			war.SouthDifficulty = GameDifficulty.GDiff_Hard;
 			game.ToTitle();
 			game.Run("click PlayButton");
 			string screen = game.Show();
@@ -39,7 +44,9 @@ public class MenuTests
 			Assert.Contains("SouthStrengthLabel \"Strong\"", screen);
 			Assert.Contains("Profile2Button [button, disabled]", screen);
 			game.Run("click ContinueButton");
-			Assert.Contains("Level 'Map' couldn't be loaded", game.Log);
+			Assert.Equal("Map", game.Scene);
+			Assert.Contains("Map: October 1862, North's turn (player)", game.Show());
+			Assert.Contains("Army of the South in Arkansas", game.Show());
 		}
 	}
 

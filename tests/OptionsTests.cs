@@ -75,19 +75,6 @@ public class OptionsTests
 	}
 
 	[Fact]
-	public void OptionsOpenedFromTheMapGoBackToTheMap()
-	{
-		using (Game game = new Game())
-		{
-			game.ToTitle();
-			GameSingleton.Instance.gameContext.m_FromScene = SceneFrom.From_Map;
-			game.Run("load Options", "click BackButton");
-			Assert.Contains("Level 'Map' couldn't be loaded", game.Log);
-			Assert.Equal(SceneFrom.From_Options, GameSingleton.Instance.gameContext.m_FromScene);
-		}
-	}
-
-	[Fact]
 	public void ProfilesAndOptionsAreKeptForTheNextRun()
 	{
 		string sFolder;

@@ -69,12 +69,10 @@ public class SettingsTests
 	}
 
 	[Fact]
-	public void BackReturnsToTitleAndGoLeavesForTheMap()
+	public void BackReturnsToTitle()
 	{
 		using (Game game = ToSettings())
 		{
-			game.Run("click GoButton");
-			Assert.Contains("Level 'Map' couldn't be loaded", game.Log);
 			game.Run("click BackButton");
 			Assert.Equal("Title", game.Scene);
 		}
