@@ -166,17 +166,25 @@ public static partial class Scenes
 		end.BirdSprite = Prefab("Bird", 32f, 32f, "Up", "Down");
 		end.NorthLoser = LoserPrefab("NorthLoser");
 		end.SouthLoser = LoserPrefab("SouthLoser");
-		end.NorthCav = Prefab("NorthCavalry", 64f, 64f, "Ride");
-		end.NorthInfFg = Prefab("NorthInfantry", 64f, 64f, "March");
-		end.NorthInfBkg = Prefab("NorthInfantryBack", 48f, 48f, "March");
-		end.SouthCav = Prefab("SouthCavalry", 64f, 64f, "Ride");
-		end.SouthInfFg = Prefab("SouthInfantry", 64f, 64f, "March");
-		end.SouthInfBkg = Prefab("SouthInfantryBack", 48f, 48f, "March");
+		end.NorthCav = Troop("NorthCavalry", -250f, "Ride");
+		end.NorthInfFg = Troop("NorthInfantry", -300f, "March");
+		end.NorthInfBkg = Troop("NorthInfantryBack", -180f, "March");
+		end.SouthCav = Troop("SouthCavalry", -250f, "Ride");
+		end.SouthInfFg = Troop("SouthInfantry", -300f, "March");
+		end.SouthInfBkg = Troop("SouthInfantryBack", -180f, "March");
 		end.BkgSprite = Sprite<Sprite>("EndBackground", end.gameObject, 0f, 0f);
 		end.BkgSprite.SetSize(1024f, 768f);
 		end.FgSprite = Sprite<Sprite>("EndForeground", end.gameObject, 0f, -200f);
 		end.ST_Title = Text("EndTitle", end.gameObject, 0f, 300f, "");
 		end.SkipButton = Button("SkipButton", end.gameObject, 420f, -320f, null, null, null);
+	}
+
+	// A row of marching troops: the ending moves it across the screen at its height
+	static PackedSprite Troop(string name, float y, string anim)
+	{
+		PackedSprite troop = Prefab(name, 64f, 64f, anim);
+		troop.transform.localPosition = new Vector3(0f, y, 0f);
+		return troop;
 	}
 
 	static SuperSprite LoserPrefab(string name)
@@ -226,8 +234,9 @@ public static partial class Scenes
 			CountryInfos c = country.m_Infos;
 			Color tint = country.m_Sprite.color;
 			GameObject flag = GameObject.Find("Flag_" + c.m_nId);
+			Vector2 tap = Host.ScreenPoint(c.m_vPivot);
 			sb.Append(string.Format(CultureInfo.InvariantCulture, "  State {0} {1} at ({2:0}, {3:0}): {4}, tint ({5:0.00}, {6:0.00}, {7:0.00}, {8:0.00})",
-				c.m_nId, c.m_sName, c.m_vPivot.x + Screen.width / 2f, c.m_vPivot.y + Screen.height / 2f,
+				c.m_nId, c.m_sName, tap.x, tap.y,
 				c.m_ArmySide == ARMY_SIDE.AS_Neutral ? "neutral" : SideName(c.m_ArmySide), tint.r, tint.g, tint.b, tint.a));
 			if (flag != null) sb.Append(", flag ").Append(flag.GetComponent<PackedSprite>().GetCurAnim().name);
 			if (selectable.bIsEnable && selectable.CtryList.Contains(country)) sb.Append(", selectable");
@@ -236,8 +245,9 @@ public static partial class Scenes
 		foreach (ArmyInfo army in info.ArmyArray)
 		{
 			Country country = map.GetCountry(army.nMapId);
+			Vector2 tap = Host.ScreenPoint(country.m_Infos.m_vPivot);
 			sb.Append("  Army of the ").Append(SideName(army.nSide)).Append(" in ").Append(country.m_Infos.m_sName)
-				.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0}, {1:0}): ", country.m_Infos.m_vPivot.x + Screen.width / 2f, country.m_Infos.m_vPivot.y + Screen.height / 2f))
+				.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0}, {1:0}): ", tap.x, tap.y))
 				.Append(army.nInf).Append(" infantry, ").Append(army.nCav).Append(" cavalry, ").Append(army.nArt).Append(" artillery")
 				.Append(army.bAlreadyPlay ? ", has played" : "").Append('\n');
 		}

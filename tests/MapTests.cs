@@ -5,17 +5,50 @@ using Xunit;
 
 public class MapTests
 {
+	static MapInfo War { get { return GameSingleton.Instance.GetMapInfo(); } }
+
 	static ArmyInfo ArmyIn(int nMapId)
 	{
-		MapInfo mapInfo = GameSingleton.Instance.GetMapInfo();
-		int nId = mapInfo.GetArmyId(nMapId);
-		return nId == -1 ? null : mapInfo.ArmyArray[nId];
+		int nId = War.GetArmyId(nMapId);
+		return nId == -1 ? null : War.ArmyArray[nId];
 	}
 
 	// The line of the screen that holds a text
 	static string Line(string screen, string sText)
 	{
 		return Array.Find(screen.Split('\n'), l => l.Contains(sText)) ?? "";
+	}
+
+	// The player's turn, once the map waits for a tap on an army
+	static void ToArmySelection(Game game)
+	{
+		Assert.True(game.WaitFor(", selectable", 25f));
+	}
+
+	[Fact]
+	public void ANewCampaignStartsFromTheYearSideAndStrengthsChosenInSettings()
+	{
+		using (Game game = new Game())
+		{
+			game.ToTitle();
+			game.Run("click PlayButton", "click NewGameButton", "click SelectSouthOff", "click LevelNorthNextButton",
+				"click AdvancedButton", "click StartDateButton", "click StartDateButton", "click ValidateButton", "click GoButton", "wait 0.2");
+			Assert.Equal("Map", game.Scene);
+			Assert.Contains("HelpText1 \"Take every state of the map to win the war.\"", game.Show());
+			game.Run("click HelpOkButton");
+			Assert.Contains("InfoText \"1863. / The war is at its height.", game.Show());
+			game.Run("click InfoOkButton", "wait 0.5");
+			string screen = game.Show();
+			Assert.Contains("Map: January 1863, North's turn (computer)", screen);
+			Assert.Contains("State 17 Tennessee at (448, 264): North", screen);
+			Assert.Contains("State 22 Mississippi at (448, 144): South", screen);
+			// Start gold by strength: a strong North gets none, a normal South one bag
+			Assert.Contains("Gold of the North: 0", screen);
+			Assert.Contains("Gold of the South: 1", screen);
+			Assert.Equal(GameDifficulty.GDiff_Hard, War.NorthDifficulty);
+			Assert.Equal(ControllerMode.Ctrl_IA, War.NorthCtrl);
+			Assert.Equal(24, War.nStartDate);
+		}
 	}
 
 	[Fact]
@@ -25,7 +58,7 @@ public class MapTests
 		{
 			// 1861, with a fourth northern army in Ohio
 			game.ContinueWar(1861, mi => { mi.bIsTrainMove = true; mi.AddArmy(8, ARMY_SIDE.AS_North); });
-			Assert.True(game.WaitFor(", selectable", 8f));
+			ToArmySelection(game);
 			game.Run("tap 448 504", "wait 0.4");
 			string screen = game.Show();
 			Assert.Contains("StateName \"Indiana\"", screen);

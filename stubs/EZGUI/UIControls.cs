@@ -17,7 +17,7 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = "";
 	public SpriteText spriteText;
-	// Calls the delegates even when the control is disabled.
+	// Tells the input delegates even when the control is disabled (a disabled control is never pressed).
 	public bool bCallbackWhenDisable = false;
 	public object data;
 
@@ -47,21 +47,22 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 			inputDelegate(ref ptr);
 	}
 
-	// What a click does: only while enabled (or bCallbackWhenDisable), the input delegates get
-	// a tap, then the value-changed delegate and the script's method are called.
+	// What a click does: the input delegates get a tap, then, only while the control is enabled,
+	// the value-changed delegate and the script's method are called.
 	// Returns false when the control refused the click.
 	public bool Press()
 	{
-		if (!controlIsEnabled && !bCallbackWhenDisable)
-			return false;
-		bool bEnabled = controlIsEnabled;
 		POINTER_INFO ptr = new POINTER_INFO();
+		if (!controlIsEnabled)
+		{
+			if (bCallbackWhenDisable)
+				OnInput(ref ptr);
+			return false;
+		}
 		OnInput(ref ptr);
-		if (bEnabled)
-			OnPressed();
+		OnPressed();
 		FireValueChanged();
-		if (bEnabled)
-			AfterPressed();
+		AfterPressed();
 		return true;
 	}
 

@@ -704,13 +704,13 @@ public class MapSpec : MonoBehaviour
 					float waitTime = m_MapState == MapState.Map_Transition ? END_TEMPO_TIME : BACK_TEMPO_TIME;
 					if(time - m_TempoTime > waitTime)
 					{
+						m_TempoTime = -1;
 						if(m_MapState == MapState.Map_Transition && m_TransitionPopup != null)
 						{
 							m_TransitionPopup.ShowHide(false);
 							if(EventLaunchScene())	//if the TransitionPopup is a return from scenae player, then return immediatly
 								return;
 						}
-						m_TempoTime = -1;
 						m_MapState = MapState.Map_Play;
 						m_MoveInfo.fStartTime = time;
 						if(m_TurnStep == MapTurnStep.Step_SelectArmy || m_TurnStep == MapTurnStep.Step_SelectMove || m_TurnStep == MapTurnStep.Step_MoveArmy)
