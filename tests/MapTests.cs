@@ -19,10 +19,16 @@ public class MapTests
 		return Array.Find(screen.Split('\n'), l => l.Contains(sText)) ?? "";
 	}
 
+	// Runs frames until the screen shows a text, or fails with the screen
+	static void Expect(Game game, string sText, float fSeconds)
+	{
+		Assert.True(game.WaitFor(sText, fSeconds), "Not shown: " + sText + "\n" + game.Show());
+	}
+
 	// The player's turn, once the map waits for a tap on an army
 	static void ToArmySelection(Game game)
 	{
-		Assert.True(game.WaitFor(", selectable", 25f));
+		Expect(game, ", selectable", 25f);
 	}
 
 	[Fact]
@@ -87,6 +93,83 @@ public class MapTests
 			game.Run("tap 608 504", "wait 0.4", "click InfoOkButton", "wait 1");
 			Assert.Null(ArmyIn(9));
 			Assert.Contains("Army of the North in Ohio at (608, 504): 18 infantry, 9 cavalry, 6 artillery, has played", game.Show());
+		}
+	}
+
+	[Fact]
+	public void ATrainCarriesGoldAlongItsRailwayToTheSideThatHoldsBothEnds()
+	{
+		using (Game game = new Game())
+		{
+			// In 1861 the North holds both ends of the Illinois - Pennsylvania railway, and three stations
+			game.ContinueWar(1861, null);
+			Expect(game, "TransitionText \"A Northern train is on the move!\"", 3f);
+			Expect(game, "Train(Clone) at (5", 6f);
+			Assert.EndsWith(", 564)", Line(game.Show(), "Train(Clone) at"));
+			Expect(game, "TransitionText \"The Northerners collect 3 bags of gold!\"", 6f);
+			ToArmySelection(game);
+			Assert.Contains("NorthGold \"5\"", game.Show());
+			Assert.Contains("SouthGold \"2\"", game.Show());
+		}
+	}
+
+	[Fact]
+	public void AnEnemyArmyOnTheLineStopsTheTrainAndTheAttackIsResolvedOnTheMapInAutomaticMode()
+	{
+		using (Game game = new Game())
+		{
+			game.ContinueWar(1861, mi => { mi.ArmyArray[3].nMapId = 8; mi.SetEnvironmentInfo(MapEventInfo.Me_Automatic, true); });
+			Expect(game, "TransitionText \"The Southerners attack a Northern train!\"", 12f);
+			// Stopped in Ohio
+			Assert.Contains("Train(Clone) at (608, 564)", game.Show());
+			Expect(game, "bags of gold!", 8f);
+			string sBanner = Line(game.Show(), "TransitionText");
+			bool bRobbed = sBanner.Contains("The Southerners collect 3 bags");
+			Assert.True(bRobbed || sBanner.Contains("The Northerners collect 3 bags"), sBanner);
+			ToArmySelection(game);
+			Assert.Contains(bRobbed ? "SouthGold \"5\"" : "NorthGold \"5\"", game.Show());
+			Assert.Contains(bRobbed ? "NorthGold \"2\"" : "SouthGold \"2\"", game.Show());
+		}
+	}
+
+	// 1861 with northern armies in Kentucky (next to the southern army of Tennessee) and in Indian Territory
+	// (next to Texas, a southern station with no army)
+	static void NextToTheSouth(MapInfo mi)
+	{
+		mi.bIsTrainMove = true;
+		mi.ArmyArray[0].nMapId = 12;
+		mi.SetCountrySide(12, ARMY_SIDE.AS_North);
+		mi.ArmyArray[2].nMapId = 15;
+		mi.SetCountrySide(15, ARMY_SIDE.AS_North);
+	}
+
+	[Fact]
+	public void AttacksAreResolvedOnTheMapInAutomaticModeWithTheirResultBanner()
+	{
+		using (Game game = new Game())
+		{
+			game.ContinueWar(1861, mi => { NextToTheSouth(mi); mi.SetEnvironmentInfo(MapEventInfo.Me_Automatic, true); });
+			ToArmySelection(game);
+			game.Run("tap 448 384", "wait 0.4", "tap 448 264");
+			Expect(game, "TransitionText \"The Northerners attack a Southern army!\"", 3f);
+			Expect(game, " the battle!", 6f);
+			bool bWon = game.Show().Contains("TransitionText \"The Northerners win the battle!\"");
+			Expect(game, " the battle!\" at (512, 384)", 1f);
+			game.Run("wait 1.5");
+			// The banner stays its time, and the loser leaves Tennessee
+			Assert.Contains(" the battle!\" at (512, 384)", game.Show());
+			Assert.Contains(bWon ? ": North" : ": South", Line(game.Show(), "State 17 Tennessee"));
+			ToArmySelection(game);
+			Assert.All(Array.FindAll(War.ArmyArray, a => a.nMapId == 17), a => Assert.Equal(bWon ? ARMY_SIDE.AS_North : ARMY_SIDE.AS_South, a.nSide));
+
+			// A southern station with no army: a fort to take
+			game.Run("tap 128 264", "wait 0.4", "tap 128 144");
+			Expect(game, "TransitionText \"The Northerners attack a Southern fort!\"", 5f);
+			Expect(game, " the fort!", 6f);
+			bool bTaken = game.Show().Contains("TransitionText \"The Northerners take the fort!\"");
+			Assert.Contains(bTaken ? "Texas at (128, 144): North" : "Texas at (128, 144): South", game.Show());
+			// A failed attack falls back to where it came from
+			Expect(game, bTaken ? "Army of the North in Texas" : "Army of the North in Indian Territory", 8f);
 		}
 	}
 }
