@@ -62,6 +62,8 @@ public sealed class Game : IDisposable
 	{
 		MapInfo mapInfo = GameSingleton.Instance.GetMapInfo();
 		mapInfo.LoadFile("Map/MapSave_" + nYear);
+		// The storm over Maine, where it holds no army back
+		mapInfo.nMeteoMapId = 4;
 		if (setup != null) setup(mapInfo);
 		ToTitle();
 		Run("click PlayButton", "click ContinueButton");
