@@ -87,7 +87,7 @@ public class CAP_Player : Player
 				}
 
 				m_sprites.PlayAnim("Hide");
-				CAP_Engine.Instance.PlaySfx(CAP_Engine.SOUND_FX.SFX_SHIELD_HIDE);
+				CAP_Engine.Instance.PlaySfx((int)CAP_Engine.GAME_SOUNDS.GS_P_HIDE);
 				return true;
 			}
 		}
@@ -107,7 +107,7 @@ public class CAP_Player : Player
 				}
 
 				m_sprites.PlayAnim("Show");
-				CAP_Engine.Instance.PlaySfx(CAP_Engine.SOUND_FX.SFX_SHIELD_SHOW);
+				CAP_Engine.Instance.PlaySfx((int)CAP_Engine.GAME_SOUNDS.GS_P_SHOW);
 
 				return true;
 			}

@@ -21,6 +21,7 @@ public class CAP_PlayerActions : PlayerActions
 	protected CAP_Player m_player;
 	protected Vector2 m_v2ShootPos = Vector2.zero;
 	protected float m_fNextIdleTime;
+	protected float m_fLastActionTime;
 	protected float m_fHideGaugeValue = 1.0f;
 	protected float m_fHideGaugeEmptySpeed = CAP_Engine.Instance.Params.m_fPlayerHideEmptySpeed;
 	protected float m_fHideGaugeFullSpeed = CAP_Engine.Instance.Params.m_fPlayerHideFullSpeed;

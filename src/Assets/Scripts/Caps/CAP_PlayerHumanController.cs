@@ -48,7 +48,7 @@ public class CAP_PlayerHumanController : CAP_PlayerActions
 				if (m_nOldHideButtonState != UIButton.CONTROL_STATE.ACTIVE || (m_action != PLAYER_ACTION.PA_HIDE && m_bHasReleasedButton))
 				{
 					/*hide shield*/
-					CAP_Engine.Instance.PlaySfx(CAP_Engine.SOUND_FX.SFX_UI_OK);
+					CAP_Engine.Instance.PlaySfx((int)CAP_Engine.GAME_SOUNDS.GS_BUTTON);
 					Action(PLAYER_ACTION.PA_HIDE);
 				}
 
@@ -143,7 +143,7 @@ public class CAP_PlayerHumanController : CAP_PlayerActions
 			Action(PLAYER_ACTION.PA_SHOW);
 			m_bHasReleasedKey = false;
 			m_bHasReleasedButton = false;
-			CAP_Engine.Instance.PlaySfx(CAP_Engine.SOUND_FX.SFX_UI_BACK);
+			CAP_Engine.Instance.PlaySfx((int)CAP_Engine.GAME_SOUNDS.GS_GAUGE_OVER);
 		}
 
 		CAP_Engine.Instance.ShowNopCursor = bShowNop;

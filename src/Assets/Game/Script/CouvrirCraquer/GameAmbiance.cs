@@ -6,5 +6,6 @@ public enum GameAmbiance
 	GA_Defeat,			// MNU_End, lost war
 	GA_Map,				// MapSpec (campaign map)
 	GA_Menu,			// MNU_Title, MNU_Settings, MNU_Options, MNU_End (won war)
+	GA_Fort,			// CAP_Engine (fort capture)
 	GA_Count,
 }

@@ -105,7 +105,7 @@ public class CAP_Engine : Engine
 			m_loopAudioSrc.volume = 0.8f * GameSingleton.Instance.saveData.m_OptionsInfo.fSfxVolume;
 		}
 		AssetHolder assetHolder = GameSingleton.Instance.AssetHolder;
-		GameSingleton.Instance.gameContext.PlayAmbiance(assetHolder.GameAmbArray[(int)GameAmb.AMB_FORT]);
+		GameSingleton.Instance.gameContext.PlayAmbiance(assetHolder.GameAmbArray[(int)GameAmbiance.GA_Fort]);
 	}
 
 	protected override void OnDestroy()
@@ -360,11 +360,11 @@ public class CAP_Engine : Engine
 		switch(state)
 		{
 			case GAME_STATE.GS_WIN:
-				GameSingleton.Instance.gameContext.m_FortInfo.Fr = (m_bIsAttackerHumanPlayer ? FortResult.FR_Att_Complete : FortResult.FR_Def_Complete);
+				GameSingleton.Instance.gameContext.m_FortInfo.Fr = (m_bIsAttackerHumanPlayer ? FortResult.FR_Att_Complete : FortResult.FR_Att_Defeat);
 				break;
 			
 			case GAME_STATE.GS_LOSE:
-				GameSingleton.Instance.gameContext.m_FortInfo.Fr = (m_bIsAttackerHumanPlayer ? FortResult.FR_Def_Complete : FortResult.FR_Att_Complete);
+				GameSingleton.Instance.gameContext.m_FortInfo.Fr = (m_bIsAttackerHumanPlayer ? FortResult.FR_Att_Defeat : FortResult.FR_Att_Complete);
 				break;
 			
 			case GAME_STATE.GS_QUIT:
