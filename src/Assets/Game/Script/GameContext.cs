@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class GameContext
 {
-    public SceneFrom m_FromScene;
+    public SceneFrom m_FromScene = SceneFrom.From_Menu;
     public bool m_bIsBattleReload;
 	
 	public BattleInfo m_BattleInfo ;
