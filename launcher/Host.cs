@@ -147,7 +147,7 @@ public static class Host
 		}
 		Func<string> part;
 		if (Application.loadedLevelName != null && Scenes.ShowParts.TryGetValue(Application.loadedLevelName, out part)) sb.Append(part());
-		foreach (string gui in GUI.LastFrame) sb.Append("  GUI ").Append(gui).Append('\n');
+		foreach (string gui in GUI.LastFrame) sb.Append("  GUI ").Append(Regex.Replace(gui.Trim(), @"\s*\n\s*", " / ")).Append('\n');
 		return sb.ToString();
 	}
 

@@ -80,17 +80,21 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components.ToArray())
 					if (!c.m_bDestroyed && go.activeInHierarchy) c.EngineUpdate();
 			}
-			GUI.BeginFrame();
-			foreach (GameObject go in s_Objects.ToArray())
+			// As Unity's GUI events: a pressed GUI button acts in the input pass, then the repaint pass draws what follows
+			for (int nPass = GUI.PressPending ? 2 : 1; nPass > 0; nPass--)
 			{
-				if (go.m_bDestroyed || go.m_bIsAsset || !go.activeInHierarchy) continue;
-				foreach (Component c in go.m_Components.ToArray())
+				GUI.BeginFrame();
+				foreach (GameObject go in s_Objects.ToArray())
 				{
-					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && !mb.m_bDestroyed && mb.enabled && mb.m_bStarted) Call(mb, "OnGUI");
+					if (go.m_bDestroyed || go.m_bIsAsset || !go.activeInHierarchy) continue;
+					foreach (Component c in go.m_Components.ToArray())
+					{
+						MonoBehaviour mb = c as MonoBehaviour;
+						if (mb != null && !mb.m_bDestroyed && mb.enabled && mb.m_bStarted) Call(mb, "OnGUI");
+					}
 				}
+				GUI.EndFrame();
 			}
-			GUI.EndFrame();
 			FlushDestroy();
 			Input.EndFrame();
 			if (s_PendingLevel != null)

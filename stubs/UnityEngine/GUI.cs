@@ -32,14 +32,15 @@ namespace UnityEngine
 		// What the last frame's OnGUI calls showed, one line each
 		public static List<string> LastFrame = new List<string>();
 
-		// The host presses the GUI button with this label during the next frame; false if none showed it last frame
+		// The host presses the GUI button (or selection grid cell) with this label during the next frame; false if none showed it last frame
 		public static bool Press(string label)
 		{
-			if (!LastFrame.Contains("Button: " + label)) return false;
+			if (!LastFrame.Exists(l => l == "Button: " + label || (l.StartsWith("Grid: ") && (" | " + l.Substring(6)).Contains(" | " + label + " ")))) return false;
 			s_PressLabel = label;
 			return true;
 		}
 
+		internal static bool PressPending { get { return s_PressLabel != null; } }
 		internal static void BeginFrame() { s_Current = new List<string>(); }
 		internal static void EndFrame()
 		{
