@@ -132,6 +132,7 @@ public class CAP_Engine : Engine
 	
 		//Update the life hearts
 		UpdateHeartLifes();	
+		s_fEnemyPercentDelay = 1.0f;
 
 		GameObject goCur;
 		float fPosX;
