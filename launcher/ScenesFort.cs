@@ -73,6 +73,7 @@ public static partial class Scenes
 		engine.m_shootSprites = Sprite<PackedSprite>("ShotSprite", null, 0f, 0f);
 		engine.m_hideButton = Button<UIButton>("HideButton", null, -420f, -320f, null, null, null);
 		engine.m_gaugeSlider = Button<UISlider>("HideGauge", null, -420f, -250f, null, null, null);
+		engine.m_gaugeSlider.defaultValue = 1f;
 		Button<UIButton>("PauseButton", null, 470f, 340f, engine, "OnPause", null);
 	}
 
