@@ -974,6 +974,7 @@ public class Engine : MonoBehaviour
         m_bIsAttackerInNorthArmy = (PlayerPrefs.GetInt("IsPlayerInNorthArmy", m_bIsAttackerInNorthArmy ? 1 : 0) == 1);
         m_attackerCtrl = (GAME_CONTROLLER)PlayerPrefs.GetInt("AttackerController", ((int)m_attackerCtrl));
         m_defenderCtrl = (GAME_CONTROLLER)PlayerPrefs.GetInt("DefenderController", ((int)m_defenderCtrl));
+        m_bIsAttackerHumanPlayer = m_attackerCtrl != GAME_CONTROLLER.GC_AI;
     }
 
     protected void SavePlayerParams()
