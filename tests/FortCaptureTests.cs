@@ -118,6 +118,9 @@ public class FortCaptureTests
 			string screen = game.Show();
 			Assert.Contains("Enemies: 9/10 standing, delays x0.94", screen);
 			Assert.Matches(@"enemy \d+ EA_SPAWN, \d waiting", screen);
+			// A new fight starts at the full delays again
+			game.Run("click PauseButton", "click RESTART");
+			Assert.Contains("Enemies: 10/10 standing, delays x1.00", game.Show());
 		}
 	}
 
@@ -208,6 +211,24 @@ public class FortCaptureTests
 			Assert.Contains("GS_STARTING", Line(game, "Fort:"));
 			game.Run("click MODE BATTLE");
 			Assert.Contains("Level 'Battle' couldn't be loaded", game.Log);
+		}
+	}
+
+	[Fact]
+	public void TheDebugPanelsRoleIsPlayedAgainOnTheNextRun()
+	{
+		string sFolder;
+		using (Game game = new Game())
+		{
+			sFolder = game.Folder;
+			game.Run("load FortCapture", "click Player is Defender");
+		}
+		using (Game game = new Game(sFolder))
+		{
+			game.Run("load FortCapture");
+			Assert.Contains("GUI Grid: Player is Defender | Player is Attacker (0)", game.Show());
+			Assert.Contains("the human is the defender", Line(game, "Fort:"));
+			Assert.Contains("Shooter (North)", game.Show());
 		}
 	}
 }
