@@ -23,6 +23,8 @@ public static partial class Scenes
 		UnityEngine.Engine.RegisterScene("Map", Map);
 		UnityEngine.Engine.RegisterScene("Ending", Ending);
 		ShowParts["Map"] = ShowMap;
+		UnityEngine.Engine.RegisterScene("FortCapture", FortCapture);
+		ShowParts["FortCapture"] = ShowFort;
 	}
 
 	// The prefabs that scripts load by Resources path
@@ -44,6 +46,7 @@ public static partial class Scenes
 			Resources.RegisterPrefab("GameConfig", config.gameObject);
 			MapPrefabs();
 			EndPrefabs();
+			RegisterFortPrefabs();
 		}
 	}
 
