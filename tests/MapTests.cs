@@ -172,4 +172,115 @@ public class MapTests
 			Expect(game, bTaken ? "Army of the North in Texas" : "Army of the North in Indian Territory", 8f);
 		}
 	}
+
+	[Fact]
+	public void WithTheMiniGamesAnAttackGoesThroughItsTransitionAndSceneToTheFight()
+	{
+		using (Game game = new Game())
+		{
+			game.ContinueWar(1861, NextToTheSouth);
+			ToArmySelection(game);
+			game.Run("tap 128 264", "wait 0.4", "tap 128 144", "wait 1");
+			Assert.Contains("Sce_FortFlag(Clone)", game.Show());
+			Expect(game, "TransitionText \"The Northerners attack a Southern fort!\"", 5f);
+			Expect(game, "Scene: FortCapture", 4f);
+			GameContext context = GameSingleton.Instance.gameContext;
+			Assert.Equal(20, context.m_FortInfo.nMapId);
+			Assert.Equal(15, context.m_FortInfo.nMapIdFrom);
+			Assert.Equal(ARMY_SIDE.AS_North, context.m_FortInfo.AttackerSide);
+		}
+	}
+
+	// The map as a fight leaves it: the attacker moved in (1861, NextToTheSouth), the result in the game context
+	static Game BackFromAFight(Action<MapInfo> war, Action<GameContext> fight)
+	{
+		Game game = new Game();
+		game.ContinueWar(1861, mi => { NextToTheSouth(mi); war(mi); });
+		GameContext context = GameSingleton.Instance.gameContext;
+		fight(context);
+		context.m_bIsDebugLaunch = false;
+		game.Run("load Map");
+		return game;
+	}
+
+	static void Battle(GameContext context, BattleResult result)
+	{
+		context.m_FromScene = SceneFrom.From_Battle;
+		context.m_BattleInfo.nArmyIdAtt = 0;
+		context.m_BattleInfo.nArmyIdDef = 4;
+		context.m_BattleInfo.nMapId = 17;
+		context.m_BattleInfo.nMapIdFrom = 12;
+		context.m_BattleInfo.AttackerSide = ARMY_SIDE.AS_North;
+		context.m_BattleInfo.Br = result;
+	}
+
+	[Fact]
+	public void TheResultOfABattleIsAppliedWhenTheMapComesBack()
+	{
+		// Kentucky's army attacked Tennessee's
+		foreach (BattleResult result in new[] { BattleResult.BR_Def_Defeat, BattleResult.BR_Att_Defeat, BattleResult.BR_Att_Retreat, BattleResult.BR_Def_Retreat })
+		{
+			using (Game game = BackFromAFight(mi => mi.ArmyArray[0].nMapId = 17, c => Battle(c, result)))
+			{
+				bool bWon = result == BattleResult.BR_Def_Defeat || result == BattleResult.BR_Def_Retreat;
+				Expect(game, bWon ? "The Northerners win the battle!" : "The Northerners lose the battle!", 2f);
+				Assert.Contains(bWon ? "Tennessee at (448, 264): North" : "Tennessee at (448, 264): South", game.Show());
+				ToArmySelection(game);
+				string screen = game.Show();
+				Assert.Equal(result == BattleResult.BR_Att_Retreat, screen.Contains("Army of the North in Kentucky"));
+				Assert.Equal(bWon, screen.Contains("Army of the North in Tennessee"));
+				Assert.Equal(!bWon, screen.Contains("Army of the South in Tennessee"));
+				// The defender that retreats goes to a state of its own next door
+				Assert.Equal(result == BattleResult.BR_Def_Retreat, screen.Contains("Army of the South in Arkansas") || screen.Contains("Army of the South in North Carolina") || screen.Contains("Army of the South in Mississippi"));
+				Assert.Equal(result == BattleResult.BR_Att_Defeat ? 2 : 3, War.ArmyArray.Length - Array.FindAll(War.ArmyArray, a => a.nSide == ARMY_SIDE.AS_South).Length);
+			}
+		}
+	}
+
+	[Fact]
+	public void TheResultOfAFortOrTrainAttackIsAppliedWhenTheMapComesBack()
+	{
+		// Indian Territory's army attacked the fort of Texas
+		foreach (FortResult result in new[] { FortResult.FR_Att_Complete, FortResult.FR_Att_Defeat })
+		{
+			using (Game game = BackFromAFight(mi => mi.ArmyArray[2].nMapId = 20, c =>
+			{
+				c.m_FromScene = SceneFrom.From_Fort;
+				c.m_FortInfo.nArmyIdAtt = 2;
+				c.m_FortInfo.nMapId = 20;
+				c.m_FortInfo.nMapIdFrom = 15;
+				c.m_FortInfo.AttackerSide = ARMY_SIDE.AS_North;
+				c.m_FortInfo.Fr = result;
+			}))
+			{
+				bool bTaken = result == FortResult.FR_Att_Complete;
+				Expect(game, bTaken ? "The Northerners take the fort!" : "The Northerners fail to take the fort!", 2f);
+				Assert.Contains(bTaken ? "Texas at (128, 144): North" : "Texas at (128, 144): South", game.Show());
+				ToArmySelection(game);
+				Assert.Contains(bTaken ? "Army of the North in Texas" : "Army of the North in Indian Territory", game.Show());
+			}
+		}
+		// The South's army of Virginia attacked the North's train at Ohio, on its way to Pennsylvania
+		foreach (TrainResult result in new[] { TrainResult.TR_Att_Complete, TrainResult.TR_Att_Defeat })
+		{
+			using (Game game = BackFromAFight(mi => { mi.bIsTrainMove = false; mi.ArmyArray[3].nMapId = 8; }, c =>
+			{
+				c.m_FromScene = SceneFrom.From_Train;
+				c.m_TrainInfo.AttackerSide = ARMY_SIDE.AS_South;
+				c.m_TrainInfo.vAttackPoint = new Vector2(96f, 120f);
+				c.m_TrainInfo.nRwId = 0;
+				c.m_TrainInfo.fAttackTime = 0.667f;
+				c.m_TrainInfo.fDestTime = 1f;
+				c.m_TrainInfo.Tr = result;
+			}))
+			{
+				bool bRobbed = result == TrainResult.TR_Att_Complete;
+				// The train carries a bag for each of the North's four stations
+				Expect(game, bRobbed ? "The Southerners collect 4 bags of gold!" : "The Northerners collect 4 bags of gold!", 6f);
+				ToArmySelection(game);
+				Assert.Contains(bRobbed ? "SouthGold \"6\"" : "NorthGold \"6\"", game.Show());
+				Assert.Contains(bRobbed ? "NorthGold \"2\"" : "SouthGold \"2\"", game.Show());
+			}
+		}
+	}
 }
