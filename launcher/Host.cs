@@ -132,19 +132,20 @@ public static class Host
 		return new Vector2(world.x - eye.x + Screen.width / 2f, world.y - eye.y + Screen.height / 2f);
 	}
 
-	// The enabled button of an active object under a screen point
+	// The front enabled button of an active object under a screen point (the nearest to the camera, the last made on a tie)
 	static UIButton ButtonAt(Vector2 point)
 	{
-		Vector2 eye = ScreenPoint(Vector3.zero);
-		Vector2 world = point - eye;
+		Vector2 world = point - ScreenPoint(Vector3.zero);
+		UIButton front = null;
 		foreach (AutoSpriteControlBase control in AutoSpriteControlBase.FindAllActive())
 		{
 			UIButton button = control as UIButton;
 			if (button == null || !button.controlIsEnabled || !button.gameObject.activeInHierarchy) continue;
 			Vector3 pos = button.transform.position, tl = button.TopLeft, br = button.BottomRight;
-			if (world.x >= pos.x + tl.x && world.x <= pos.x + br.x && world.y <= pos.y + tl.y && world.y >= pos.y + br.y) return button;
+			bool bUnder = world.x >= pos.x + tl.x && world.x <= pos.x + br.x && world.y <= pos.y + tl.y && world.y >= pos.y + br.y;
+			if (bUnder && (front == null || pos.z <= front.transform.position.z)) front = button;
 		}
-		return null;
+		return front;
 	}
 
 	// The screen: the scene, then each active object that shows something, with its text, animation and position

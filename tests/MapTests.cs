@@ -283,4 +283,141 @@ public class MapTests
 			}
 		}
 	}
+
+	// Buys the shop's item of that row (0 new unit, 1 cannon ammunition, 2 shoot speed, 3 life up, 4 umbrella, 5 Indian protection)
+	static void Buy(Game game, int nRow)
+	{
+		game.Run("click ShopButton", "wait 0.6", "tap 182 " + (586 - nRow * 100), "wait 0.6");
+	}
+
+	[Fact]
+	public void TheShopSellsWhatTheSidesGoldPaysForWhileInStock()
+	{
+		using (Game game = new Game())
+		{
+			game.ContinueWar(1861, mi => { mi.bIsTrainMove = true; mi.nNorthGold = 14; });
+			ToArmySelection(game);
+			game.Run("click ShopButton", "wait 0.6");
+			Assert.Contains("BuyButton(Clone) [button] \"Buy\" at (182, 586)", game.Show());
+			game.Run("tap 182 586", "wait 0.6");
+			Assert.Contains("InfoText \"New unit! / Choose a free state to place it.\"", game.Show());
+			Assert.Contains("NorthGold \"11\"", game.Show());
+			game.Run("click InfoOkButton", "wait 0.4");
+			Assert.EndsWith("selectable", Line(game.Show(), "State 0 Minnesota"));
+			game.Run("tap 128 624", "wait 0.4");
+			Assert.Contains("Army of the North in Minnesota at (128, 624): 6 infantry, 3 cavalry, 2 artillery", game.Show());
+
+			Buy(game, 1);
+			Assert.Contains("InfoText \"Cannon ammunition bought! / You have 1 in stock.\"", game.Show());
+			game.Run("click InfoOkButton", "wait 0.4");
+			Buy(game, 4);
+			game.Run("click InfoOkButton", "wait 0.4");
+			Buy(game, 5);
+			game.Run("click InfoOkButton", "wait 0.4");
+			Assert.Contains("Gold of the North: 2, umbrella, Indian protection", game.Show());
+			Assert.Equal(1, War.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_CannonAmmunition));
+
+			// Life up is too dear now, the umbrella out of stock: their buttons don't buy
+			game.Run("click ShopButton", "wait 0.6");
+			Assert.Contains("[button, disabled] \"Buy\" at (182, 286)", game.Show());
+			Assert.Contains("[button, disabled] \"Buy\" at (182, 186)", game.Show());
+			game.Run("tap 182 286", "wait 0.6", "tap 182 186", "wait 0.6");
+			Assert.Contains("Gold of the North: 2, umbrella, Indian protection", game.Show());
+			Assert.Equal(0, War.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_LiveUp));
+			Assert.DoesNotContain("InfoText", game.Show());
+		}
+	}
+
+	[Fact]
+	public void EndingTheTurnLetsTheComputerPlayThenTheDateAdvancesAndTheWarIsSaved()
+	{
+		string sFolder;
+		using (Game game = new Game())
+		{
+			sFolder = game.Folder;
+			game.ContinueWar(1861, mi => { mi.bIsTrainMove = true; mi.SetEnvironmentInfo(MapEventInfo.Me_Automatic, true); });
+			ToArmySelection(game);
+			game.Run("click SkipButton");
+			Expect(game, "Map: April 1861, South's turn (computer)", 12f);
+			Expect(game, "TransitionText \"A Southern train is on the move!\"", 5f);
+			Expect(game, "TransitionText \"Your opponent is moving an army.\"", 15f);
+			Expect(game, "Map: May 1861, North's turn (player)", 90f);
+			// The South moved its armies, and the turn's end saved the war
+			Assert.NotEqual(3, Array.FindAll(War.ArmyArray, a => a.nSide == ARMY_SIDE.AS_South && (a.nMapId == 13 || a.nMapId == 17 || a.nMapId == 21)).Length);
+			Assert.Equal(4, SaveLoad.Load().m_MapInfoArray[0].nDate);
+		}
+		using (Game game = new Game(sFolder))
+		{
+			game.ToTitle();
+			game.Run("click PlayButton");
+			Assert.Contains("DateLabel \"1 months of war\"", game.Show());
+			game.Run("click ContinueButton", "wait 0.2");
+			Assert.Contains("Map: May 1861, North's turn (player)", game.Show());
+		}
+	}
+
+	[Fact]
+	public void TheIndiansMexicansAndReinforcementsComeWithTheirSpritesAndTakeEffect()
+	{
+		using (Game game = new Game())
+		{
+			// January 1862: the month of every event. The South ends its turn at once; the North is protected from the Indians
+			game.ContinueWar(1861, mi =>
+			{
+				mi.bIsTrainMove = true;
+				mi.nDate = 12;
+				mi.nSideTurn = ARMY_SIDE.AS_South;
+				foreach (ArmyInfo a in mi.ArmyArray) a.bAlreadyPlay = a.nSide == ARMY_SIDE.AS_South;
+				mi.AddBonus(ARMY_SIDE.AS_North, ShopItemList.SI_IndianProtect, 1);
+			});
+			Assert.Contains("Gold of the North: 2, Indian protection", game.Show());
+			Expect(game, "TransitionText \"The Indians attack!\"", 20f);
+			Expect(game, "Tomahawk(Clone)", 5f);
+			Expect(game, "TransitionText \"The Northerners were protected from the Indians!\"", 5f);
+			Assert.Equal(6, ArmyIn(10).nInf);
+			Assert.Equal("  Gold of the North: 2", Line(game.Show(), "Gold of the North"));
+
+			Expect(game, "TransitionText \"The Mexicans attack!\"", 8f);
+			Expect(game, "Bomb(Clone)", 5f);
+			Expect(game, "TransitionText \"The Mexicans attacked a Southern army!\"", 5f);
+			Assert.Null(ArmyIn(21));
+
+			int nArmies = War.ArmyArray.Length;
+			Expect(game, "TransitionText \"Reinforcements are coming!\"", 8f);
+			Expect(game, "Boat(Clone)", 5f);
+			Expect(game, "receive reinforcements!", 5f);
+			// A new army in a free state of the coast, or a stronger one where an army stood
+			Assert.True(War.ArmyArray.Length == nArmies + 1 || ArmyIn(13).nInf == 18, game.Show());
+			Expect(game, "Map: February 1862, North's turn (player)", 15f);
+		}
+	}
+
+	[Fact]
+	public void TheUmbrellaKeepsTheStormOffTheArmies()
+	{
+		using (Game game = new Game())
+		{
+			// The storm holds back the army of Indiana until the North buys an umbrella
+			game.ContinueWar(1861, mi => { mi.bIsTrainMove = true; mi.nMeteoMapId = 7; });
+			ToArmySelection(game);
+			Assert.DoesNotContain("selectable", Line(game.Show(), "State 7 Indiana"));
+			Buy(game, 4);
+			game.Run("wait 2");
+			ToArmySelection(game);
+			Assert.DoesNotContain("Storm over Indiana", game.Show());
+			Assert.EndsWith("selectable", Line(game.Show(), "State 7 Indiana"));
+			Assert.Equal(0, War.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_Umbrella));
+		}
+		using (Game game = new Game())
+		{
+			// From Maine, the storm can only go to an army of the North, which holds an umbrella
+			game.ContinueWar(1861, mi => { mi.bIsTrainMove = true; mi.AddArmy(3, ARMY_SIDE.AS_North); mi.AddBonus(ARMY_SIDE.AS_North, ShopItemList.SI_Umbrella, 1); });
+			ToArmySelection(game);
+			Assert.Contains("Gold of the North: 2, umbrella", game.Show());
+			game.Run("click SkipButton");
+			Expect(game, "South's turn", 15f);
+			Assert.Equal(0, War.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_Umbrella));
+			Assert.Equal("  Gold of the North: 2", Line(game.Show(), "Gold of the North"));
+		}
+	}
 }
