@@ -420,4 +420,173 @@ public class MapTests
 			Assert.Equal("  Gold of the North: 2", Line(game.Show(), "Gold of the North"));
 		}
 	}
+
+	[Theory]
+	[InlineData(GameDifficulty.GDiff_Easy)]
+	[InlineData(GameDifficulty.GDiff_Medium)]
+	[InlineData(GameDifficulty.GDiff_Hard)]
+	public void TheComputerBuysMovesAndAttacksAtEachStrength(GameDifficulty strength)
+	{
+		using (Game game = new Game())
+		{
+			// The computer plays the North, with gold for two new units and an army next to Texas, a southern station
+			game.ContinueWar(1861, mi =>
+			{
+				mi.bIsTrainMove = true;
+				mi.NorthCtrl = ControllerMode.Ctrl_IA;
+				mi.NorthDifficulty = strength;
+				mi.nNorthGold = 6;
+				mi.ArmyArray[2].nMapId = 15;
+				mi.SetCountrySide(15, ARMY_SIDE.AS_North);
+				mi.SetEnvironmentInfo(MapEventInfo.Me_Automatic, true);
+			});
+			Expect(game, "North's turn (computer), SelectArmy", 10f);
+			Expect(game, "TransitionText \"The Northerners attack a Southern fort!\"", 60f);
+			Expect(game, "South's turn", 60f);
+			// Two new units bought, and every army played
+			Assert.Equal(0, War.nNorthGold);
+			Assert.All(Array.FindAll(War.ArmyArray, a => a.nSide == ARMY_SIDE.AS_North), a => Assert.True(a.bAlreadyPlay));
+		}
+	}
+
+	[Fact]
+	public void ThePauseMenuContinuesOpensTheOptionsAndQuitsToTheTitleMenu()
+	{
+		using (Game game = new Game())
+		{
+			game.ContinueWar(1861, mi => mi.bIsTrainMove = true);
+			ToArmySelection(game);
+			game.Run("click MenuButton");
+			string screen = game.Show();
+			Assert.Contains("MenuPopupButton(Clone) [button] \"Continue\"", screen);
+			Assert.Contains("SkipButton [button, disabled]", screen);
+			game.Run("tap 448 504", "wait 0.4");
+			Assert.DoesNotContain("StateName", game.Show());
+			game.Run("click Continue", "wait 0.4");
+			Assert.DoesNotContain("Continue", game.Show());
+			game.Run("tap 448 504", "wait 0.4");
+			Assert.Contains("StateName \"Indiana\"", game.Show());
+
+			game.Run("click MenuButton", "click Options");
+			Assert.Equal("Options", game.Scene);
+			game.Run("click BackButton", "wait 1.5");
+			Assert.Equal("Map", game.Scene);
+			ToArmySelection(game);
+
+			game.Run("click MenuButton", "click Quit");
+			Assert.Equal("Title", game.Scene);
+		}
+	}
+
+	// The South's last army stands in Tennessee; the South holds Tennessee and Alabama only, no railway and no gold.
+	// The map comes back from the battle that destroyed that army.
+	static Game LastBattle(Action<MapInfo> players)
+	{
+		return BackFromAFight(mi =>
+		{
+			mi.ArmyArray = new ArmyInfo[] { mi.ArmyArray[0], mi.ArmyArray[4] };
+			mi.ArmyArray[0].nMapId = 17;
+			foreach (OccupiedCountry c in mi.OccupiedCountryList)
+				if (c.nSide == ARMY_SIDE.AS_South && c.nId != 17 && c.nId != 23) c.nSide = ARMY_SIDE.AS_North;
+			mi.nSouthGold = 0;
+			players(mi);
+		}, c => { Battle(c, BattleResult.BR_Def_Defeat); c.m_BattleInfo.nArmyIdDef = 1; });
+	}
+
+	[Fact]
+	public void TheWarEndsWhenASideHasNoArmyNoTrainAndNoGoldForOneWithTheEndingOfTheWinnerOrLoser()
+	{
+		string sFolder;
+		using (Game game = LastBattle(mi => { }))
+		{
+			sFolder = game.Folder;
+			Expect(game, "Scene: Ending", 5f);
+			string screen = game.Show();
+			Assert.Contains("EndTitle \"The North wins the war in 0 months! / Rank: Captain\"", screen);
+			Assert.Equal(4, screen.Split("NorthCavalry(Clone) anim Ride (playing)").Length - 1);
+			Assert.Equal(1, GameSingleton.Instance.saveData.m_AchievementInfo.nNorthGameWon);
+			game.Run("click SkipButton");
+			Assert.Equal("Title", game.Scene);
+		}
+		// The ended war is over for the next run too, its achievements kept; a new war can start
+		using (Game game = new Game(sFolder))
+		{
+			Assert.Equal(1, GameSingleton.Instance.saveData.m_AchievementInfo.nGameWon);
+			game.ToTitle();
+			game.Run("click PlayButton");
+			Assert.Contains("StatusLabel \"New war\"", game.Show());
+			game.Run("click NewGameButton", "click GoButton", "wait 0.2");
+			Assert.Contains("Map: April 1861, North's turn (player), Start", game.Show());
+		}
+		// Playing the South, the same battle loses the war
+		using (Game game = LastBattle(mi => { mi.NorthCtrl = ControllerMode.Ctrl_IA; mi.SouthCtrl = ControllerMode.Ctrl_P2; }))
+		{
+			Expect(game, "Scene: Ending", 5f);
+			string screen = game.Show();
+			Assert.Contains("EndTitle \"The South loses the war after 0 months.", screen);
+			Assert.Contains("SouthLoserSprite anim Defeat (playing)", screen);
+			Assert.Equal(10, screen.Split("Bird(Clone) anim").Length - 1);
+			Assert.Equal(0, GameSingleton.Instance.saveData.m_AchievementInfo.nGameWon);
+		}
+	}
+
+	[Fact]
+	public void TheWarGoesOnWhileTheLoserKeepsATrainOrGoldAndAStateForANewUnit()
+	{
+		// A full railway left (Louisiana to Georgia)
+		using (Game game = LastBattle(mi => { foreach (int nId in new[] { 21, 22, 23, 24 }) mi.SetCountrySide(nId, ARMY_SIDE.AS_South); }))
+		{
+			Expect(game, "The Northerners win the battle!", 2f);
+			game.Run("wait 4");
+			Assert.Equal("Map", game.Scene);
+		}
+		// Gold for a new unit, and a state to put it in
+		using (Game game = LastBattle(mi => mi.nSouthGold = 3))
+		{
+			Expect(game, "The Northerners win the battle!", 2f);
+			game.Run("wait 4");
+			Assert.Equal("Map", game.Scene);
+		}
+	}
+
+	[Fact]
+	public void ANewWarOnAnEmptyProfileAfterAFightStartsFromItsYearsFile()
+	{
+		using (Game game = BackFromAFight(mi => mi.ArmyArray[0].nMapId = 17, c => Battle(c, BattleResult.BR_Def_Defeat)))
+		{
+			ToArmySelection(game);
+			game.Run("click MenuButton", "click Quit", "click PlayButton", "click Profile2Button", "click NewGameButton", "click GoButton",
+				"wait 0.2", "click HelpOkButton", "click InfoOkButton", "wait 0.5");
+			string screen = game.Show();
+			Assert.Contains("Tennessee at (448, 264): South", screen);
+			Assert.Contains("Army of the South in Tennessee", screen);
+		}
+	}
+
+	[Fact]
+	public void TheMapsStatesAndTheStartFilesOfEveryYearHoldTogether()
+	{
+		using (Game game = new Game())
+		{
+			game.ContinueWar(1861, null);
+			MapSpec map = UnityEngine.Object.FindObjectOfType(typeof(MapSpec)) as MapSpec;
+			Assert.Equal(25, map.m_CountryList.Count);
+			for (int nId = 0; nId < 25; nId++)
+				foreach (int nNext in map.GetCountry(nId).m_Infos.m_nNeighbourgArray)
+					Assert.Contains(nId, map.GetCountry(nNext).m_Infos.m_nNeighbourgArray);
+			string sLastOwners = "";
+			for (int nYear = 1861; nYear <= 1864; nYear++)
+			{
+				MapInfo start = new MapInfo();
+				Assert.True(start.LoadFile("Map/MapSave_" + nYear));
+				Assert.True(start.nDate >= 1);
+				foreach (ArmyInfo army in start.ArmyArray)
+					Assert.Equal(army.nSide, start.GetCountrySide(army.nMapId));
+				string sOwners = string.Join(",", start.OccupiedCountryList.ConvertAll(c => c.nId + ":" + c.nSide));
+				Assert.True(start.OccupiedCountryList.TrueForAll(c => map.GetCountry(c.nId) != null));
+				Assert.NotEqual(sLastOwners, sOwners);
+				sLastOwners = sOwners;
+			}
+		}
+	}
 }

@@ -363,6 +363,7 @@ public class MNU_Title : MNU_Common
 		{
 			// New game here
 			gameSingleton.SetNewGame();
+			ResetGameContext();
 			
 			// To settings scene
 			Application.LoadLevel("Settings");

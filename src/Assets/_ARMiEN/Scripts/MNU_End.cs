@@ -228,6 +228,7 @@ public class MNU_End : MonoBehaviour
     {
         GameSingleton gs = GameSingleton.Instance;
         gs.SetNewGame();
+        gs.Save();
         gs.LoadScene("Title");
     }
 
