@@ -100,6 +100,8 @@ public static partial class Scenes
 		}
 		map.m_ScenePlayer = Obj("ScenePlayer", map.gameObject, 0f, 0f).AddComponent<ScenePlayer>();
 		map.m_ScenePlayer.m_SceArray = Array.ConvertAll(Enum.GetNames(typeof(Sce_Ps)), n => Prefab(n.Replace("Sce_Ps", "Sce_"), 400f, 300f));
+		// The fort's flag: 0 the North's, 1 the South's
+		Anims(map.m_ScenePlayer.m_SceArray[(int)Sce_Ps.Sce_FortFlag], "North", "South");
 		map.m_ScenePlayer.m_SoundArray = Array.ConvertAll(Enum.GetNames(typeof(Sce_Sound)), Clip);
 		map.m_SkipButton = Button("SkipButton", map.gameObject, 420f, -250f, null, null, null);
 		map.m_MenuButton = Button("MenuButton", map.gameObject, 420f, -320f, null, null, null);

@@ -119,7 +119,8 @@ public class MapTests
 		using (Game game = new Game())
 		{
 			game.ContinueWar(1861, mi => { mi.ArmyArray[3].nMapId = 8; mi.SetEnvironmentInfo(MapEventInfo.Me_Automatic, true); });
-			Expect(game, "TransitionText \"The Southerners attack a Northern train!\"", 12f);
+			Expect(game, "Sce_TrainAttackSVsN(Clone)", 12f);
+			Expect(game, "TransitionText \"The Southerners attack a Northern train!\"", 3f);
 			// Stopped in Ohio
 			Assert.Contains("Train(Clone) at (608, 564)", game.Show());
 			Expect(game, "bags of gold!", 8f);
@@ -164,6 +165,8 @@ public class MapTests
 
 			// A southern station with no army: a fort to take
 			game.Run("tap 128 264", "wait 0.4", "tap 128 144");
+			// The attacked fort flies the South's flag
+			Expect(game, "Sce_FortFlag(Clone) anim South", 2f);
 			Expect(game, "TransitionText \"The Northerners attack a Southern fort!\"", 5f);
 			Expect(game, " the fort!", 6f);
 			bool bTaken = game.Show().Contains("TransitionText \"The Northerners take the fort!\"");

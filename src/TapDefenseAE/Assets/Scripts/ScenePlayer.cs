@@ -150,7 +150,7 @@ public class ScenePlayer : MonoBehaviour
 		PackedSprite Ps = InstantiatePs(Sce_Ps.Sce_PsBank);
 		Ps.PlayAnim(0);
 		m_PsList.Add(Ps);
-		Ps = InstantiatePs(As == ARMY_SIDE.AS_South ? Sce_Ps.Sce_PsSoldierS : Sce_Ps.Sce_PsSoldierN);
+		Ps = InstantiatePs(As == ARMY_SIDE.AS_North ? Sce_Ps.Sce_PsSoldierN : Sce_Ps.Sce_PsSoldierS);
 		m_PsList.Add(Ps);
 		Ps = InstantiatePs(Sce_Ps.Sce_PsBankBkg);
 		m_PsList.Add(Ps);
@@ -231,7 +231,7 @@ public class ScenePlayer : MonoBehaviour
 	{
 		m_PsList.Clear();
 		
-		PackedSprite Ps = InstantiatePs(As == ARMY_SIDE.AS_South ? Sce_Ps.Sce_PsTrainAttackSVsN : Sce_Ps.Sce_PsTrainAttackNVsS);
+		PackedSprite Ps = InstantiatePs(As == ARMY_SIDE.AS_North ? Sce_Ps.Sce_PsTrainAttackSVsN : Sce_Ps.Sce_PsTrainAttackNVsS);
 		Ps.PlayAnim(0);
 		m_PsList.Add(Ps);
 		
@@ -258,7 +258,7 @@ public class ScenePlayer : MonoBehaviour
 	{
 		m_PsList.Clear();
 		
-		PackedSprite Ps = InstantiatePs(As == ARMY_SIDE.AS_South ? Sce_Ps.Sce_PsBattleSVsN : Sce_Ps.Sce_PsBattleNVsS);
+		PackedSprite Ps = InstantiatePs(As == ARMY_SIDE.AS_North ? Sce_Ps.Sce_PsBattleNVsS : Sce_Ps.Sce_PsBattleSVsN);
 		Ps.PlayAnim(0);
 		m_PsList.Add(Ps);
 		
@@ -285,7 +285,7 @@ public class ScenePlayer : MonoBehaviour
 		Ps = InstantiatePs(Sce_Ps.Sce_FortFg);
 		m_PsList.Add(Ps);
 		Ps = InstantiatePs(Sce_Ps.Sce_FortFlag);
-		Ps.PlayAnim(As == ARMY_SIDE.AS_South ? 1 : 0);
+		Ps.PlayAnim(As == ARMY_SIDE.AS_North ? 1 : 0);
 		m_fStartY = Ps.transform.position.y;
 		m_PsList.Add(Ps);
 		
