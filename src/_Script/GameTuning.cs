@@ -50,7 +50,7 @@ public class GameTuning {
 			m_variables[m_nVariableCount++] = tv;
 		}
 	}
-	public void AddVariable(string sName, float fOrigin, float fValue, float fMin, float fMax, TuningVariable.VAR_TYPE type, bool bGroup){
+	public void AddVariable(string sName, float fOrigin, float fValue, float fMin, float fMax, TuningVariable.VAR_TYPE type = TuningVariable.VAR_TYPE.VT_FLOAT, bool bGroup = false){
 		AddVariable(new TuningVariable(sName, fOrigin, fValue, fMin, fMax, type, bGroup));
 	}
 	public float GetValue(int nVariableIdx){

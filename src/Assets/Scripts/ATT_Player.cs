@@ -149,7 +149,7 @@ public class ATT_Player : Player
 			}
 			
 			m_sprites.PlayAnim("Crouch");
-			ATT_Engine.Instance.PlaySfx(ATT_Engine.SFX_TYPE.ST_PLAYER_LAND);
+			ATT_Engine.Instance.PlaySfx((int)ATT_Engine.GAME_SOUNDS.GS_P_CROUCH);
 			return true;
 		}
 		return false;
@@ -179,7 +179,7 @@ public class ATT_Player : Player
 				m_sprites.StopAnim();
 			}
 			
-			ATT_Engine.Instance.PlaySfx(ATT_Engine.SFX_TYPE.ST_PLAYER_JUMP);
+			ATT_Engine.Instance.PlaySfx((int)ATT_Engine.GAME_SOUNDS.GS_P_JUMP);
 			m_sprites.PlayAnim("Jump");
 			return true;
 		}
@@ -264,7 +264,7 @@ public class ATT_Player : Player
 		if (m_sprites != null)
 		{
 			m_sprites.StopAnim();
-			ATT_Engine.Instance.PlaySfx(ATT_Engine.SFX_TYPE.ST_PLAYER_DEATH);
+			ATT_Engine.Instance.PlaySfx((int)ATT_Engine.GAME_SOUNDS.GS_LOSE);
 			m_sprites.PlayAnim("Lose");
 		}
 	}

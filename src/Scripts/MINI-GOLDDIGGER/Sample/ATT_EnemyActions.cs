@@ -173,7 +173,7 @@ public class ATT_EnemyActions : EnemyActions
         }
         
         UpdateBasicActions();
-        if (ATT_Engine.Instance.m_attackerCtrl != ATT_Engine.CTRL_MODE.CTRL_MODE_HUMAN)
+        if (ATT_Engine.Instance.m_attackerCtrl != Engine.GAME_CONTROLLER.GC_P1_MOUSE)
         {
             ATT_Engine.Instance.ShowHitCursor = Contains(UIManager.GetMousePosition());
         }
