@@ -20,6 +20,7 @@ public static partial class Scenes
 		UnityEngine.Engine.RegisterScene("Options", Options);
 		UnityEngine.Engine.RegisterScene("Loading", Loading);
 		UnityEngine.Engine.RegisterScene("Success", Success);
+		UnityEngine.Engine.RegisterScene("TrainAttack", TrainAttack);
 	}
 
 	// The prefabs that scripts load by Resources path

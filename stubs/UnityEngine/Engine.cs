@@ -80,17 +80,20 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components.ToArray())
 					if (!c.m_bDestroyed && go.activeInHierarchy) c.EngineUpdate();
 			}
-			GUI.BeginFrame();
-			foreach (GameObject go in s_Objects.ToArray())
+			// OnGUI, and once more to repaint when it pressed a control (Unity calls it for each event of the frame)
+			do
 			{
-				if (go.m_bDestroyed || go.m_bIsAsset || !go.activeInHierarchy) continue;
-				foreach (Component c in go.m_Components.ToArray())
+				GUI.BeginFrame();
+				foreach (GameObject go in s_Objects.ToArray())
 				{
-					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb != null && !mb.m_bDestroyed && mb.enabled && mb.m_bStarted) Call(mb, "OnGUI");
+					if (go.m_bDestroyed || go.m_bIsAsset || !go.activeInHierarchy) continue;
+					foreach (Component c in go.m_Components.ToArray())
+					{
+						MonoBehaviour mb = c as MonoBehaviour;
+						if (mb != null && !mb.m_bDestroyed && mb.enabled && mb.m_bStarted) Call(mb, "OnGUI");
+					}
 				}
-			}
-			GUI.EndFrame();
+			} while (GUI.EndFrame());
 			FlushDestroy();
 			Input.EndFrame();
 			if (s_PendingLevel != null)

@@ -89,7 +89,9 @@ namespace UnityEngine
 		public static float GetAxis(string name)
 		{
 			float v;
-			return s_Axes.TryGetValue(name, out v) ? v : 0f;
+			if (s_Axes.TryGetValue(name, out v)) return v;
+			// The input manager's default axis for the arrow keys
+			return name == "Vertical" ? (GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) ? 1f : 0f) : 0f;
 		}
 		public static float GetAxisRaw(string name) { return Mathf.Sign(GetAxis(name)) * (GetAxis(name) != 0f ? 1f : 0f); }
 		public static bool GetMouseButton(int button) { return s_Mouse[button]; }

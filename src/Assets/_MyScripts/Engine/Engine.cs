@@ -198,7 +198,7 @@ public class Engine : MonoBehaviour
         GameSingleton instance = GameSingleton.Instance;
         GameContext gameContext = instance.gameContext;
 
-        if (gameContext.m_FromScene != SceneFrom.From_Map)
+        if (gameContext.m_FromScene != SceneFrom.From_Map || gameContext.m_bIsDebugLaunch)
         {
             m_bIsAttackerHumanPlayer = m_attackerCtrl != GAME_CONTROLLER.GC_AI;
             return;
