@@ -1,0 +1,339 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+public class TrainAttackTests
+{
+	// Screen points of the rider's jump and duck buttons, and of the rider himself
+	const string JUMP = "952 64", DUCK = "852 64", RIDER = "262 200";
+
+	static ATT_Engine Train() { return (ATT_Engine)UnityEngine.Object.FindObjectOfType(typeof(ATT_Engine)); }
+	static ATT_Obstacle Obstacle() { return (ATT_Obstacle)UnityEngine.Object.FindObjectOfType(typeof(ATT_Obstacle)); }
+	static string Anim(Component c) { return c.GetComponent<SuperSprite>().GetCurAnim().name; }
+	static float LocomotiveX() { return Train().GetWagon(Train().GetWagonCount()).GetX(); }
+
+	// The campaign as the settings menu makes it (the player's side and the strengths: buttons of the Settings
+	// scene), one extra life bought at the shop, then the train attack as the map launches it
+	static Game FromMap(ARMY_SIDE attacker, params string[] settings)
+	{
+		Game game = new Game();
+		game.ToTitle();
+		game.Run("click PlayButton", "click NewGameButton", "click SelectSouthOff");
+		game.Run(settings);
+		game.Run("click GoButton");
+		GameSingleton.Instance.AddBonus(ARMY_SIDE.AS_South, ShopItemList.SI_LiveUp, 1);
+		LaunchFromMap(game, attacker);
+		return game;
+	}
+
+	// What the map does when an army stops a train: LaunchTrainAttack, the attacker its railway names, the scene
+	// (loaded as the map's GameSingleton.LoadScene does, once the map's transition is over)
+	static void LaunchFromMap(Game game, ARMY_SIDE attacker)
+	{
+		GameObject map = new GameObject("MapSpec");
+		map.active = false;
+		map.AddComponent<MapSpec>().LaunchTrainAttack(false);
+		GameSingleton.Instance.gameContext.m_TrainInfo.AttackerSide = attacker;
+		Assert.True(GameSingleton.Instance.GetMapInfo().IsMiniGamesPlay());
+		game.Run("load TrainAttack", "wait 0.1");
+	}
+
+	// Rides as a careful player would: jumps rocks and cracks, ducks under branches, shoots the defenders as they jump
+	static void Ride(Game game, float fSeconds, bool bAvoidObstacles = true, Func<bool> until = null)
+	{
+		bool bDucking = false;
+		float fNextShot = 0f;
+		for (float fEnd = Time.time + fSeconds; Time.time < fEnd && (until == null || bDucking || !until()); game.Run("wait 0.03"))
+		{
+			float x = Obstacle().IsActivated() ? Obstacle().GetX() : 9999f;
+			if (bAvoidObstacles && !bDucking && x < 650f && x > 600f)
+			{
+				bDucking = Obstacle().GetObstacleType().ToString().StartsWith("OT_TREE");
+				game.Run("press " + (bDucking ? DUCK : JUMP));
+				if (!bDucking) game.Run("release");
+			}
+			else if (bDucking && x < 250f)
+			{
+				game.Run("release");
+				bDucking = false;
+			}
+			else if (!bDucking && Time.time > fNextShot)
+			{
+				foreach (ATT_Enemy defender in UnityEngine.Object.FindObjectsOfType(typeof(ATT_Enemy)))
+				{
+					if ((Anim(defender) == "JumpAttack" || Anim(defender).Contains("Jump") && defender.GetAnimationIndex() == 1)
+						&& defender.GetY() > 285f && defender.GetX() > 420f && defender.GetX() < 1000f)
+					{
+						game.Run("tap " + (int)defender.GetX() + " " + (int)defender.GetY());
+						fNextShot = Time.time + 0.65f;
+						break;
+					}
+				}
+			}
+		}
+	}
+
+	// Job 1: the roles and strengths come from the campaign; the help comes first while it is on
+	[Fact]
+	public void FromTheMapTheRolesAndStrengthsAreTheCampaignsAndTheHelpComesFirst()
+	{
+		using (Game game = FromMap(ARMY_SIDE.AS_South, "click LevelNorthNextButton", "click LevelSouthPrevButton"))
+		{
+			string screen = game.Show();
+			Assert.Contains("HelpText1 \"Rob the train, or defend it.\"", screen);
+			Assert.DoesNotContain("COMMENCER", screen);
+			Assert.Contains("Attacker South (player), defender North (computer)", screen);
+			Assert.Contains("SouthRiderBody anim Run", screen);
+			Assert.Contains("JumpButton [button]", screen);
+			// A weak South rides a hard ride (3 hearts, and the one bought), a strong North defends with 15 men on 6 wagons
+			Assert.Contains("hearts 4,", screen);
+			Assert.Contains("EnemyCountLabel \"15 / 15\"", screen);
+			Assert.Contains("Wagon 5 at", screen);
+			float x = LocomotiveX();
+			game.Run("wait 1");
+			Assert.Equal(x, LocomotiveX());
+			game.Run("click HelpShowToggle", "click HelpOkButton", "wait 1");
+			Assert.True(LocomotiveX() < x - 300f);
+
+			// The next train: the computer's North attacks it, the player defends it with the arrows; no help now
+			LaunchFromMap(game, ARMY_SIDE.AS_North);
+			screen = game.Show();
+			Assert.DoesNotContain("HelpOkButton", screen);
+			Assert.Contains("Attacker North (computer), defender South (player)", screen);
+			Assert.Contains("NorthRiderBody anim Run", screen);
+			Assert.DoesNotContain("JumpButton", screen);
+			Assert.Contains("Arrow(Clone) [button]", screen);
+			Assert.Contains("hearts 5,", screen);
+		}
+	}
+
+	// Job 2: the player's rider, with the buttons and the mouse (the keys: job 5's test); he shoots and clears the obstacles
+	[Fact]
+	public void TheRiderJumpsDucksAndShootsByButtonsAndMouseAndReachesTheLocomotiveUnhurt()
+	{
+		using (Game game = new Game())
+		{
+			game.Run("load TrainAttack", "wait 0.1", "click Player Vs Player", "click COMMENCER");
+			Assert.Contains("hearts 5, bullets 10 of 10", game.Show());
+
+			game.Run("press " + JUMP, "wait 0.3");
+			Assert.Contains("Rider Jump at (-250, -89)", game.Show());
+			game.Run("release", "wait 1");
+			Assert.Contains("Rider Run at (-250, -170)", game.Show());
+			game.Run("press " + DUCK, "wait 0.5");
+			Assert.Contains("Rider Crouch", game.Show());
+			game.Run("release");
+			Assert.Contains("Rider Run", game.Show());
+			game.Run("press " + RIDER, "wait 0.2");
+			Assert.Contains("Rider Crouch", game.Show());
+			game.Run("press 262 260", "release");
+			Assert.Contains("Rider Jump", game.Show());
+			game.Run("wait 1");
+
+			// A defender looking out of his window is shot
+			ATT_Enemy target = null;
+			Ride(game, 12f, true, () =>
+			{
+				foreach (ATT_Enemy defender in UnityEngine.Object.FindObjectsOfType(typeof(ATT_Enemy)))
+					if (Anim(defender).EndsWith("Watch") && defender.GetAnimationIndex() == 1 && defender.GetX() > 60f && defender.GetX() < 1000f) target = defender;
+				return target != null;
+			});
+			game.Run("tap " + (int)target.GetX() + " " + (int)target.GetY(), "wait 0.1");
+			Assert.Equal("Hit", Anim(target));
+			Assert.Contains("bullets 9 of 10", game.Show());
+			Assert.Contains("ShootEffect anim Touched", game.Show());
+			game.Run("wait 0.5");
+			Assert.Contains("EnemyCountLabel \"5 / 6\"", game.Show());
+
+			Ride(game, 15f);
+			Assert.Contains("GUI Box: CONGRATULATIONS - YOU WIN !!!", game.Show());
+			Assert.Contains("hearts 5,", game.Show());
+		}
+	}
+
+	// Job 2: an empty gun reloads bullet by bullet, then the rider rides on
+	[Fact]
+	public void AnEmptyGunReloadsBulletByBullet()
+	{
+		using (Game game = new Game())
+		{
+			game.Run("load TrainAttack", "wait 0.1", "click Player Vs Player", "click COMMENCER");
+			for (int i = 0; i < 16 && Train().GetBulletCount() > 0; i++) game.Run("wait 0.6", "tap 700 500");
+			Assert.Equal(0, Train().GetBulletCount());
+			for (int i = 0; i < 40 && !game.Show().Contains("Rider Reload"); i++) game.Run("wait 0.03");
+			Assert.Equal(1, Train().GetBulletCount());
+			game.Run("wait 0.2");
+			Assert.Equal(2, Train().GetBulletCount());
+			game.Run("wait 2");
+			Assert.Contains("bullets 10 of 10", game.Show());
+			Assert.DoesNotContain("Rider Reload", game.Show());
+		}
+	}
+
+	// Job 3: the computer's defenders jump out of windows and off roofs; the player's, where he presses an arrow
+	// (with the mouse, or its key when a second player defends); the computer's rider avoids and shoots
+	[Fact]
+	public void DefendersJumpByTheComputerOrByThePlayersArrowsAndTheComputersRiderAnswers()
+	{
+		using (Game game = new Game())
+		{
+			game.Run("load TrainAttack", "wait 0.1", "click COMMENCER");
+			bool bWindowJump = false, bRoofJump = false;
+			Ride(game, 14f, true, () =>
+			{
+				foreach (ATT_Enemy defender in UnityEngine.Object.FindObjectsOfType(typeof(ATT_Enemy)))
+				{
+					bWindowJump |= Anim(defender) == "JumpOut";
+					bRoofJump |= Anim(defender) == "RoofJump";
+				}
+				return bRoofJump;
+			});
+			Assert.True(bWindowJump && bRoofJump);
+
+			// The player defends: an arrow over each window on screen; the one pressed sends a defender from it
+			game.Run("load TrainAttack", "wait 0.1", "click Player is Defender", "click COMMENCER", "wait 1");
+			Assert.Contains("Attacker North (computer), defender South (player)", game.Show());
+			Assert.DoesNotContain("JumpOut", game.Show());
+			bool bShot = false, bAvoided = false;
+			for (float fEnd = Time.time + 12f; Time.time < fEnd && !(bShot && bAvoided); game.Run("wait 0.1"))
+			{
+				GameObject arrow = GameObject.Find("Arrow(Clone)");
+				if (arrow != null && !bShot && !game.Show().Contains("Defender at a window: Jump"))
+				{
+					game.Run("press " + (int)(arrow.transform.position.x + 512f) + " " + (int)(arrow.transform.position.y + 384f));
+					Assert.Contains("Defender at a window: JumpOut", game.Show());
+					game.Run("release");
+				}
+				bShot |= game.Show().Contains("ShootEffect anim");
+				bAvoided |= game.Show().Contains("Rider Jump") || game.Show().Contains("Rider Crouch");
+			}
+			Assert.True(bShot && bAvoided, bShot + " " + bAvoided);
+
+			// A second player defends with the keys written on the arrows
+			game.Run("load TrainAttack", "wait 0.1", "click Player Vs Player", "click COMMENCER", "wait 1");
+			string sKey = GameObject.Find("ArrowKey").GetComponent<SpriteText>().Text;
+			Assert.DoesNotContain("JumpOut", game.Show());
+			game.Run("key " + (sKey.StartsWith("fire") ? "Fire" + sKey.Substring(4) : char.ToUpper(sKey[0]) + sKey.Substring(1) + "Arrow"));
+			Assert.Contains("Defender at a window: JumpOut", game.Show());
+		}
+	}
+
+	// Job 4: pause stops the ride; obstacles cost hearts; the rider wins at the locomotive
+	[Fact]
+	public void PauseStopsTheRideObstaclesCostHeartsAndTheLocomotiveWins()
+	{
+		using (Game game = new Game())
+		{
+			game.Run("load TrainAttack", "wait 0.1", "click COMMENCER", "wait 0.5", "click PauseButton");
+			Assert.Contains("GUI Button: CONTINUE", game.Show());
+			float x = LocomotiveX();
+			game.Run("wait 1");
+			Assert.Equal(x, LocomotiveX());
+			game.Run("click CONTINUE", "wait 0.5");
+			Assert.True(LocomotiveX() < x - 100f);
+
+			// He does not avoid the obstacle: it costs one heart, then he rides on to the locomotive
+			ATT_Player rider = (ATT_Player)UnityEngine.Object.FindObjectOfType(typeof(ATT_Player));
+			Ride(game, 12f, false, () => Obstacle().IsActivated() && Obstacle().GetX() < 500f);
+			int nHearts = rider.GetHeartLifeCount();
+			Ride(game, 1f, false);
+			Assert.Equal(nHearts - 1, rider.GetHeartLifeCount());
+			Assert.Contains("HeartLife(Clone) anim Empty", game.Show());
+			Ride(game, 15f);
+			Assert.Contains("GUI Box: CONGRATULATIONS - YOU WIN !!!", game.Show());
+			Assert.Equal(TrainResult.TR_Att_Complete, GameSingleton.Instance.gameContext.m_TrainInfo.Tr);
+			Assert.True(LocomotiveX() < 512f);
+		}
+	}
+
+	// Job 4: a crack that the rider does not jump ends the ride: the hearts are gone, he loses
+	[Fact]
+	public void ACrackNotJumpedEndsTheRide()
+	{
+		using (Game game = new Game())
+		{
+			game.Run("load TrainAttack", "wait 0.1", "click COMMENCER");
+			Obstacle().Launch(ATT_Obstacle.OBSTACLE_TYPE.OT_CRACK_0, 300f);
+			game.Run("wait 1.5");
+			string screen = game.Show();
+			Assert.Contains("Rider HitFall", screen);
+			Assert.Contains("hearts 4,", screen);
+			Assert.DoesNotContain("HeartLife(Clone) anim Full", screen);
+			Assert.Contains("GUI Box: GAME OVER - YOU LOSE !!!", screen);
+		}
+	}
+
+	// Job 5 (and the pause of job 4): from the map, pause continues or quits (a defeat); the end popup returns to Map
+	[Fact]
+	public void TheEndPopupReturnsToMapWithTheResultLeftInTheGameContext()
+	{
+		using (Game game = FromMap(ARMY_SIDE.AS_South, "click LevelSouthNextButton", "click LevelNorthPrevButton"))
+		{
+			GameContext context = GameSingleton.Instance.gameContext;
+			game.Run("click HelpOkButton", "wait 0.5", "click PauseButton");
+			Assert.Contains("HelpQuitButton [button]", game.Show());
+			float x = LocomotiveX();
+			game.Run("click HelpOkButton", "wait 0.5");
+			Assert.True(LocomotiveX() < x - 100f);
+			game.Run("click PauseButton", "click HelpQuitButton", "wait 0.1");
+			Assert.Contains("InfoText \"Defeat! / The train got away.\"", game.Show());
+			Assert.Equal(TrainResult.TR_Att_Defeat, context.m_TrainInfo.Tr);
+			int nMapLoads = game.Log.Split("Level 'Map' couldn't be loaded").Length;
+			game.Run("click InfoOkButton", "wait 0.1");
+			Assert.True(game.Log.Split("Level 'Map' couldn't be loaded").Length > nMapLoads);
+			Assert.Equal(SceneFrom.From_Train, context.m_FromScene);
+			Assert.Equal(TrainResult.TR_Att_Defeat, context.m_TrainInfo.Tr);
+
+			LaunchFromMap(game, ARMY_SIDE.AS_South);
+			game.Run("click HelpOkButton", "key UpArrow");
+			Assert.Contains("Rider Jump", game.Show());
+			Ride(game, 20f, true, () => GameObject.Find("InfoText") != null);
+			game.Run("wait 0.1");
+			Assert.Contains("InfoText \"Victory! / The train and its gold are yours.\"", game.Show());
+			game.Run("click InfoOkButton", "wait 0.1");
+			Assert.Equal(SceneFrom.From_Train, context.m_FromScene);
+			Assert.Equal(TrainResult.TR_Att_Complete, context.m_TrainInfo.Tr);
+			Assert.Equal(ARMY_SIDE.AS_South, context.m_TrainInfo.AttackerSide);
+			Assert.Equal(1, GameSingleton.Instance.saveData.m_AchievementInfo.nTrainAttackCount);
+		}
+	}
+
+	// Job 6: the scene loaded directly opens the debug panel: start screen, difficulties, roles, tuning, battle mode
+	[Fact]
+	public void ALoadedSceneOpensTheDebugPanel()
+	{
+		using (Game game = new Game())
+		{
+			game.Run("load TrainAttack", "wait 0.1");
+			string screen = game.Show();
+			Assert.Contains("GUI Box: === ATTAQUE DU TRAIN ===", screen);
+			Assert.Contains("GUI Grid: Player is Defender | Player is Attacker (1)", screen);
+			Assert.Contains("GUI Grid: Attacker South | Attacker North (1)", screen);
+			game.Run("click Attacker South");
+			Assert.Contains("SouthRiderBody", game.Show());
+			Assert.Contains("Attacker South (player), defender North (computer)", game.Show());
+
+			game.Run("click DIFFICULTES ( Player Easy / Enemy Easy )", "click Player Hard", "click Enemy Normal", "click APPLY");
+			Assert.Contains("GUI Button: DIFFICULTES ( Player Hard / Enemy Normal )", game.Show());
+			Assert.Contains("hearts 3,", game.Show());
+			game.Run("click DIFFICULTES ( Player Hard / Enemy Normal )", "click PARAMETRES");
+			screen = game.Show();
+			Assert.Contains("GUI Box: Heart Lifes : \n  GUI Slider: 3\n  GUI Box: 3 ( 3 )", screen);
+			Assert.Contains("GUI Box: Wagon Count : \n  GUI Slider: 6", screen);
+			Assert.Contains("GUI Box: Obstacle Time Min - Max : ", screen);
+			game.Run("click PLAY WITH DEFAULT VALUES", "wait 0.5", "click PauseButton");
+			Assert.Contains("GUI Button: PLAY WITH CUSTOM VALUES", game.Show());
+			game.Run("click CANCEL", "click CANCEL", "click Player Vs Player");
+			Assert.Contains("Attacker South (player), defender North (player)", game.Show());
+			game.Run("click COMMENCER", "wait 1", "click PauseButton");
+			float x = LocomotiveX();
+			game.Run("click RESTART", "wait 0.1");
+			Assert.True(LocomotiveX() > x);
+			Assert.DoesNotContain("GUI Button: COMMENCER", game.Show());
+			game.Run("click PauseButton", "click QUIT");
+			Assert.Contains("GUI Button: COMMENCER", game.Show());
+			game.Run("click MODE BATTLE");
+			Assert.Contains("Level 'Battle' couldn't be loaded", game.Log);
+		}
+	}
+}
