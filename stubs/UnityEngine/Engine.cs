@@ -81,19 +81,17 @@ namespace UnityEngine
 					if (!c.m_bDestroyed && go.activeInHierarchy) c.EngineUpdate();
 			}
 			// OnGUI, and once more to repaint when it pressed a control (Unity calls it for each event of the frame)
-			do
+			repaint: GUI.BeginFrame();
+			foreach (GameObject go in s_Objects.ToArray())
 			{
-				GUI.BeginFrame();
-				foreach (GameObject go in s_Objects.ToArray())
+				if (go.m_bDestroyed || go.m_bIsAsset || !go.activeInHierarchy) continue;
+				foreach (Component c in go.m_Components.ToArray())
 				{
-					if (go.m_bDestroyed || go.m_bIsAsset || !go.activeInHierarchy) continue;
-					foreach (Component c in go.m_Components.ToArray())
-					{
-						MonoBehaviour mb = c as MonoBehaviour;
-						if (mb != null && !mb.m_bDestroyed && mb.enabled && mb.m_bStarted) Call(mb, "OnGUI");
-					}
+					MonoBehaviour mb = c as MonoBehaviour;
+					if (mb != null && !mb.m_bDestroyed && mb.enabled && mb.m_bStarted) Call(mb, "OnGUI");
 				}
-			} while (GUI.EndFrame());
+			}
+			if (GUI.EndFrame()) goto repaint;
 			FlushDestroy();
 			Input.EndFrame();
 			if (s_PendingLevel != null)
