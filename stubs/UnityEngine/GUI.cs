@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): the immediate-mode GUI.
 // A plain replacement written for this project so the scripts run outside Unity; not Unity's code.
-// Nothing is drawn: each frame's calls are recorded so the host can print them, and press a button by its label.
+// Nothing is drawn: each frame's calls are recorded so the host can print them, and press a button or grid cell by its label.
 using System.Collections.Generic;
 
 namespace UnityEngine
