@@ -25,6 +25,7 @@ public static partial class Scenes
 		ShowParts["Map"] = ShowMap;
 		UnityEngine.Engine.RegisterScene("FortCapture", FortCapture);
 		ShowParts["FortCapture"] = ShowFort;
+		UnityEngine.Engine.RegisterScene("TrainAttack", TrainAttack);
 	}
 
 	// The prefabs that scripts load by Resources path
