@@ -111,7 +111,7 @@ namespace UnityEngine
 			return s_Objects.FindAll(go => !go.m_bDestroyed && !go.m_bIsAsset);
 		}
 
-		// Forgets every object (tests start from nothing)
+		// Forgets every object and the time (tests start from nothing)
 		public static void Reset()
 		{
 			foreach (GameObject go in s_Objects.ToArray()) Destroy(go);
@@ -121,6 +121,7 @@ namespace UnityEngine
 			s_PendingLevel = null;
 			QuitRequested = false;
 			LoadedLevelName = null;
+			Time.Reset();
 		}
 
 		internal static void Register(GameObject go) { s_Objects.Add(go); }

@@ -20,6 +20,7 @@ namespace UnityEngine
 			time += deltaTime;
 			frameCount++;
 		}
+		internal static void Reset() { time = deltaTime = 0f; frameCount = 0; }
 	}
 
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
