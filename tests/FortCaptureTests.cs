@@ -3,18 +3,31 @@ using Xunit;
 
 public class FortCaptureTests
 {
-	// The game context as the map leaves it when an army of that side attacks an enemy station (MapSpec.LaunchFortAttack);
-	// the map then loads FortCapture (MapSpec.EventLaunchScene). Later: start these from the Map scene.
+	// The war of 1861 continued from the title menu, with the bonuses already bought, and the North's army of Kansas in
+	// Indian Territory, next to Texas, a southern station with no army. A player of the North attacks it; against a
+	// player of the South, the North's computer is attacking when the pause menu's fort button is pressed (a fort that
+	// the side whose turn it is attacks). The map then loads FortCapture.
 	static void LaunchFromMap(Game game, ARMY_SIDE attacker)
 	{
-		GameContext context = GameSingleton.Instance.gameContext;
-		context.m_FromScene = SceneFrom.From_Map;
-		context.m_FortInfo.AttackerSide = attacker;
-		context.m_FortInfo.nMapIdFrom = 3;
-		context.m_FortInfo.nMapId = 4;
-		context.m_FortInfo.nArmyIdAtt = 0;
-		context.m_bIsDebugLaunch = false;
-		game.Run("load FortCapture", "wait 0.1");
+		MapInfo war = GameSingleton.Instance.GetMapInfo();
+		int nNorthBonus = war.nNorthBonusMask, nSouthBonus = war.nSouthBonusMask;
+		game.ContinueWar(1861, mi =>
+		{
+			mi.nNorthBonusMask = nNorthBonus;
+			mi.nSouthBonusMask = nSouthBonus;
+			mi.bIsTrainMove = true;
+			mi.ArmyArray[2].nMapId = 15;
+			mi.SetCountrySide(15, ARMY_SIDE.AS_North);
+		});
+		if (war.NorthCtrl == ControllerMode.Ctrl_IA)
+			game.Run("wait 0.2", "click MenuButton", "click QuickFortButton");
+		else
+		{
+			Assert.True(game.WaitFor(", selectable", 8f));
+			game.Run("tap 128 264", "wait 0.4", "tap 128 144");
+		}
+		Assert.True(game.WaitFor("Scene: FortCapture", 15f), game.Show());
+		game.Run("wait 0.1");
 	}
 
 	// The campaign as the settings menu leaves it when the human takes the South (its side toggle)
@@ -142,6 +155,8 @@ public class FortCaptureTests
 			Assert.Equal(SceneFrom.From_Fort, GameSingleton.Instance.gameContext.m_FromScene);
 			Assert.Equal(FortResult.FR_Att_Complete, GameSingleton.Instance.gameContext.m_FortInfo.Fr);
 			Assert.Equal(1, GameSingleton.Instance.saveData.m_AchievementInfo.nCapturedFortCount);
+			Assert.True(game.WaitFor("TransitionText \"The Northerners take the fort!\"", 2f));
+			Assert.Contains("Texas at (128, 144): North", game.Show());
 		}
 	}
 
@@ -160,6 +175,7 @@ public class FortCaptureTests
 			Assert.Equal("Map", game.Scene);
 			Assert.Equal(SceneFrom.From_Fort, GameSingleton.Instance.gameContext.m_FromScene);
 			Assert.Equal(FortResult.FR_Att_Defeat, GameSingleton.Instance.gameContext.m_FortInfo.Fr);
+			Assert.True(game.WaitFor("TransitionText \"The Northerners fail to take the fort!\"", 2f));
 		}
 		// The defender never hides: his last heart lost, the fort falls to the attacker
 		using (Game game = new Game())
@@ -173,9 +189,10 @@ public class FortCaptureTests
 			Assert.Contains("hearts 0/3", Line(game, "Shooter"));
 			game.Run("wait 3.1");
 			Assert.Contains("InfoText \"Defeat! / The fort has fallen.\"", game.Show());
-			game.Run("click InfoOkButton", "wait 0.1");
-			Assert.Equal(SceneFrom.From_Fort, GameSingleton.Instance.gameContext.m_FromScene);
 			Assert.Equal(FortResult.FR_Att_Complete, GameSingleton.Instance.gameContext.m_FortInfo.Fr);
+			// A fort of the pause menu: the map goes on as it was
+			game.Run("click InfoOkButton", "wait 0.1");
+			Assert.Equal("Map", game.Scene);
 		}
 	}
 

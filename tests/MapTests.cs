@@ -592,4 +592,20 @@ public class MapTests
 			}
 		}
 	}
+
+	[Theory]
+	[InlineData("QuickFortButton", "FortCapture")]
+	[InlineData("QuickTrainButton", "TrainAttack")]
+	public void ThePauseMenusQuickFightsStartThoseFights(string sButton, string sScene)
+	{
+		using (Game game = new Game())
+		{
+			game.ContinueWar(1861, mi => mi.bIsTrainMove = true);
+			ToArmySelection(game);
+			game.Run("click MenuButton", "click " + sButton);
+			Expect(game, "Scene: " + sScene, 10f);
+			// The side whose turn it is attacks
+			Assert.Equal(ARMY_SIDE.AS_North, sScene == "FortCapture" ? GameSingleton.Instance.gameContext.m_FortInfo.AttackerSide : GameSingleton.Instance.gameContext.m_TrainInfo.AttackerSide);
+		}
+	}
 }

@@ -12,30 +12,36 @@ public class TrainAttackTests
 	static string Anim(Component c) { return c.GetComponent<SuperSprite>().GetCurAnim().name; }
 	static float LocomotiveX() { return Train().GetWagon(Train().GetWagonCount()).GetX(); }
 
-	// The campaign as the settings menu makes it (the player's side and the strengths: buttons of the Settings
-	// scene), one extra life bought at the shop, then the train attack as the map launches it
-	static Game FromMap(ARMY_SIDE attacker, params string[] settings)
+	// A war of 1861 continued from the title menu: the defender's train leaves on its railway and meets an army of the
+	// attacker there; the map stops it and, the mini-games on, loads TrainAttack
+	static Game FromMap(ARMY_SIDE attacker, Action<MapInfo> campaign)
 	{
 		Game game = new Game();
-		game.ToTitle();
-		game.Run("click PlayButton", "click NewGameButton", "click SelectSouthOff");
-		game.Run(settings);
-		game.Run("click GoButton");
-		GameSingleton.Instance.AddBonus(ARMY_SIDE.AS_South, ShopItemList.SI_LiveUp, 1);
-		LaunchFromMap(game, attacker);
+		game.ContinueWar(1861, mi =>
+		{
+			campaign(mi);
+			if (attacker == ARMY_SIDE.AS_South)
+				mi.ArmyArray[3].nMapId = 8;	// Virginia's army on the North's railway, in Ohio
+			else
+			{
+				mi.nSideTurn = ARMY_SIDE.AS_South;
+				mi.ArmyArray[0].nMapId = 22;	// Indiana's army on the South's railway, in Mississippi
+			}
+		});
+		Assert.True(game.WaitFor("Scene: TrainAttack", 20f), game.Show());
+		game.Run("wait 0.1");
 		return game;
 	}
 
-	// What the map does when an army stops a train: LaunchTrainAttack, the attacker its railway names, the scene
-	// (loaded as the map's GameSingleton.LoadScene does, once the map's transition is over)
-	static void LaunchFromMap(Game game, ARMY_SIDE attacker)
+	// The campaign as the settings make it: the player takes the South, a strong North against a weak South, and one
+	// extra life bought at the shop
+	static void SouthAgainstStrongNorth(MapInfo mi)
 	{
-		GameObject map = new GameObject("MapSpec");
-		map.active = false;
-		map.AddComponent<MapSpec>().LaunchTrainAttack(false);
-		GameSingleton.Instance.gameContext.m_TrainInfo.AttackerSide = attacker;
-		Assert.True(GameSingleton.Instance.GetMapInfo().IsMiniGamesPlay());
-		game.Run("load TrainAttack", "wait 0.1");
+		mi.ToogleControl(ARMY_SIDE.AS_North);
+		mi.ToogleControl(ARMY_SIDE.AS_South);
+		mi.NorthDifficulty = GameDifficulty.GDiff_Hard;
+		mi.SouthDifficulty = GameDifficulty.GDiff_Easy;
+		mi.AddBonus(ARMY_SIDE.AS_South, ShopItemList.SI_LiveUp, 1);
 	}
 
 	// Rides as a careful player would: jumps rocks and cracks, ducks under branches, shoots the defenders as they jump
@@ -77,7 +83,7 @@ public class TrainAttackTests
 	[Fact]
 	public void FromTheMapTheRolesAndStrengthsAreTheCampaignsAndTheHelpComesFirst()
 	{
-		using (Game game = FromMap(ARMY_SIDE.AS_South, "click LevelNorthNextButton", "click LevelSouthPrevButton"))
+		using (Game game = FromMap(ARMY_SIDE.AS_South, SouthAgainstStrongNorth))
 		{
 			string screen = game.Show();
 			Assert.Contains("HelpText1 \"Rob the train, or defend it.\"", screen);
@@ -94,10 +100,11 @@ public class TrainAttackTests
 			Assert.Equal(x, LocomotiveX());
 			game.Run("click HelpShowToggle", "click HelpOkButton", "wait 1");
 			Assert.True(LocomotiveX() < x - 300f);
-
-			// The next train: the computer's North attacks it, the player defends it with the arrows; no help now
-			LaunchFromMap(game, ARMY_SIDE.AS_North);
-			screen = game.Show();
+		}
+		// The South's train: the computer's North attacks it, the player defends it with the arrows; no help now
+		using (Game game = FromMap(ARMY_SIDE.AS_North, mi => { SouthAgainstStrongNorth(mi); mi.nShowHelpMask = 0; }))
+		{
+			string screen = game.Show();
 			Assert.DoesNotContain("HelpOkButton", screen);
 			Assert.Contains("Attacker North (computer), defender South (player)", screen);
 			Assert.Contains("NorthRiderBody anim Run", screen);
@@ -263,11 +270,14 @@ public class TrainAttackTests
 		}
 	}
 
-	// Job 5 (and the pause of job 4): from the map, pause continues or quits (a defeat); the end popup returns to Map
+	// Job 5 (and the pause of job 4): from the map, pause continues or quits (a defeat); the end popup returns to Map,
+	// which hands the train's gold to its owner or to the raiders
 	[Fact]
 	public void TheEndPopupReturnsToMapWithTheResultLeftInTheGameContext()
 	{
-		using (Game game = FromMap(ARMY_SIDE.AS_South, "click LevelSouthNextButton", "click LevelNorthPrevButton"))
+		// A strong South against a weak North
+		Action<MapInfo> campaign = mi => { SouthAgainstStrongNorth(mi); mi.NorthDifficulty = GameDifficulty.GDiff_Easy; mi.SouthDifficulty = GameDifficulty.GDiff_Hard; };
+		using (Game game = FromMap(ARMY_SIDE.AS_South, campaign))
 		{
 			GameContext context = GameSingleton.Instance.gameContext;
 			game.Run("click HelpOkButton", "wait 0.5", "click PauseButton");
@@ -281,9 +291,11 @@ public class TrainAttackTests
 			game.Run("click InfoOkButton", "wait 0.1");
 			Assert.Equal("Map", game.Scene);
 			Assert.Equal(SceneFrom.From_Train, context.m_FromScene);
-			Assert.Equal(TrainResult.TR_Att_Defeat, context.m_TrainInfo.Tr);
-
-			LaunchFromMap(game, ARMY_SIDE.AS_South);
+			Assert.True(game.WaitFor("TransitionText \"The Northerners collect 3 bags of gold!\"", 8f), game.Show());
+		}
+		using (Game game = FromMap(ARMY_SIDE.AS_South, campaign))
+		{
+			GameContext context = GameSingleton.Instance.gameContext;
 			game.Run("click HelpOkButton", "key UpArrow");
 			Assert.Contains("Rider Jump", game.Show());
 			Ride(game, 20f, true, () => GameObject.Find("InfoText") != null);
@@ -294,6 +306,7 @@ public class TrainAttackTests
 			Assert.Equal(TrainResult.TR_Att_Complete, context.m_TrainInfo.Tr);
 			Assert.Equal(ARMY_SIDE.AS_South, context.m_TrainInfo.AttackerSide);
 			Assert.Equal(1, GameSingleton.Instance.saveData.m_AchievementInfo.nTrainAttackCount);
+			Assert.True(game.WaitFor("TransitionText \"The Southerners collect 3 bags of gold!\"", 8f), game.Show());
 		}
 	}
 
