@@ -164,7 +164,7 @@ public static partial class Scenes
 
 	static string At(GameObject go)
 	{
-		Vector3 pos = go.transform.position;
+		Vector2 pos = Host.ScreenPoint(go.transform.position);
 		return string.Format(CultureInfo.InvariantCulture, " at ({0:0}, {1:0})", pos.x, pos.y);
 	}
 }

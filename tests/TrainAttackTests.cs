@@ -124,9 +124,9 @@ public class TrainAttackTests
 			Assert.Contains("hearts 5, bullets 10 of 10", game.Show());
 
 			game.Run("press " + JUMP, "wait 0.3");
-			Assert.Contains("Rider Jump at (-250, -89)", game.Show());
+			Assert.Contains("Rider Jump at (262, 295)", game.Show());
 			game.Run("release", "wait 1");
-			Assert.Contains("Rider Run at (-250, -170)", game.Show());
+			Assert.Contains("Rider Run at (262, 214)", game.Show());
 			game.Run("press " + DUCK, "wait 0.5");
 			Assert.Contains("Rider Crouch", game.Show());
 			game.Run("release");
