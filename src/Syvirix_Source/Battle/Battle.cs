@@ -22,7 +22,7 @@ public class Battle : MonoBehaviour
     // Member data.
     private BattleField m_BattleField; // Battle field object.
     private Army[] m_ArmyArray; // armies array.
-    private Battle.BattleState m_BattleState; // Battle state.
+    private BattleState m_BattleState; // Battle state.
     private ArmyInfo[] m_ArmyInfoArray; // Army infos.
     private float m_fBattleEndTimer; // maintain end battle tempo.
     float m_fInputTimer; // Timer between Help or Pause screen and battle.
@@ -64,12 +64,12 @@ public class Battle : MonoBehaviour
 
         // Set state.
         m_BattleState = gameContext.m_bIsBattleReload || !pMap.IsHelpShow(SceneFrom.From_Battle) ?
-                Battle.BattleState.BS_Run : Battle.BattleState.BS_Pause;
+                BattleState.BS_Run : BattleState.BS_Pause;
         // I known, it's not very pretty ... but did not find another way.
         m_fInputTimer = Time.time; // timer to avoid shoot at battle begining.
 
         // Show battle rule if need.
-        if (m_BattleState == Battle.BattleState.BS_Pause)
+        if (m_BattleState == BattleState.BS_Pause)
             GameSingleton.Instance.ShowHelp(true, SceneFrom.From_Battle, OnHelpPress, false);
 
         m_bIsBattleEnded = false;
@@ -111,7 +111,7 @@ public class Battle : MonoBehaviour
     }
     public void OnHelpPress()
     {
-        m_BattleState = Battle.BattleState.BS_Run;
+        m_BattleState = BattleState.BS_Run;
         m_fInputTimer = Time.time;
         BattleSingleton.Instance.SetPause(false);
         return;
@@ -126,7 +126,7 @@ public class Battle : MonoBehaviour
     }
     public void OnQuitPress()
     {
-        m_BattleState = Battle.BattleState.BS_Run;
+        m_BattleState = BattleState.BS_Run;
         m_fInputTimer = Time.time;
         EndBattle(m_ArmyArray[0].m_bIsIA ? 1 : 0, true);
         return;
@@ -227,7 +227,7 @@ public class Battle : MonoBehaviour
         }
 
         // If pause => quit update.
-        if (m_BattleState == Battle.BattleState.BS_Pause || m_bIsBattleEnded)
+        if (m_BattleState == BattleState.BS_Pause || m_bIsBattleEnded)
         {
             return;
         }
@@ -314,7 +314,7 @@ public class Battle : MonoBehaviour
         else
         {
             m_bIsBattleEnded = true;
-            m_BattleState = Battle.BattleState.BS_Pause;
+            m_BattleState = BattleState.BS_Pause;
         }
     }
 

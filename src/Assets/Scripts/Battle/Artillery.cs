@@ -56,7 +56,7 @@ public class Artillery:Regiment
 		for( int i=0; i < nCount; ++i )
 		{
 			m_UnitArray[i] = new Units( prefab, m_Root, Bs );
-			m_UnitArray[i].m_AnimAvailableMask = (1 << (int)UNIT_ANIM.Anim_Walk)|(1 << (int)UNIT_ANIM.Anim_Idle)|(1 << (int)UNIT_ANIM.Anim_Decimate)|(1 << (int)UNIT_ANIM.Anim_Fire);
+			m_UnitArray[i].m_AnimAvailableMask = (1 << (int)UNIT_ANIM.Anim_RunUp)|(1 << (int)UNIT_ANIM.Anim_StandLeft)|(1 << (int)UNIT_ANIM.Anim_Death)|(1 << (int)UNIT_ANIM.Anim_Fire);
 			// Anim
 			m_UnitArray[i].m_unit.SetAnimFrameDelegate( OnArtAnimEvent );
 		}

@@ -24,7 +24,7 @@ public class BattleShot
 		m_Infos.fStartTime = Time.time;
 		m_Infos.fDamage = fDamage;
 		m_Infos.damageType = DamType;
-		m_Infos.fResistance = m_Infos.damageType == ShotDamageType.Damage_AskUnits ? 1.0f : 0.0f;
+		m_Infos.fResistance = m_Infos.damageType == ShotDamageType.Damage_Continue ? 1.0f : 0.0f;
 		m_bIsEnded = false;
 		if (vDir.x > 0) 
 		{
@@ -40,7 +40,7 @@ public class BattleShot
 		m_Infos.fStartTime = Time.time;
 		m_Infos.fDamage = fDamage;
 		m_Infos.damageType = DamType;
-		m_Infos.fResistance = m_Infos.damageType == ShotDamageType.Damage_AskUnits ? 1.0f : 0.0f;
+		m_Infos.fResistance = m_Infos.damageType == ShotDamageType.Damage_Continue ? 1.0f : 0.0f;
 		m_bIsEnded = false;
 		m_Rect = uRect;
 	}

@@ -58,7 +58,7 @@ public class BattleSingleton : MonoBehaviour
 			//Put the name of retreating Army
 			LangManager lng = LangManager.GetInstance();
 			string strRetreat = lng.GetString("str_trans_16");
-			string strArmy = As == ARMY_SIDE.ARMY_NORTH ? lng.GetString("str_nordistes") : lng.GetString("str_sudistes");
+			string strArmy = As == ARMY_SIDE.AS_North ? lng.GetString("str_nordistes") : lng.GetString("str_sudistes");
 			strRetreat = strRetreat.Replace("%CAMP%",strArmy);
 			//set the text
 			_instance.transitionPopup.SetText(strRetreat);

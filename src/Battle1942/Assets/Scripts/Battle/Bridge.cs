@@ -83,7 +83,7 @@ public class Bridge : MonoBehaviour {
 			int y = (int)((vPos.y - m_TextureRect.y)/m_fYScale);
 			if (m_texture2DArray[(int)m_State] != null) 
 			{
-				return (m_texture2DArray[(int)m_State].GetPixel (x,y) == Color.black) ? OnBridgeState.Bri_OnTrueBridge : OnBridgeState.Bri_OnCloneBridge;
+				return (m_texture2DArray[(int)m_State].GetPixel (x,y) == Color.black) ? OnBridgeState.Bri_OnSafe : OnBridgeState.Bri_OnNoSafe;
 			}
 		}
 		return OnBridgeState.Bri_NotOn;

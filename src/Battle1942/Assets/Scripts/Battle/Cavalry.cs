@@ -35,7 +35,7 @@ public class Cavalry : Regiment {
 
 		//Create the collection of units
 		PackedSprite cavPrefab;
-		if (As == ARMY_SIDE.ARMY_NORTH) {
+		if (As == ARMY_SIDE.AS_North) {
 			cavPrefab = hreAssetHolder.NorthCavPrefab;
 		} else {
 			cavPrefab = hreAssetHolder.SouthCavPrefab;

@@ -69,7 +69,7 @@ public class BattleField
         {
             for(int i=0;i<m_ASpriteArray.Length;)
             {
-                if(m_ASpriteArray[i].UpdateAnim()==false)
+                if(m_ASpriteArray[i].UpdateAnim()==AnimReturn.Anim_End)
                 {
                   
                   if(i!=(m_ASpriteArray.Length-1))
