@@ -20,6 +20,8 @@ public static partial class Scenes
 		UnityEngine.Engine.RegisterScene("Options", Options);
 		UnityEngine.Engine.RegisterScene("Loading", Loading);
 		UnityEngine.Engine.RegisterScene("Success", Success);
+		UnityEngine.Engine.RegisterScene("Battle", BattleScene);
+		ShowParts["Battle"] = ShowBattle;
 	}
 
 	// The prefabs that scripts load by Resources path
@@ -36,6 +38,7 @@ public static partial class Scenes
 			holder.MapSfxArray = Array.ConvertAll(Enum.GetNames(typeof(MapAudio)), Clip);
 			Resources.RegisterPrefab("AssetHolder", holder.gameObject);
 			Resources.RegisterPrefab("GameConfig", new GameObject("GameConfig").AddComponent<GameConfig>().gameObject);
+			RegisterBattlePrefabs();
 		}
 	}
 
