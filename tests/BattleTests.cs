@@ -1,0 +1,176 @@
+using System;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests
+{
+	// The battlefield point where the screen shows a regiment's first soldier ("North Cavalry: 3 soldiers, ... at (x, y)")
+	static Vector2 At(string screen, string regiment)
+	{
+		Match m = Regex.Match(screen, regiment + @": \d+ soldiers[^(\n]*at \((-?\d+), (-?\d+)\)");
+		Assert.True(m.Success, regiment + " is not on the battlefield:\n" + screen);
+		return new Vector2(float.Parse(m.Groups[1].Value), float.Parse(m.Groups[2].Value));
+	}
+
+	// What the screen shows of one side's army
+	static string Side(string screen, string side)
+	{
+		return Regex.Match(screen, "  " + side + @" \(.*\n(    .*\n)*").Value;
+	}
+
+	static int Soldiers(string screen, string regiment)
+	{
+		Match m = Regex.Match(screen, regiment + @": (\d+) soldiers");
+		return m.Success ? int.Parse(m.Groups[1].Value) : 0;
+	}
+
+	// A tap at a battlefield point (the camera looks at the middle of the 1024x768 screen)
+	static string Tap(Vector2 v)
+	{
+		return string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", v.x + 512f, v.y + 384f);
+	}
+
+	// Runs the battle a quarter of a second at a time until the screen has shown each pattern (at most some seconds)
+	static string WaitFor(Game game, float fSeconds, params string[] patterns)
+	{
+		bool[] seen = new bool[patterns.Length];
+		string screen = game.Show();
+		for (float t = 0f; ; t += 0.25f)
+		{
+			for (int i = 0; i < patterns.Length; i++) seen[i] |= Regex.IsMatch(screen, patterns[i]);
+			if (Array.TrueForAll(seen, b => b) || t >= fSeconds) break;
+			game.Run("wait 0.25");
+			screen = game.Show();
+		}
+		for (int i = 0; i < patterns.Length; i++) Assert.True(seen[i], patterns[i] + " not seen, last screen:\n" + screen);
+		return screen;
+	}
+
+	// The game context as the map leaves it when the North's army attacks the South's on a state
+	// (MapSpec.LaunchBattle, its battlefield drawn by ComputeBattleMapId), help off
+	static void LaunchFromMap(int nBattleMapId, int[] north, int[] south)
+	{
+		GameSingleton gs = GameSingleton.Instance;
+		MapInfo map = gs.GetMapInfo();
+		map.ArmyArray = new ArmyInfo[0];
+		map.AddArmy(7, ARMY_SIDE.AS_South);
+		map.AddArmy(7, ARMY_SIDE.AS_North);
+		map.nShowHelpMask = 0;
+		int[][] counts = { south, north };
+		for (int i = 0; i < 2; i++)
+		{
+			map.ArmyArray[i].nInf = counts[i][0];
+			map.ArmyArray[i].nCav = counts[i][1];
+			map.ArmyArray[i].nArt = counts[i][2];
+		}
+		GameContext ctx = gs.gameContext;
+		ctx.BattleMapId = nBattleMapId;
+		ctx.m_BattleInfo.nArmyIdAtt = 1;
+		ctx.m_BattleInfo.nMapId = 7;
+		ctx.m_BattleInfo.nMapIdFrom = 6;
+		ctx.m_BattleInfo.nArmyIdDef = map.GetOtherArmyOnMapId(7, 1);
+		ctx.m_BattleInfo.AttackerSide = ARMY_SIDE.AS_North;
+		ctx.m_BattleInfo.bIsFortAttackNext = false;
+		ctx.m_FromScene = SceneFrom.From_Map;
+		ctx.m_bIsDebugLaunch = false;
+	}
+
+	static void Set(ARMY_SIDE side, GameDifficulty difficulty)
+	{
+		GameSingleton.Instance.GetMapInfo().SetDifficulty(side, difficulty);
+	}
+
+	// Job 1, loaded directly: the default armies of Battle.cs on Battle_20, behind the help at first
+	[Fact]
+	public void LoadedDirectlyTheDefaultArmiesDeployOnThePlainAfterTheHelp()
+	{
+		using (Game game = new Game())
+		{
+			game.Run("load Battle", "wait 0.2");
+			string screen = game.Show();
+			Assert.Contains("HelpText1 \"Destroy the enemy army or make it retreat.\"", screen);
+			Assert.Contains("Battlefield BKG_Battle_20\n", screen);
+			Assert.Contains("North (player): BattleControllerTouchPad", screen);
+			Assert.Contains("South (computer, GDiff_Medium): BattleControllerIA", screen);
+			foreach (string side in new string[] { "North ", "South " })
+			{
+				Assert.Equal(6, Soldiers(screen, side + "Infantry"));
+				Assert.Equal(3, Soldiers(screen, side + "Cavalry"));
+				Assert.Equal(2, Soldiers(screen, side + "Artillery"));
+			}
+			game.Run("wait 2");
+			Assert.Equal(At(screen, "South Cavalry"), At(game.Show(), "South Cavalry"));
+			game.Run("click HelpOkButton", "wait 5");
+			screen = game.Show();
+			Assert.DoesNotContain("HelpText", screen);
+			Assert.DoesNotContain("Intro", screen);
+			Assert.InRange(At(screen, "North Artillery").x, -410f, -390f);
+		}
+	}
+
+	// Job 1, launched from the map: the campaign's armies (a regiment a type, the rest in reserve) on the
+	// battlefield the map drew, no help when it is off; a regiment lost in the river comes back from the reserve
+	[Fact]
+	public void FromTheMapTheCampaignArmiesDeployWithTheirReserveOnTheDrawnField()
+	{
+		using (Game game = new Game())
+		{
+			LaunchFromMap(3, new int[] { 8, 5, 0 }, new int[] { 2, 0, 1 });
+			game.Run("load Battle", "wait 0.2");
+			string screen = game.Show();
+			Assert.DoesNotContain("HelpText", screen);
+			Assert.Contains("Battlefield BKG_Battle_30, a river", screen);
+			Assert.Contains("Bridge 0 at y 150: standing", screen);
+			Assert.Contains("Bridge 1 at y -150: standing", screen);
+			Assert.Contains("North (player): BattleControllerTouchPad, reserve 2 infantry, 2 cavalry, 0 artillery", screen);
+			Assert.Equal(new int[] { 6, 3, 0, 2, 0, 1 }, new int[] { Soldiers(screen, "North Infantry"), Soldiers(screen, "North Cavalry"),
+				Soldiers(screen, "North Artillery"), Soldiers(screen, "South Infantry"), Soldiers(screen, "South Cavalry"), Soldiers(screen, "South Artillery") });
+
+			game.Run("wait 2.5");
+			game.Run(Tap(At(game.Show(), "North Cavalry")), Tap(new Vector2(-100f, 0f)));
+			screen = WaitFor(game, 8f, "North Cavalry: 2 soldiers[^\n]*Intro");
+			Assert.Contains("reserve 2 infantry, 0 cavalry, 0 artillery", screen);
+		}
+	}
+
+	// Job 2: the player's side by touch. The infantry (selected first) sent against the enemy's walks up and fires;
+	// in a second battle it moves aside, the artillery sent against the enemy charges its gauge and fires (its
+	// cannonballs with the campaign's shop bonus), the cavalry is selected, reformed and moved (it charges).
+	// Each tap lands where no other regiment stands.
+	[Fact]
+	public void ThePlayerSelectsReformsMovesAndSendsRegimentsIntoTheFight()
+	{
+		using (Game game = new Game())
+		{
+			LaunchFromMap(2, new int[] { 12, 3, 4 }, new int[] { 18, 0, 0 });
+			GameSingleton.Instance.AddBonus(ARMY_SIDE.AS_North, ShopItemList.SI_CannonAmmunition, 1);
+			game.Run("load Battle", "wait 4.8");
+			string screen = game.Show();
+			Assert.Matches("North Infantry: 6 soldiers, [^\n]*selected", screen);
+			Vector2 inf = At(screen, "North Infantry");
+			game.Run(Tap(At(screen, "South Infantry")), "wait 1");
+			Assert.True(At(game.Show(), "North Infantry").x > inf.x + 20f);
+			WaitFor(game, 15f, "NorthInf\\(Clone\\) anim (Fire|RunFight)");
+
+			game.Run("load Battle", "wait 3.4");
+			inf = At(game.Show(), "North Infantry");
+			game.Run(Tap(inf + new Vector2(150f, 0f)), "wait 1.4");
+			screen = game.Show();
+			Assert.True(At(screen, "North Infantry").x > inf.x + 40f);
+			Assert.Contains("Cannonballs: 6", Side(screen, "North"));
+			game.Run(Tap(At(screen, "North Artillery")), Tap(At(screen, "South Infantry")));
+			Assert.Matches("North Artillery: 2 soldiers, [^\n]*selected", game.Show());
+			Vector2 cav = At(screen, "North Cavalry") - new Vector2(15f, 0f);
+			game.Run(Tap(cav));
+			Assert.Matches("North Cavalry: 3 soldiers, formation 0, [^\n]*selected", game.Show());
+			game.Run(Tap(cav), Tap(cav));
+			Assert.Contains("North Cavalry: 3 soldiers, formation 1", game.Show());
+			game.Run(Tap(cav + new Vector2(100f, 0f)), "wait 1");
+			Assert.Matches("North Cavalry: [^\n]*, Charge, selected", game.Show());
+			Assert.True(At(game.Show(), "North Cavalry").x > cav.x + 50f);
+			WaitFor(game, 20f, "cannon gauge \\d+%\n    Cannonballs: 6\n  South", "Cannonballs: 5\n  South");
+		}
+	}
+}
