@@ -26,6 +26,8 @@ public static partial class Scenes
 		UnityEngine.Engine.RegisterScene("FortCapture", FortCapture);
 		ShowParts["FortCapture"] = ShowFort;
 		UnityEngine.Engine.RegisterScene("TrainAttack", TrainAttack);
+		UnityEngine.Engine.RegisterScene("Battle", BattleScene);
+		ShowParts["Battle"] = ShowBattle;
 	}
 
 	// The prefabs that scripts load by Resources path
@@ -48,6 +50,7 @@ public static partial class Scenes
 			MapPrefabs();
 			EndPrefabs();
 			RegisterFortPrefabs();
+			RegisterBattlePrefabs();
 		}
 	}
 

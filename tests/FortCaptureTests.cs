@@ -227,7 +227,7 @@ public class FortCaptureTests
 			game.Run("click PauseButton", "click QUIT");
 			Assert.Contains("GS_STARTING", Line(game, "Fort:"));
 			game.Run("click MODE BATTLE");
-			Assert.Contains("Level 'Battle' couldn't be loaded", game.Log);
+			Assert.Equal("Battle", game.Scene);
 		}
 	}
 

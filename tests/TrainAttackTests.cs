@@ -202,7 +202,7 @@ public class TrainAttackTests
 			Assert.Contains("Attacker North (computer), defender South (player)", game.Show());
 			Assert.DoesNotContain("JumpOut", game.Show());
 			bool bShot = false, bAvoided = false;
-			for (float fEnd = Time.time + 12f; Time.time < fEnd && !(bShot && bAvoided); game.Run("wait 0.1"))
+			for (float fEnd = Time.time + 24f; Time.time < fEnd && !(bShot && bAvoided); game.Run("wait 0.1"))
 			{
 				GameObject arrow = GameObject.Find("Arrow(Clone)");
 				if (arrow != null && !bShot && !game.Show().Contains("Defender at a window: Jump"))
@@ -213,6 +213,8 @@ public class TrainAttackTests
 				}
 				bShot |= game.Show().Contains("ShootEffect anim");
 				bAvoided |= game.Show().Contains("Rider Jump") || game.Show().Contains("Rider Crouch");
+				// A rider fallen into a crack before he met anything else: the player starts the ride again
+				if (game.Show().Contains("GUI Button: RESTART")) game.Run("click RESTART", "wait 1");
 			}
 			Assert.True(bShot && bAvoided, bShot + " " + bAvoided);
 
@@ -345,7 +347,7 @@ public class TrainAttackTests
 			game.Run("click PauseButton", "click QUIT");
 			Assert.Contains("GUI Button: COMMENCER", game.Show());
 			game.Run("click MODE BATTLE");
-			Assert.Contains("Level 'Battle' couldn't be loaded", game.Log);
+			Assert.Equal("Battle", game.Scene);
 		}
 	}
 }
