@@ -192,6 +192,20 @@ public class MapTests
 			Assert.Equal(15, context.m_FortInfo.nMapIdFrom);
 			Assert.Equal(ARMY_SIDE.AS_North, context.m_FortInfo.AttackerSide);
 		}
+		using (Game game = new Game())
+		{
+			game.ContinueWar(1861, NextToTheSouth);
+			ToArmySelection(game);
+			game.Run("tap 448 384", "wait 0.4", "tap 448 264");
+			Expect(game, "Sce_BattleNVsS(Clone)", 1f);
+			Expect(game, "TransitionText \"The Northerners attack a Southern army!\"", 3f);
+			Expect(game, "Scene: Battle", 4f);
+			GameContext context = GameSingleton.Instance.gameContext;
+			Assert.Equal(17, context.m_BattleInfo.nMapId);
+			Assert.Equal(12, context.m_BattleInfo.nMapIdFrom);
+			Assert.Equal(0, context.m_BattleInfo.nArmyIdAtt);
+			Assert.Equal(4, context.m_BattleInfo.nArmyIdDef);
+		}
 	}
 
 	// The map as a fight leaves it: the attacker moved in (1861, NextToTheSouth), the result in the game context
@@ -596,6 +610,7 @@ public class MapTests
 	[Theory]
 	[InlineData("QuickFortButton", "FortCapture")]
 	[InlineData("QuickTrainButton", "TrainAttack")]
+	[InlineData("QuickBattleButton", "Battle")]
 	public void ThePauseMenusQuickFightsStartThoseFights(string sButton, string sScene)
 	{
 		using (Game game = new Game())
@@ -605,7 +620,8 @@ public class MapTests
 			game.Run("click MenuButton", "click " + sButton);
 			Expect(game, "Scene: " + sScene, 10f);
 			// The side whose turn it is attacks
-			Assert.Equal(ARMY_SIDE.AS_North, sScene == "FortCapture" ? GameSingleton.Instance.gameContext.m_FortInfo.AttackerSide : GameSingleton.Instance.gameContext.m_TrainInfo.AttackerSide);
+			GameContext context = GameSingleton.Instance.gameContext;
+			Assert.Equal(ARMY_SIDE.AS_North, sScene == "FortCapture" ? context.m_FortInfo.AttackerSide : sScene == "Battle" ? context.m_BattleInfo.AttackerSide : context.m_TrainInfo.AttackerSide);
 		}
 	}
 }
