@@ -32,6 +32,19 @@ public class BattleTests
 		return string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", v.x + 512f, v.y + 384f);
 	}
 
+	// Runs the battle half a second at a time until the screen shows what is awaited (at most some seconds)
+	static string WaitUntil(Game game, Func<string, bool> awaited, float fSeconds, string what)
+	{
+		string screen = game.Show();
+		for (float t = 0f; t < fSeconds && !awaited(screen); t += 0.5f)
+		{
+			game.Run("wait 0.5");
+			screen = game.Show();
+		}
+		Assert.True(awaited(screen), what + " not seen in:\n" + screen);
+		return screen;
+	}
+
 	// Runs the battle a quarter of a second at a time until the screen has shown each pattern (at most some seconds)
 	static string WaitFor(Game game, float fSeconds, params string[] patterns)
 	{
@@ -44,6 +57,7 @@ public class BattleTests
 			game.Run("wait 0.25");
 			screen = game.Show();
 		}
+		if (!Array.TrueForAll(seen, b => b)) System.IO.File.WriteAllText("/tmp/bt/fail-" + Guid.NewGuid().ToString("N") + ".txt", screen + "\n----\n" + game.Log);
 		for (int i = 0; i < patterns.Length; i++) Assert.True(seen[i], patterns[i] + " not seen, last screen:\n" + screen);
 		return screen;
 	}
@@ -170,7 +184,30 @@ public class BattleTests
 			game.Run(Tap(cav + new Vector2(100f, 0f)), "wait 1");
 			Assert.Matches("North Cavalry: [^\n]*, Charge, selected", game.Show());
 			Assert.True(At(game.Show(), "North Cavalry").x > cav.x + 50f);
-			WaitFor(game, 20f, "cannon gauge \\d+%\n    Cannonballs: 6\n  South", "Cannonballs: 5\n  South");
+			WaitFor(game, 20f, "cannon gauge \\d+%\n    Cannonballs: 6\n  South", "Cannonballs: 5\n  South", "Craters: [1-9]");
+		}
+	}
+
+	// Job 3: on the river field the enemy crosses by the bridge, and the artillery's cannonballs land on the bridge
+	// under him and damage or break it; the cavalry ridden into the water away from the bridge is lost
+	[Fact]
+	public void TheRiverIsCrossedByItsBridgeWhichCannonballsBreakAndTheWaterDrowns()
+	{
+		using (Game game = new Game())
+		{
+			LaunchFromMap(4, new int[] { 0, 0, 2 }, new int[] { 1, 0, 0 });
+			game.Run("load Battle", "wait 0.2", Tap(new Vector2(-400f, 150f)));
+			string screen = WaitFor(game, 30f, "South Infantry: 1 soldiers, [^\n]*at \\((2[0-4]\\d|1\\d\\d|\\d{1,2}|-\\d{1,2}), ");
+			Assert.InRange(At(screen, "South Infantry").y, 86f, 214f);
+			Assert.Contains("Bridge 0 at y 150: standing", screen);
+			game.Run(Tap(At(screen, "South Infantry")));
+			WaitFor(game, 10f, "Bridge 0 at y 150: (damaged|broken)");
+
+			LaunchFromMap(4, new int[] { 0, 3, 0 }, new int[] { 6, 0, 0 });
+			game.Run("load Battle", "wait 2.5");
+			Assert.Contains("North Cavalry: 3 soldiers", game.Show());
+			game.Run(Tap(new Vector2(-100f, -100f)));
+			WaitUntil(game, sc => !sc.Contains("North Cavalry"), 6f, "the cavalry lost in the water");
 		}
 	}
 }
