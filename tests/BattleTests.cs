@@ -62,17 +62,23 @@ public class BattleTests
 		return screen;
 	}
 
-	// The game context as the map leaves it when the North's army attacks the South's on a state
+	// The game context as the map leaves it when an army (the North's unless said) attacks the other on a state
 	// (MapSpec.LaunchBattle, its battlefield drawn by ComputeBattleMapId), help off
 	static void LaunchFromMap(int nBattleMapId, int[] north, int[] south)
+	{
+		LaunchFromMap(nBattleMapId, north, south, ARMY_SIDE.AS_North);
+	}
+
+	static void LaunchFromMap(int nBattleMapId, int[] north, int[] south, ARMY_SIDE attacker)
 	{
 		GameSingleton gs = GameSingleton.Instance;
 		MapInfo map = gs.GetMapInfo();
 		map.ArmyArray = new ArmyInfo[0];
-		map.AddArmy(7, ARMY_SIDE.AS_South);
-		map.AddArmy(7, ARMY_SIDE.AS_North);
+		ARMY_SIDE defender = attacker == ARMY_SIDE.AS_North ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
+		map.AddArmy(7, defender);
+		map.AddArmy(7, attacker);
 		map.nShowHelpMask = 0;
-		int[][] counts = { south, north };
+		int[][] counts = attacker == ARMY_SIDE.AS_North ? new int[][] { south, north } : new int[][] { north, south };
 		for (int i = 0; i < 2; i++)
 		{
 			map.ArmyArray[i].nInf = counts[i][0];
@@ -85,7 +91,7 @@ public class BattleTests
 		ctx.m_BattleInfo.nMapId = 7;
 		ctx.m_BattleInfo.nMapIdFrom = 6;
 		ctx.m_BattleInfo.nArmyIdDef = map.GetOtherArmyOnMapId(7, 1);
-		ctx.m_BattleInfo.AttackerSide = ARMY_SIDE.AS_North;
+		ctx.m_BattleInfo.AttackerSide = attacker;
 		ctx.m_BattleInfo.bIsFortAttackNext = false;
 		ctx.m_FromScene = SceneFrom.From_Map;
 		ctx.m_bIsDebugLaunch = false;
@@ -208,6 +214,81 @@ public class BattleTests
 			Assert.Contains("North Cavalry: 3 soldiers", game.Show());
 			game.Run(Tap(new Vector2(-100f, -100f)));
 			WaitUntil(game, sc => !sc.Contains("North Cavalry"), 6f, "the cavalry lost in the water");
+		}
+	}
+
+	// Job 4: the computer's side fights: at each strength it leads one regiment (easy), two (medium) or all
+	// three (hard): they move, charge or fire, and the player's soldiers fall
+	[Fact]
+	public void TheComputerLeadsOneTwoOrThreeRegimentsByItsStrengthAndFights()
+	{
+		foreach (GameDifficulty difficulty in new GameDifficulty[] { GameDifficulty.GDiff_Easy, GameDifficulty.GDiff_Medium, GameDifficulty.GDiff_Hard })
+		{
+			using (Game game = new Game())
+			{
+				Set(ARMY_SIDE.AS_South, difficulty);
+				game.Run("load Battle", "wait 0.2", "click HelpOkButton", "wait 8");
+				string south = Side(game.Show(), "South");
+				int nActing = Regex.Matches(south, "(Infantry|Cavalry)[^\n]*(Charge|Intro)").Count
+					+ (Regex.IsMatch(south, "Artillery[^\n]*Charge|cannon gauge|Cannonballs: [0-4]") ? 1 : 0);
+				Assert.True((int)difficulty + 1 == nActing, difficulty + ":\n" + south);
+				WaitUntil(game, sc => Soldiers(sc, "North Infantry") + Soldiers(sc, "North Cavalry") + Soldiers(sc, "North Artillery") < 11, 20f, "a North soldier down");
+			}
+		}
+	}
+
+	// Job 5: the pause shows the help with its quit button; continue resumes the battle. The retreat button sends
+	// the army off the field and the battle ends in its defeat: the result and the survivors are left in the game
+	// context for the map, and Map is loaded (a scene the start program lacks until the map's issue lands).
+	[Fact]
+	public void PauseThenRetreatEndsTheBattleWithItsResultLeftForTheMap()
+	{
+		using (Game game = new Game())
+		{
+			LaunchFromMap(2, new int[] { 6, 3, 2 }, new int[] { 6, 3, 2 }, ARMY_SIDE.AS_South);
+			Set(ARMY_SIDE.AS_South, GameDifficulty.GDiff_Hard);
+			game.Run("load Battle", "wait 5", "click PauseButton", "wait 0.1");
+			string screen = game.Show();
+			Assert.Contains("HelpText1 \"Destroy the enemy army or make it retreat.\"", screen);
+			Assert.Contains("HelpQuitButton [button] \"Quit\"", screen);
+			game.Run("wait 1");
+			Assert.Equal(Side(screen, "South"), Side(game.Show(), "South"));
+			game.Run("click HelpOkButton", "wait 1");
+			Assert.DoesNotContain("HelpText", game.Show());
+			Assert.NotEqual(Side(screen, "South"), Side(game.Show(), "South"));
+
+			game.Run("click Tact_RetreatButton", "wait 0.5");
+			Assert.Contains("BattleTransitionText \"The Northerners retreat!\"", game.Show());
+			Assert.Matches("North Infantry: [^\n]*Retire", game.Show());
+			screen = WaitFor(game, 15f, "InfoText \"Defeat! / Your army retreats.\"");
+			GameContext ctx = GameSingleton.Instance.gameContext;
+			ArmyInfo north = GameSingleton.Instance.GetMapInfo().ArmyArray[ctx.m_BattleInfo.nArmyIdDef];
+			Assert.Equal(BattleResult.BR_Def_Retreat, ctx.m_BattleInfo.Br);
+			Assert.Equal(new int[] { Soldiers(screen, "North Infantry"), Soldiers(screen, "North Cavalry"), Soldiers(screen, "North Artillery") },
+				new int[] { north.nInf, north.nCav, north.nArt });
+			Assert.True(north.nInf + north.nCav + north.nArt > 0);
+
+			game.Run("click InfoOkButton");
+			Assert.Equal(SceneFrom.From_Battle, ctx.m_FromScene);
+			Assert.Contains("Level 'Map' couldn't be loaded", game.Log);
+		}
+	}
+
+	// Quitting from the pause loses the battle; a battle launched for debugging leaves the campaign's armies alone
+	[Fact]
+	public void QuitFromThePauseLosesAndADebugLaunchLeavesTheCampaignArmiesAlone()
+	{
+		using (Game game = new Game())
+		{
+			LaunchFromMap(2, new int[] { 12, 5, 4 }, new int[] { 12, 5, 4 });
+			GameSingleton.Instance.gameContext.m_bIsDebugLaunch = true;
+			game.Run("load Battle", "wait 5", "click PauseButton", "wait 0.1", "click HelpQuitButton");
+			Assert.Contains("North (player): BattleControllerTouchPad, reserve 0 infantry, 0 cavalry, 0 artillery", WaitFor(game, 3f, "InfoText \"Defeat! / Your army retreats.\""));
+			Assert.Equal(BattleResult.BR_Att_Retreat, GameSingleton.Instance.gameContext.m_BattleInfo.Br);
+			game.Run("click InfoOkButton");
+			Assert.Contains("Level 'Map' couldn't be loaded", game.Log);
+			foreach (ArmyInfo army in GameSingleton.Instance.GetMapInfo().ArmyArray)
+				Assert.Equal(new int[] { 12, 5, 4 }, new int[] { army.nInf, army.nCav, army.nArt });
 		}
 	}
 }
