@@ -140,7 +140,7 @@ public static partial class Scenes
 		GameConfig config = (GameConfig)Resources.Load("GameConfig", typeof(GameConfig));
 		config.UnitInfoArray[0] = Unit(1.5f, 320f, 60f, new Vector2(12f, 8f), 640f, -1);
 		config.UnitInfoArray[1] = Unit(0.8f, 40f, 100f, new Vector2(20f, 0f), 10f, -1);
-		config.UnitInfoArray[2] = Unit(1.0f, 800f, 40f, new Vector2(24f, 6f), 400f, 5);
+		config.UnitInfoArray[2] = Unit(1.0f, 800f, 50f, new Vector2(24f, 6f), 400f, 5);
 	}
 
 	static UnitInfo Unit(float fRate, float fRange, float fSpeed, Vector2 vOffset, float fShotSpeed, int nAmmunition)

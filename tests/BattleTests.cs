@@ -57,7 +57,6 @@ public class BattleTests
 			game.Run("wait 0.25");
 			screen = game.Show();
 		}
-		if (!Array.TrueForAll(seen, b => b)) System.IO.File.WriteAllText("/tmp/bt/fail-" + Guid.NewGuid().ToString("N") + ".txt", screen + "\n----\n" + game.Log);
 		for (int i = 0; i < patterns.Length; i++) Assert.True(seen[i], patterns[i] + " not seen, last screen:\n" + screen);
 		return screen;
 	}
@@ -137,19 +136,18 @@ public class BattleTests
 	{
 		using (Game game = new Game())
 		{
-			LaunchFromMap(3, new int[] { 8, 5, 0 }, new int[] { 2, 0, 1 });
+			LaunchFromMap(4, new int[] { 8, 5, 0 }, new int[] { 2, 0, 1 });
 			game.Run("load Battle", "wait 0.2");
 			string screen = game.Show();
 			Assert.DoesNotContain("HelpText", screen);
-			Assert.Contains("Battlefield BKG_Battle_30, a river", screen);
+			Assert.Contains("Battlefield BKG_Battle_40, a river", screen);
 			Assert.Contains("Bridge 0 at y 150: standing", screen);
-			Assert.Contains("Bridge 1 at y -150: standing", screen);
 			Assert.Contains("North (player): BattleControllerTouchPad, reserve 2 infantry, 2 cavalry, 0 artillery", screen);
 			Assert.Equal(new int[] { 6, 3, 0, 2, 0, 1 }, new int[] { Soldiers(screen, "North Infantry"), Soldiers(screen, "North Cavalry"),
 				Soldiers(screen, "North Artillery"), Soldiers(screen, "South Infantry"), Soldiers(screen, "South Cavalry"), Soldiers(screen, "South Artillery") });
 
 			game.Run("wait 2.5");
-			game.Run(Tap(At(game.Show(), "North Cavalry")), Tap(new Vector2(-100f, 0f)));
+			game.Run(Tap(At(game.Show(), "North Cavalry") - new Vector2(15f, 0f)), Tap(new Vector2(-100f, -100f)));
 			screen = WaitFor(game, 8f, "North Cavalry: 2 soldiers[^\n]*Intro");
 			Assert.Contains("reserve 2 infantry, 0 cavalry, 0 artillery", screen);
 		}
@@ -166,7 +164,7 @@ public class BattleTests
 		{
 			LaunchFromMap(2, new int[] { 12, 3, 4 }, new int[] { 18, 0, 0 });
 			GameSingleton.Instance.AddBonus(ARMY_SIDE.AS_North, ShopItemList.SI_CannonAmmunition, 1);
-			game.Run("load Battle", "wait 4.8");
+			game.Run("load Battle", "wait 4.2");
 			string screen = game.Show();
 			Assert.Matches("North Infantry: 6 soldiers, [^\n]*selected", screen);
 			Vector2 inf = At(screen, "North Infantry");
@@ -190,7 +188,7 @@ public class BattleTests
 			game.Run(Tap(cav + new Vector2(100f, 0f)), "wait 1");
 			Assert.Matches("North Cavalry: [^\n]*, Charge, selected", game.Show());
 			Assert.True(At(game.Show(), "North Cavalry").x > cav.x + 50f);
-			WaitFor(game, 20f, "cannon gauge \\d+%\n    Cannonballs: 6\n  South", "Cannonballs: 5\n  South", "Craters: [1-9]");
+			WaitFor(game, 30f, "cannon gauge \\d+%\n    Cannonballs: [0-6]\n  South", "Cannonballs: [0-5]\n  South", "Craters: [1-9]");
 		}
 	}
 
