@@ -289,4 +289,76 @@ public class BattleTests
 				Assert.Equal(new int[] { 12, 5, 4 }, new int[] { army.nInf, army.nCav, army.nArt });
 		}
 	}
+
+	// A shot of the battle's own kinds, put in flight for the field to resolve
+	static BattleShot Shoot(Vector2 at, bool bCannonball, float fSpeed, float fDuration)
+	{
+		BattleAssetHolder assets = BattleSingleton.Instance.AssetHolder;
+		BattleShot shot = new BattleShot(bCannonball ? assets.BattleCannonBall : assets.BattleBullet, at, new Vector3(1f, 0f, 0f), fSpeed, fDuration,
+			bCannonball ? ARMY_SIDE.AS_Neutral : ARMY_SIDE.AS_North, bCannonball ? ShotDamageType.Damage_End : ShotDamageType.Damage_Continue, 1f);
+		ShotContainer.Instance.AddShot(shot);
+		return shot;
+	}
+
+	// Where cannonballs land: a prop is hit (no crater), open ground gets a crater, the water and a sturdy
+	// bridge none, a wooden bridge is damaged then broken; a prop stops a bullet sooner or later
+	[Fact]
+	public void CannonballsCraterTheGroundHitPropsAndBreakWoodenBridgesAndPropsStopBullets()
+	{
+		using (Game game = new Game())
+		{
+			LaunchFromMap(0, new int[] { 6, 0, 0 }, new int[] { 6, 0, 0 });
+			game.Run("load Battle", "wait 0.5");
+			Assert.DoesNotContain("Tree(Clone) anim Hit", game.Show());
+			Shoot(new Vector2(-150f, 190f), true, 0f, 0.05f);
+			Shoot(new Vector2(0f, -300f), true, 0f, 0.05f);
+			game.Run("wait 0.2");
+			Assert.Contains("Tree(Clone) anim Hit", game.Show());
+			Assert.Contains("Craters: 1\n", game.Show());
+			BattleShot bullet = Shoot(new Vector2(170f, -200f), false, 0f, 100f);
+			for (int i = 0; i < 30 && !bullet.m_bIsEnded; i++) game.Run("wait 0.5");
+			Assert.True(bullet.m_bIsEnded);
+
+			LaunchFromMap(3, new int[] { 6, 0, 0 }, new int[] { 6, 0, 0 });
+			game.Run("load Battle", "wait 0.5");
+			Assert.Contains("Shots in flight: 0 bullets, 0 cannonballs", game.Show());
+			Shoot(new Vector2(0f, 0f), true, 0f, 0.05f);
+			Shoot(new Vector2(0f, -150f), true, 0f, 0.05f);
+			Shoot(new Vector2(0f, 150f), true, 0f, 0.05f);
+			game.Run("wait 0.2");
+			string screen = game.Show();
+			Assert.Contains("Craters: 0\n  Bridge 0 at y 150: damaged\n  Bridge 1 at y -150: standing", screen);
+			Shoot(new Vector2(0f, 150f), true, 0f, 0.05f);
+			game.Run("wait 0.2");
+			Assert.Contains("Bridge 0 at y 150: broken", game.Show());
+		}
+	}
+
+	// A pause holds the shots in flight: afterwards a cannonball goes on from where it was
+	[Fact]
+	public void ACannonballInFlightGoesOnFromWhereThePauseStoppedIt()
+	{
+		using (Game game = new Game())
+		{
+			LaunchFromMap(2, new int[] { 6, 0, 0 }, new int[] { 6, 0, 0 });
+			game.Run("load Battle", "wait 0.5");
+			BattleShot ball = Shoot(new Vector2(-300f, 0f), true, 200f, 2f);
+			game.Run("wait 0.5", "click PauseButton", "wait 3", "click HelpOkButton", "wait 0.5");
+			Assert.False(ball.m_bIsEnded);
+			Assert.InRange(ball.m_Ps.transform.localPosition.x, -130f, -90f);
+		}
+	}
+
+	// A regiment sent through a prop walks round it (the rock at (-140, 160) on Battle_10 stops soldiers between
+	// y 116 and 188 from x -180 on; soldiers stand 20 above their feet, which go where the tap is)
+	[Fact]
+	public void ARegimentSentThroughAPropWalksRoundIt()
+	{
+		using (Game game = new Game())
+		{
+			LaunchFromMap(1, new int[] { 30, 0, 0 }, new int[] { 0, 0, 2 });
+			game.Run("load Battle", "wait 3.5", Tap(new Vector2(-300f, 132f)), "wait 3", Tap(new Vector2(0f, 132f)));
+			WaitFor(game, 20f, "North Infantry: [1-6] soldiers, [^\\n]*at \\((-[0-9]\\d?|-1[01]\\d|\\d+), 1[2-7]\\d\\)");
+		}
+	}
 }

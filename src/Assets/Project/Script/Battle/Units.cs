@@ -20,6 +20,7 @@ public class Units {
 	protected bool		m_bIsDead = false;
 	protected bool		m_bIsSelected = false;
 	protected bool		m_bIsTargetted = false;
+	protected int		m_nBlockMask = 0;		// The way round the prop that stops the soldier
 
 	public Units(PackedSprite prefab, GameObject root, BATTLE_SIDE Bs) {
 		m_unit = GameObject.Instantiate(prefab) as PackedSprite;
@@ -61,10 +62,15 @@ public class Units {
 
 		Vector2 vMove = new Vector2(rect.x - rStart.x, rect.y - rStart.y);
 		if(mapR == MapReactor.MapR_Block && nPropId != -1 && vMove.magnitude < fDelta / 2.0f) {
-			// Stopped against a prop: go round it (the mask: 1 toward -x, 2 toward +x, 4 up, 8 down)
-			int nMask = map.ComputeBlockMask(rect, vStep, nPropId);
-			vMove.x += ((nMask & 2) != 0 ? fDelta : 0) - ((nMask & 1) != 0 ? fDelta : 0);
-			vMove.y += ((nMask & 4) != 0 ? fDelta : 0) - ((nMask & 8) != 0 ? fDelta : 0);
+			// Stopped against a prop: go round it, the way the battlefield tells while blocked
+			// (the mask: 1 toward -x, 2 toward +x, 4 up, 8 down)
+			if(m_nBlockMask == 0) {
+				m_nBlockMask = map.ComputeBlockMask(rect, vStep, nPropId);
+			}
+			vMove.x += ((m_nBlockMask & 2) != 0 ? fDelta : 0) - ((m_nBlockMask & 1) != 0 ? fDelta : 0);
+			vMove.y += ((m_nBlockMask & 4) != 0 ? fDelta : 0) - ((m_nBlockMask & 8) != 0 ? fDelta : 0);
+		} else {
+			m_nBlockMask = 0;
 		}
 
 		bool bMoved = vMove.magnitude > 0.01f;
