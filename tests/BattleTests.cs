@@ -192,20 +192,20 @@ public class BattleTests
 		}
 	}
 
-	// Job 3: on the river field the enemy crosses by the bridge, and the artillery's cannonballs land on the bridge
-	// under him and damage or break it; the cavalry ridden into the water away from the bridge is lost
+	// Job 3: on the river field the enemy crosses by the bridge; the artillery, waiting in the bridge's row, breaks
+	// the bridge under him and he is lost; the cavalry ridden into the water away from the bridge is lost too
 	[Fact]
 	public void TheRiverIsCrossedByItsBridgeWhichCannonballsBreakAndTheWaterDrowns()
 	{
 		using (Game game = new Game())
 		{
 			LaunchFromMap(4, new int[] { 0, 0, 2 }, new int[] { 1, 0, 0 });
-			game.Run("load Battle", "wait 0.2", Tap(new Vector2(-400f, 150f)));
+			game.Run("load Battle", "wait 0.5", Tap(new Vector2(-400f, 150f)));
 			string screen = WaitFor(game, 30f, "South Infantry: 1 soldiers, [^\n]*at \\((2[0-4]\\d|1\\d\\d|\\d{1,2}|-\\d{1,2}), ");
 			Assert.InRange(At(screen, "South Infantry").y, 86f, 214f);
 			Assert.Contains("Bridge 0 at y 150: standing", screen);
 			game.Run(Tap(At(screen, "South Infantry")));
-			WaitFor(game, 10f, "Bridge 0 at y 150: (damaged|broken)");
+			Assert.DoesNotContain("South Infantry", WaitFor(game, 10f, "Bridge 0 at y 150: broken", "InfoText \"Victory! / The enemy army is destroyed.\""));
 
 			LaunchFromMap(4, new int[] { 0, 3, 0 }, new int[] { 6, 0, 0 });
 			game.Run("load Battle", "wait 2.5");
