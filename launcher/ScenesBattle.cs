@@ -34,7 +34,7 @@ public static partial class Scenes
 		GameObject hud = Obj(name, parent, x, 350f);
 		HudInfos infos = new HudInfos();
 		infos.RegIcon = Sprite<PackedSprite>(name + "RegIcon", hud, 0f, 0f);
-		infos.RegIcon.textureAnimations = Anims("Infantry", "Cavalry", "Artillery");
+		infos.RegIcon.textureAnimations = BattleAnims("Infantry", "Cavalry", "Artillery");
 		infos.CanonJaugeObject = Obj(name + "CannonGauge", hud, 60f, 0f);
 		infos.CanonJaugeSprite = Sprite<PackedSprite>(name + "CannonGaugeBar", infos.CanonJaugeObject, 0f, 0f);
 		infos.CanonJaugeSprite.SetSize(233f, 16f);
@@ -43,7 +43,7 @@ public static partial class Scenes
 		return infos;
 	}
 
-	static TextureAnim[] Anims(params string[] names)
+	static TextureAnim[] BattleAnims(params string[] names)
 	{
 		return Array.ConvertAll(names, n => new TextureAnim(n, 4, 10f, 0));
 	}
@@ -52,13 +52,13 @@ public static partial class Scenes
 	{
 		PackedSprite ps = Sprite<PackedSprite>(name, null, 0f, 0f);
 		ps.SetSize(w, h);
-		ps.textureAnimations = Anims(anims);
+		ps.textureAnimations = BattleAnims(anims);
 		return ps;
 	}
 
 	// A soldier: one animation per UNIT_ANIM; standing and walking loop; the cannon's shot
 	// leaves at the fifth frame of its fire (Artillery.OnArtAnimEvent)
-	static PackedSprite UnitPrefab(string name, float w, float h)
+	static PackedSprite BattleUnitPrefab(string name, float w, float h)
 	{
 		string[] names = Enum.GetNames(typeof(UNIT_ANIM));
 		PackedSprite ps = BattleSprite(name, w, h, Array.ConvertAll(names, n => n.Replace("Anim_", "")));
@@ -71,7 +71,7 @@ public static partial class Scenes
 	}
 
 	// A prop: intact, then hit by a cannonball; its box stops soldiers and bullets
-	static PackedSprite PropPrefab(string name, float w, float h, float boxW, float boxH)
+	static PackedSprite BattlePropPrefab(string name, float w, float h, float boxW, float boxH)
 	{
 		PackedSprite ps = BattleSprite(name, w, h, "Intact", "Hit");
 		BoxCollider box = ps.gameObject.AddComponent<BoxCollider>();
@@ -81,7 +81,7 @@ public static partial class Scenes
 	}
 
 	// A mask as plain as the code can test: one colour (black: the water, or a bridge's deck)
-	static Texture2D Mask(int w, int h, Color colour)
+	static Texture2D BattleMask(int w, int h, Color colour)
 	{
 		Texture2D mask = new Texture2D(w, h);
 		mask.blankColor = colour;
@@ -90,23 +90,23 @@ public static partial class Scenes
 
 	// A bridge across the river at a height: its deck (black in the masks of the normal and damaged
 	// states, none once broken) and its two gates on the banks
-	static Bridge BridgePrefab(string name, float y, bool bBreakable)
+	static Bridge BattleBridgePrefab(string name, float y, bool bBreakable)
 	{
 		PackedSprite ps = BattleSprite(name, 640f, 128f, "Normal", "Damaged", "Broken");
 		ps.transform.localPosition = new Vector3(0f, y, 0f);
 		Bridge bridge = ps.gameObject.AddComponent<Bridge>();
 		bridge.m_Ps = ps;
 		bridge.m_bIsBreakable = bBreakable;
-		bridge.m_texture2DArray = new Texture2D[] { Mask(640, 128, Color.black), Mask(640, 128, Color.black), Mask(640, 128, Color.white) };
+		bridge.m_texture2DArray = new Texture2D[] { BattleMask(640, 128, Color.black), BattleMask(640, 128, Color.black), BattleMask(640, 128, Color.white) };
 		foreach (string gate in new string[] { "LeftGate", "RightGate" })
 			Obj(gate, ps.gameObject, gate == "LeftGate" ? -300f : 300f, 0f).AddComponent<SphereCollider>().radius = 24f;
 		return bridge;
 	}
 
-	static PackedSprite RiverPrefab(string name)
+	static PackedSprite BattleRiverPrefab(string name)
 	{
 		PackedSprite ps = BattleSprite(name, 512f, 768f, "Flow");
-		ps.gameObject.AddComponent<River>().m_Mask = Mask(512, 768, Color.black);
+		ps.gameObject.AddComponent<River>().m_Mask = BattleMask(512, 768, Color.black);
 		return ps;
 	}
 
@@ -114,12 +114,12 @@ public static partial class Scenes
 	static void RegisterBattlePrefabs()
 	{
 		BattleAssetHolder holder = new GameObject("BattleAssetHolder").AddComponent<BattleAssetHolder>();
-		holder.NorthInfPrefab = UnitPrefab("NorthInf", 24f, 40f);
-		holder.SouthInfPrefab = UnitPrefab("SouthInf", 24f, 40f);
-		holder.NorthCavPrefab = UnitPrefab("NorthCav", 40f, 40f);
-		holder.SouthCavPrefab = UnitPrefab("SouthCav", 40f, 40f);
-		holder.NorthArtPrefab = UnitPrefab("NorthArt", 48f, 32f);
-		holder.SouthArtPrefab = UnitPrefab("SouthArt", 48f, 32f);
+		holder.NorthInfPrefab = BattleUnitPrefab("NorthInf", 24f, 40f);
+		holder.SouthInfPrefab = BattleUnitPrefab("SouthInf", 24f, 40f);
+		holder.NorthCavPrefab = BattleUnitPrefab("NorthCav", 40f, 40f);
+		holder.SouthCavPrefab = BattleUnitPrefab("SouthCav", 40f, 40f);
+		holder.NorthArtPrefab = BattleUnitPrefab("NorthArt", 48f, 32f);
+		holder.SouthArtPrefab = BattleUnitPrefab("SouthArt", 48f, 32f);
 		holder.BattleBullet = BattleSprite("Bullet", 8f, 4f, "Fly");
 		holder.BattleCannonBall = BattleSprite("CannonBall", 16f, 16f, "Fly");
 		holder.BattleCannonBallImpact = BattleSprite("CannonBallImpact", 24f, 24f, "Aim");
@@ -128,9 +128,9 @@ public static partial class Scenes
 		holder.BattlePosition = BattleSprite("Position", 32f, 32f, "Position", "Target");
 		holder.BattleSfxArray = Array.ConvertAll(Enum.GetNames(typeof(BattleSound)), Clip);
 		holder.BattleAmbArray = Array.ConvertAll(new string[] { "BattleAmbRiver", "BattleAmbCanyon", "BattleAmbHills", "BattleAmbPlain" }, Clip);
-		holder.RiverPrefabArray = new PackedSprite[] { RiverPrefab("River"), RiverPrefab("Torrent") };
-		holder.BridgePrefabArray = new Bridge[] { BridgePrefab("WoodBridge", 150f, true), BridgePrefab("StoneBridge", -150f, false) };
-		holder.BattlePropsArray = new PackedSprite[] { PropPrefab("Tree", 48f, 64f, 24f, 24f), PropPrefab("Rock", 64f, 48f, 56f, 32f), PropPrefab("Farm", 96f, 80f, 88f, 48f) };
+		holder.RiverPrefabArray = new PackedSprite[] { BattleRiverPrefab("River"), BattleRiverPrefab("Torrent") };
+		holder.BridgePrefabArray = new Bridge[] { BattleBridgePrefab("WoodBridge", 150f, true), BattleBridgePrefab("StoneBridge", -150f, false) };
+		holder.BattlePropsArray = new PackedSprite[] { BattlePropPrefab("Tree", 48f, 64f, 24f, 24f), BattlePropPrefab("Rock", 64f, 48f, 56f, 32f), BattlePropPrefab("Farm", 96f, 80f, 88f, 48f) };
 		TransitionPopup transition = Obj("BattleTransition", null, 0f, 200f).AddComponent<TransitionPopup>();
 		transition.m_InfoText = Text("BattleTransitionText", transition.gameObject, 0f, 0f, "");
 		holder.TransitionPopupPrefab = transition;
@@ -138,12 +138,12 @@ public static partial class Scenes
 
 		// Infantry, cavalry, artillery: fire rate (s), range, speed, damage, shot offsets, shot speed, ammunition
 		GameConfig config = (GameConfig)Resources.Load("GameConfig", typeof(GameConfig));
-		config.UnitInfoArray[0] = Unit(1.5f, 320f, 60f, new Vector2(12f, 8f), 640f, -1);
-		config.UnitInfoArray[1] = Unit(0.8f, 40f, 100f, new Vector2(20f, 0f), 10f, -1);
-		config.UnitInfoArray[2] = Unit(1.0f, 800f, 50f, new Vector2(24f, 6f), 400f, 5);
+		config.UnitInfoArray[0] = BattleUnitInfo(1.5f, 320f, 60f, new Vector2(12f, 8f), 640f, -1);
+		config.UnitInfoArray[1] = BattleUnitInfo(0.8f, 40f, 100f, new Vector2(20f, 0f), 10f, -1);
+		config.UnitInfoArray[2] = BattleUnitInfo(1.0f, 800f, 50f, new Vector2(24f, 6f), 400f, 5);
 	}
 
-	static UnitInfo Unit(float fRate, float fRange, float fSpeed, Vector2 vOffset, float fShotSpeed, int nAmmunition)
+	static UnitInfo BattleUnitInfo(float fRate, float fRange, float fSpeed, Vector2 vOffset, float fShotSpeed, int nAmmunition)
 	{
 		UnitInfo info = new UnitInfo(fRate, fRange, fSpeed, vOffset, fShotSpeed, nAmmunition);
 		info.vFireOffset2 = vOffset;
@@ -151,7 +151,7 @@ public static partial class Scenes
 		return info;
 	}
 
-	static readonly string[] UNIT_NAMES = { "Infantry", "Cavalry", "Artillery" };
+	static readonly string[] BATTLE_UNIT_NAMES = { "Infantry", "Cavalry", "Artillery" };
 
 	// The battle's part of `show`: each army's regiments, the artillery's gauge and cannonballs,
 	// the shots in flight, the craters and the bridges
@@ -159,15 +159,15 @@ public static partial class Scenes
 	{
 		StringBuilder sb = new StringBuilder();
 		Battle battle = (Battle)UnityEngine.Object.FindObjectOfType(typeof(Battle));
-		Army[] armies = battle != null ? (Army[])Field(battle, "m_ArmyArray") : null;
+		Army[] armies = battle != null ? (Army[])BattleObjectField(battle, "m_ArmyArray") : null;
 		if (armies == null) return "";
-		BattleField field = (BattleField)Field(battle, "m_BattleField");
-		BattlefieldInfo info = (BattlefieldInfo)Field(field, "m_BFInfo");
+		BattleField field = (BattleField)BattleObjectField(battle, "m_BattleField");
+		BattlefieldInfo info = (BattlefieldInfo)BattleObjectField(field, "m_BFInfo");
 		sb.Append("  Battlefield ").Append(info.sBkgName).Append(field.IsaRiver() ? ", a river" : "").Append('\n');
 		foreach (Army army in armies)
 		{
 			if (army == null) continue;
-			ArmyRegimentInfo reserve = (ArmyRegimentInfo)Field(army, "m_ArmyReserve");
+			ArmyRegimentInfo reserve = (ArmyRegimentInfo)BattleObjectField(army, "m_ArmyReserve");
 			sb.Append("  ").Append(army.GetArmySide() == ARMY_SIDE.AS_North ? "North" : "South")
 				.Append(army.m_bIsIA ? " (computer, " + GameSingleton.Instance.GetMapInfo().GetDifficulty(army.GetArmySide()) + ")" : " (player)")
 				.Append(": ").Append(army.m_Controller != null ? army.m_Controller.GetType().Name : "no controller")
@@ -177,13 +177,13 @@ public static partial class Scenes
 				Regiment reg = army.GetRegimentById(i);
 				Units first = null;
 				for (int u = 0; u < reg.GetUnitsCount() && first == null; u++) first = reg.GetUnit(u);
-				sb.Append("    ").Append(army.GetArmySide() == ARMY_SIDE.AS_North ? "North " : "South ").Append(UNIT_NAMES[(int)reg.m_UType])
-					.Append(": ").Append(reg.GetSurvivorCount()).Append(" soldiers, formation ").Append(Field(reg, "m_nFormationId"))
+				sb.Append("    ").Append(army.GetArmySide() == ARMY_SIDE.AS_North ? "North " : "South ").Append(BATTLE_UNIT_NAMES[(int)reg.m_UType])
+					.Append(": ").Append(reg.GetSurvivorCount()).Append(" soldiers, formation ").Append(BattleObjectField(reg, "m_nFormationId"))
 					.Append(first != null ? string.Format(CultureInfo.InvariantCulture, ", at ({0:0}, {1:0})", first.GetPosX(), first.GetPosY()) : "")
 					.Append(reg.GetMoveMode() != RegMoveMode.Move_Normal ? ", " + reg.GetMoveMode().ToString().Substring(5) : "")
 					.Append(!army.m_bIsIA && i == army.GetActualRegiment() ? ", selected" : "").Append('\n');
 			}
-			HudInfos hud = (HudInfos)Field(army, "m_Hud");
+			HudInfos hud = (HudInfos)BattleObjectField(army, "m_Hud");
 			if (hud.CanonJaugeObject.activeInHierarchy)
 				sb.Append(string.Format(CultureInfo.InvariantCulture, "    cannon gauge {0:0}%\n", hud.CanonJaugeSprite.transform.localScale.x * 100f));
 			if (hud.CannonAmmunition.gameObject.activeInHierarchy)
@@ -197,8 +197,8 @@ public static partial class Scenes
 			else nBullets++;
 		}
 		sb.Append(string.Format("  Shots in flight: {0} bullets, {1} cannonballs, {2} sabre strokes\n", nBullets, nBalls, nStrokes));
-		sb.Append("  Craters: ").Append(((List<PackedSprite>)Field(field, "m_CraterList")).Count).Append('\n');
-		Bridge[] bridges = (Bridge[])Field(field, "m_BridgeArray");
+		sb.Append("  Craters: ").Append(((List<PackedSprite>)BattleObjectField(field, "m_CraterList")).Count).Append('\n');
+		Bridge[] bridges = (Bridge[])BattleObjectField(field, "m_BridgeArray");
 		for (int i = 0; bridges != null && i < bridges.Length; i++)
 			sb.Append(string.Format(CultureInfo.InvariantCulture, "  Bridge {0} at y {1:0}: {2}\n", i, bridges[i].transform.localPosition.y,
 				bridges[i].GetState() == BRIDGE_State.BRI_BROKEN ? "broken" : (bridges[i].GetState() == BRIDGE_State.BRI_ENDOMAGED ? "damaged" : "standing")));
@@ -206,7 +206,7 @@ public static partial class Scenes
 	}
 
 	// A field of one of the game's objects, whatever its access
-	static object Field(object o, string name)
+	static object BattleObjectField(object o, string name)
 	{
 		for (Type t = o.GetType(); t != null; t = t.BaseType)
 		{
