@@ -179,7 +179,7 @@ public static partial class Scenes
 				for (int u = 0; u < reg.GetUnitsCount() && first == null; u++) first = reg.GetUnit(u);
 				sb.Append("    ").Append(army.GetArmySide() == ARMY_SIDE.AS_North ? "North " : "South ").Append(BATTLE_UNIT_NAMES[(int)reg.m_UType])
 					.Append(": ").Append(reg.GetSurvivorCount()).Append(" soldiers, formation ").Append(BattleObjectField(reg, "m_nFormationId"))
-					.Append(first != null ? string.Format(CultureInfo.InvariantCulture, ", at ({0:0}, {1:0})", first.GetPosX(), first.GetPosY()) : "")
+					.Append(first != null ? string.Format(CultureInfo.InvariantCulture, ", at ({0:0}, {1:0})", Host.ScreenPoint(new Vector3(first.GetPosX(), first.GetPosY())).x, Host.ScreenPoint(new Vector3(first.GetPosX(), first.GetPosY())).y) : "")
 					.Append(reg.GetMoveMode() != RegMoveMode.Move_Normal ? ", " + reg.GetMoveMode().ToString().Substring(5) : "")
 					.Append(!army.m_bIsIA && i == army.GetActualRegiment() ? ", selected" : "").Append('\n');
 			}
@@ -200,7 +200,7 @@ public static partial class Scenes
 		sb.Append("  Craters: ").Append(((List<PackedSprite>)BattleObjectField(field, "m_CraterList")).Count).Append('\n');
 		Bridge[] bridges = (Bridge[])BattleObjectField(field, "m_BridgeArray");
 		for (int i = 0; bridges != null && i < bridges.Length; i++)
-			sb.Append(string.Format(CultureInfo.InvariantCulture, "  Bridge {0} at y {1:0}: {2}\n", i, bridges[i].transform.localPosition.y,
+			sb.Append(string.Format(CultureInfo.InvariantCulture, "  Bridge {0} at y {1:0}: {2}\n", i, Host.ScreenPoint(bridges[i].transform.position).y,
 				bridges[i].GetState() == BRIDGE_State.BRI_BROKEN ? "broken" : (bridges[i].GetState() == BRIDGE_State.BRI_ENDOMAGED ? "damaged" : "standing")));
 		return sb.ToString();
 	}

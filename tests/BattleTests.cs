@@ -6,12 +6,13 @@ using Xunit;
 
 public class BattleTests
 {
-	// The battlefield point where the screen shows a regiment's first soldier ("North Cavalry: 3 soldiers, ... at (x, y)")
+	// The battlefield point of a regiment's first soldier, where the screen shows it ("North Cavalry: 3 soldiers, ... at (x, y)";
+	// the camera looks at the middle of the 1024x768 screen)
 	static Vector2 At(string screen, string regiment)
 	{
 		Match m = Regex.Match(screen, regiment + @": \d+ soldiers[^(\n]*at \((-?\d+), (-?\d+)\)");
 		Assert.True(m.Success, regiment + " is not on the battlefield:\n" + screen);
-		return new Vector2(float.Parse(m.Groups[1].Value), float.Parse(m.Groups[2].Value));
+		return new Vector2(float.Parse(m.Groups[1].Value) - 512f, float.Parse(m.Groups[2].Value) - 384f);
 	}
 
 	// What the screen shows of one side's army
@@ -32,13 +33,13 @@ public class BattleTests
 		return string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", v.x + 512f, v.y + 384f);
 	}
 
-	// Runs the battle half a second at a time until the screen shows what is awaited (at most some seconds)
+	// Runs the battle a quarter of a second at a time until the screen shows what is awaited (at most some seconds)
 	static string WaitUntil(Game game, Func<string, bool> awaited, float fSeconds, string what)
 	{
 		string screen = game.Show();
-		for (float t = 0f; t < fSeconds && !awaited(screen); t += 0.5f)
+		for (float t = 0f; t < fSeconds && !awaited(screen); t += 0.25f)
 		{
-			game.Run("wait 0.5");
+			game.Run("wait 0.25");
 			screen = game.Show();
 		}
 		Assert.True(awaited(screen), what + " not seen in:\n" + screen);
@@ -160,7 +161,7 @@ public class BattleTests
 			string screen = game.Show();
 			Assert.DoesNotContain("HelpText", screen);
 			Assert.Contains("Battlefield BKG_Battle_40, a river", screen);
-			Assert.Contains("Bridge 0 at y 150: standing", screen);
+			Assert.Contains("Bridge 0 at y 534: standing", screen);
 			Assert.Contains("North (player): BattleControllerTouchPad, reserve 2 infantry, 2 cavalry, 0 artillery", screen);
 			Assert.Equal(new int[] { 6, 3, 0, 2, 0, 1 }, new int[] { Soldiers(screen, "North Infantry"), Soldiers(screen, "North Cavalry"),
 				Soldiers(screen, "North Artillery"), Soldiers(screen, "South Infantry"), Soldiers(screen, "South Cavalry"), Soldiers(screen, "South Artillery") });
@@ -220,11 +221,11 @@ public class BattleTests
 		{
 			LaunchFromMap(4, new int[] { 0, 0, 2 }, new int[] { 1, 0, 0 });
 			game.Run("load Battle", "wait 0.5", Tap(new Vector2(-400f, 150f)));
-			string screen = WaitFor(game, 30f, "South Infantry: 1 soldiers, [^\n]*at \\((2[0-4]\\d|1\\d\\d|\\d{1,2}|-\\d{1,2}), ");
+			string screen = WaitUntil(game, sc => Soldiers(sc, "South Infantry") == 1 && At(sc, "South Infantry").x > -100f && At(sc, "South Infantry").x < 250f, 30f, "the southern soldier on the bridge");
 			Assert.InRange(At(screen, "South Infantry").y, 86f, 214f);
-			Assert.Contains("Bridge 0 at y 150: standing", screen);
+			Assert.Contains("Bridge 0 at y 534: standing", screen);
 			game.Run(Tap(At(screen, "South Infantry")));
-			Assert.DoesNotContain("South Infantry", WaitFor(game, 10f, "Bridge 0 at y 150: broken", "InfoText \"Victory! / The enemy army is destroyed.\""));
+			Assert.DoesNotContain("South Infantry", WaitFor(game, 10f, "Bridge 0 at y 534: broken", "InfoText \"Victory! / The enemy army is destroyed.\""));
 
 			LaunchFromMap(4, new int[] { 0, 3, 0 }, new int[] { 6, 0, 0 });
 			game.Run("load Battle", "wait 2.5");
@@ -357,10 +358,10 @@ public class BattleTests
 			Shoot(new Vector2(0f, 150f), true, 0f, 0.05f);
 			game.Run("wait 0.2");
 			string screen = game.Show();
-			Assert.Contains("Craters: 0\n  Bridge 0 at y 150: damaged\n  Bridge 1 at y -150: standing", screen);
+			Assert.Contains("Craters: 0\n  Bridge 0 at y 534: damaged\n  Bridge 1 at y 234: standing", screen);
 			Shoot(new Vector2(0f, 150f), true, 0f, 0.05f);
 			game.Run("wait 0.2");
-			Assert.Contains("Bridge 0 at y 150: broken", game.Show());
+			Assert.Contains("Bridge 0 at y 534: broken", game.Show());
 		}
 	}
 
@@ -388,7 +389,7 @@ public class BattleTests
 		{
 			LaunchFromMap(1, new int[] { 30, 0, 0 }, new int[] { 0, 0, 2 });
 			game.Run("load Battle", "wait 3.5", Tap(new Vector2(-300f, 132f)), "wait 3", Tap(new Vector2(0f, 132f)));
-			WaitFor(game, 20f, "North Infantry: [1-6] soldiers, [^\\n]*at \\((-[0-9]\\d?|-1[01]\\d|\\d+), 1[2-7]\\d\\)");
+			WaitUntil(game, sc => Soldiers(sc, "North Infantry") > 0 && At(sc, "North Infantry").x > -120f && At(sc, "North Infantry").y >= 120f && At(sc, "North Infantry").y < 180f, 20f, "the infantry past the rock");
 		}
 	}
 }
