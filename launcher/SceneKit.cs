@@ -1,5 +1,6 @@
 // Helpers with which the start program builds scene objects as a scene file would hold them.
 using System;
+using System.Reflection;
 using UnityEngine;
 
 public static class SceneKit
@@ -90,5 +91,61 @@ public static class SceneKit
 		go.transform.localPosition = new Vector3(0f, 0f, -100f);
 		go.AddComponent<AudioListener>();
 		return go.AddComponent<Camera>();
+	}
+
+	// A placeholder sprite whose animations have these names (played by index)
+	public static T Anims<T>(T sprite, params string[] names) where T : AutoSpriteBase
+	{
+		sprite.textureAnimations = Array.ConvertAll(names, n => new TextureAnim(n, 4, 10f, 0));
+		return sprite;
+	}
+
+	// A placeholder sprite of that size, made as a prefab
+	public static PackedSprite Prefab(string name, float w, float h, params string[] anims)
+	{
+		PackedSprite ps = Anims(Sprite<PackedSprite>(name, null, 0f, 0f), anims);
+		ps.SetSize(w, h);
+		return ps;
+	}
+
+	// A character or obstacle: a SuperSprite whose animations play the animations of one blank sprite, its body
+	public static SuperSprite Character(string name, float x, float y)
+	{
+		SuperSprite character = Obj(name, null, x, y).AddComponent<SuperSprite>();
+		Sprite<PackedSprite>(name + "Body", character.gameObject, 0f, 0f);
+		return character;
+	}
+
+	// An animation of some steps (one plays NAME, several NAME1, NAME2...), each of frames at fps, looping or not
+	public static void Anim(SuperSprite character, string name, int nSteps, int nFrames, float fps, int nLoops)
+	{
+		PackedSprite body = character.GetComponentInChildren<PackedSprite>();
+		SuperSpriteAnim anim = new SuperSpriteAnim();
+		anim.name = name;
+		anim.spriteAnims = new SuperSpriteAnimElement[nSteps];
+		for (int i = 0; i < nSteps; i++)
+		{
+			anim.spriteAnims[i] = new SuperSpriteAnimElement();
+			anim.spriteAnims[i].sprite = body;
+			anim.spriteAnims[i].animName = nSteps == 1 ? name : name + (i + 1);
+			Array.Resize(ref body.textureAnimations, body.textureAnimations.Length + 1);
+			body.textureAnimations[body.textureAnimations.Length - 1] = new TextureAnim(anim.spriteAnims[i].animName, nFrames, fps, nLoops);
+		}
+		Array.Resize(ref character.animations, character.animations.Length + 1);
+		character.animations[character.animations.Length - 1] = anim;
+	}
+
+	// A field, or the result of a method without parameters, of the game's object or of its base classes
+	public static object Member(object o, string name)
+	{
+		for (Type t = o != null ? o.GetType() : null; t != null; t = t.BaseType)
+		{
+			BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			FieldInfo f = t.GetField(name, flags);
+			if (f != null) return f.GetValue(o);
+			MethodInfo m = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
+			if (m != null) return m.Invoke(o, null);
+		}
+		return null;
 	}
 }

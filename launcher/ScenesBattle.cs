@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 using static SceneKit;
@@ -34,7 +33,7 @@ public static partial class Scenes
 		GameObject hud = Obj(name, parent, x, 350f);
 		HudInfos infos = new HudInfos();
 		infos.RegIcon = Sprite<PackedSprite>(name + "RegIcon", hud, 0f, 0f);
-		infos.RegIcon.textureAnimations = BattleAnims("Infantry", "Cavalry", "Artillery");
+		Anims(infos.RegIcon, "Infantry", "Cavalry", "Artillery");
 		infos.CanonJaugeObject = Obj(name + "CannonGauge", hud, 60f, 0f);
 		infos.CanonJaugeSprite = Sprite<PackedSprite>(name + "CannonGaugeBar", infos.CanonJaugeObject, 0f, 0f);
 		infos.CanonJaugeSprite.SetSize(233f, 16f);
@@ -43,25 +42,12 @@ public static partial class Scenes
 		return infos;
 	}
 
-	static TextureAnim[] BattleAnims(params string[] names)
-	{
-		return Array.ConvertAll(names, n => new TextureAnim(n, 4, 10f, 0));
-	}
-
-	static PackedSprite BattleSprite(string name, float w, float h, params string[] anims)
-	{
-		PackedSprite ps = Sprite<PackedSprite>(name, null, 0f, 0f);
-		ps.SetSize(w, h);
-		ps.textureAnimations = BattleAnims(anims);
-		return ps;
-	}
-
 	// A soldier: one animation per UNIT_ANIM; standing and walking loop; the cannon's shot
 	// leaves at the fifth frame of its fire (Artillery.OnArtAnimEvent)
 	static PackedSprite BattleUnitPrefab(string name, float w, float h)
 	{
 		string[] names = Enum.GetNames(typeof(UNIT_ANIM));
-		PackedSprite ps = BattleSprite(name, w, h, Array.ConvertAll(names, n => n.Replace("Anim_", "")));
+		PackedSprite ps = Prefab(name, w, h, Array.ConvertAll(names, n => n.Replace("Anim_", "")));
 		Array.Resize(ref ps.textureAnimations, (int)UNIT_ANIM.Anim_Count);
 		foreach (UNIT_ANIM loop in new UNIT_ANIM[] { UNIT_ANIM.Anim_StandLeft, UNIT_ANIM.Anim_RunUp, UNIT_ANIM.Anim_RunLeft,
 			UNIT_ANIM.Anim_RunDown, UNIT_ANIM.Anim_RunRight, UNIT_ANIM.Anim_Charge, UNIT_ANIM.Anim_Brake })
@@ -73,7 +59,7 @@ public static partial class Scenes
 	// A prop: intact, then hit by a cannonball; its box stops soldiers and bullets
 	static PackedSprite BattlePropPrefab(string name, float w, float h, float boxW, float boxH)
 	{
-		PackedSprite ps = BattleSprite(name, w, h, "Intact", "Hit");
+		PackedSprite ps = Prefab(name, w, h, "Intact", "Hit");
 		BoxCollider box = ps.gameObject.AddComponent<BoxCollider>();
 		box.size = new Vector3(boxW, boxH, 1f);
 		box.center = new Vector3(0f, (boxH - h) / 2f, 0f);
@@ -92,7 +78,7 @@ public static partial class Scenes
 	// states, none once broken) and its two gates on the banks
 	static Bridge BattleBridgePrefab(string name, float y, bool bBreakable)
 	{
-		PackedSprite ps = BattleSprite(name, 640f, 128f, "Normal", "Damaged", "Broken");
+		PackedSprite ps = Prefab(name, 640f, 128f, "Normal", "Damaged", "Broken");
 		ps.transform.localPosition = new Vector3(0f, y, 0f);
 		Bridge bridge = ps.gameObject.AddComponent<Bridge>();
 		bridge.m_Ps = ps;
@@ -105,7 +91,7 @@ public static partial class Scenes
 
 	static PackedSprite BattleRiverPrefab(string name)
 	{
-		PackedSprite ps = BattleSprite(name, 512f, 768f, "Flow");
+		PackedSprite ps = Prefab(name, 512f, 768f, "Flow");
 		ps.gameObject.AddComponent<River>().m_Mask = BattleMask(512, 768, Color.black);
 		return ps;
 	}
@@ -120,12 +106,12 @@ public static partial class Scenes
 		holder.SouthCavPrefab = BattleUnitPrefab("SouthCav", 40f, 40f);
 		holder.NorthArtPrefab = BattleUnitPrefab("NorthArt", 48f, 32f);
 		holder.SouthArtPrefab = BattleUnitPrefab("SouthArt", 48f, 32f);
-		holder.BattleBullet = BattleSprite("Bullet", 8f, 4f, "Fly");
-		holder.BattleCannonBall = BattleSprite("CannonBall", 16f, 16f, "Fly");
-		holder.BattleCannonBallImpact = BattleSprite("CannonBallImpact", 24f, 24f, "Aim");
-		holder.BattleCrater = BattleSprite("Crater", 48f, 24f, "Crater1", "Crater2", "Crater3");
-		holder.BattleExplosion = BattleSprite("Explosion", 64f, 64f, "Explosion", "Splash");
-		holder.BattlePosition = BattleSprite("Position", 32f, 32f, "Position", "Target");
+		holder.BattleBullet = Prefab("Bullet", 8f, 4f, "Fly");
+		holder.BattleCannonBall = Prefab("CannonBall", 16f, 16f, "Fly");
+		holder.BattleCannonBallImpact = Prefab("CannonBallImpact", 24f, 24f, "Aim");
+		holder.BattleCrater = Prefab("Crater", 48f, 24f, "Crater1", "Crater2", "Crater3");
+		holder.BattleExplosion = Prefab("Explosion", 64f, 64f, "Explosion", "Splash");
+		holder.BattlePosition = Prefab("Position", 32f, 32f, "Position", "Target");
 		holder.BattleSfxArray = Array.ConvertAll(Enum.GetNames(typeof(BattleSound)), Clip);
 		holder.BattleAmbArray = Array.ConvertAll(new string[] { "BattleAmbRiver", "BattleAmbCanyon", "BattleAmbHills", "BattleAmbPlain" }, Clip);
 		holder.RiverPrefabArray = new PackedSprite[] { BattleRiverPrefab("River"), BattleRiverPrefab("Torrent") };
@@ -159,15 +145,15 @@ public static partial class Scenes
 	{
 		StringBuilder sb = new StringBuilder();
 		Battle battle = (Battle)UnityEngine.Object.FindObjectOfType(typeof(Battle));
-		Army[] armies = battle != null ? (Army[])BattleObjectField(battle, "m_ArmyArray") : null;
+		Army[] armies = battle != null ? (Army[])Member(battle, "m_ArmyArray") : null;
 		if (armies == null) return "";
-		BattleField field = (BattleField)BattleObjectField(battle, "m_BattleField");
-		BattlefieldInfo info = (BattlefieldInfo)BattleObjectField(field, "m_BFInfo");
+		BattleField field = (BattleField)Member(battle, "m_BattleField");
+		BattlefieldInfo info = (BattlefieldInfo)Member(field, "m_BFInfo");
 		sb.Append("  Battlefield ").Append(info.sBkgName).Append(field.IsaRiver() ? ", a river" : "").Append('\n');
 		foreach (Army army in armies)
 		{
 			if (army == null) continue;
-			ArmyRegimentInfo reserve = (ArmyRegimentInfo)BattleObjectField(army, "m_ArmyReserve");
+			ArmyRegimentInfo reserve = (ArmyRegimentInfo)Member(army, "m_ArmyReserve");
 			sb.Append("  ").Append(army.GetArmySide() == ARMY_SIDE.AS_North ? "North" : "South")
 				.Append(army.m_bIsIA ? " (computer, " + GameSingleton.Instance.GetMapInfo().GetDifficulty(army.GetArmySide()) + ")" : " (player)")
 				.Append(": ").Append(army.m_Controller != null ? army.m_Controller.GetType().Name : "no controller")
@@ -178,12 +164,12 @@ public static partial class Scenes
 				Units first = null;
 				for (int u = 0; u < reg.GetUnitsCount() && first == null; u++) first = reg.GetUnit(u);
 				sb.Append("    ").Append(army.GetArmySide() == ARMY_SIDE.AS_North ? "North " : "South ").Append(BATTLE_UNIT_NAMES[(int)reg.m_UType])
-					.Append(": ").Append(reg.GetSurvivorCount()).Append(" soldiers, formation ").Append(BattleObjectField(reg, "m_nFormationId"))
+					.Append(": ").Append(reg.GetSurvivorCount()).Append(" soldiers, formation ").Append(Member(reg, "m_nFormationId"))
 					.Append(first != null ? string.Format(CultureInfo.InvariantCulture, ", at ({0:0}, {1:0})", Host.ScreenPoint(new Vector3(first.GetPosX(), first.GetPosY())).x, Host.ScreenPoint(new Vector3(first.GetPosX(), first.GetPosY())).y) : "")
 					.Append(reg.GetMoveMode() != RegMoveMode.Move_Normal ? ", " + reg.GetMoveMode().ToString().Substring(5) : "")
 					.Append(!army.m_bIsIA && i == army.GetActualRegiment() ? ", selected" : "").Append('\n');
 			}
-			HudInfos hud = (HudInfos)BattleObjectField(army, "m_Hud");
+			HudInfos hud = (HudInfos)Member(army, "m_Hud");
 			if (hud.CanonJaugeObject.activeInHierarchy)
 				sb.Append(string.Format(CultureInfo.InvariantCulture, "    cannon gauge {0:0}%\n", hud.CanonJaugeSprite.transform.localScale.x * 100f));
 			if (hud.CannonAmmunition.gameObject.activeInHierarchy)
@@ -197,22 +183,11 @@ public static partial class Scenes
 			else nBullets++;
 		}
 		sb.Append(string.Format("  Shots in flight: {0} bullets, {1} cannonballs, {2} sabre strokes\n", nBullets, nBalls, nStrokes));
-		sb.Append("  Craters: ").Append(((List<PackedSprite>)BattleObjectField(field, "m_CraterList")).Count).Append('\n');
-		Bridge[] bridges = (Bridge[])BattleObjectField(field, "m_BridgeArray");
+		sb.Append("  Craters: ").Append(((List<PackedSprite>)Member(field, "m_CraterList")).Count).Append('\n');
+		Bridge[] bridges = (Bridge[])Member(field, "m_BridgeArray");
 		for (int i = 0; bridges != null && i < bridges.Length; i++)
 			sb.Append(string.Format(CultureInfo.InvariantCulture, "  Bridge {0} at y {1:0}: {2}\n", i, Host.ScreenPoint(bridges[i].transform.position).y,
 				bridges[i].GetState() == BRIDGE_State.BRI_BROKEN ? "broken" : (bridges[i].GetState() == BRIDGE_State.BRI_ENDOMAGED ? "damaged" : "standing")));
 		return sb.ToString();
-	}
-
-	// A field of one of the game's objects, whatever its access
-	static object BattleObjectField(object o, string name)
-	{
-		for (Type t = o.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (f != null) return f.GetValue(o);
-		}
-		return null;
 	}
 }

@@ -3,7 +3,6 @@
 // templates (prefabs the scene refers to) and its part of `show`. Art is blank placeholders.
 using System;
 using System.Globalization;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 using static SceneKit;
@@ -39,18 +38,8 @@ public static partial class Scenes
 	// A SuperSprite whose each animation plays the animation of that name on its one blank sprite
 	static GameObject Animated(string name, string[] anims)
 	{
-		SuperSprite ss = Obj(name, null, 0f, 0f).AddComponent<SuperSprite>();
-		PackedSprite body = Sprite<PackedSprite>(name + "Body", ss.gameObject, 0f, 0f);
-		ss.animations = Array.ConvertAll(anims, sAnim =>
-		{
-			SuperSpriteAnimElement step = new SuperSpriteAnimElement();
-			step.sprite = body;
-			step.animName = sAnim;
-			SuperSpriteAnim anim = new SuperSpriteAnim();
-			anim.name = sAnim;
-			anim.spriteAnims = new SuperSpriteAnimElement[] { step };
-			return anim;
-		});
+		SuperSprite ss = Character(name, 0f, 0f);
+		foreach (string sAnim in anims) Anim(ss, sAnim, 1, 4, 10f, 0);
 		return ss.gameObject;
 	}
 
@@ -109,19 +98,5 @@ public static partial class Scenes
 			sb.AppendFormat(inv, "  Place {0} at ({1:0}, {2:0}): {3}{4}\n", p, place.GetX(), place.GetY(), sFront, nWaiting > 0 ? ", " + nWaiting + " waiting" : "");
 		}
 		return sb.ToString();
-	}
-
-	// A field, or the result of a method without parameters, of the game's object or of its base classes
-	static object Member(object o, string name)
-	{
-		for (Type t = o != null ? o.GetType() : null; t != null; t = t.BaseType)
-		{
-			BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-			FieldInfo f = t.GetField(name, flags);
-			if (f != null) return f.GetValue(o);
-			MethodInfo m = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
-			if (m != null) return m.Invoke(o, null);
-		}
-		return null;
 	}
 }

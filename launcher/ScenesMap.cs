@@ -16,20 +16,6 @@ public static partial class Scenes
 	static MapSpec s_MapPrefabs;
 	static MNU_End s_EndPrefabs;
 
-	// A placeholder sprite whose animations have these names (played by index)
-	static T Anims<T>(T sprite, params string[] names) where T : AutoSpriteBase
-	{
-		sprite.textureAnimations = Array.ConvertAll(names, n => new TextureAnim(n, 4, 10f, 0));
-		return sprite;
-	}
-
-	static PackedSprite Prefab(string name, float w, float h, params string[] anims)
-	{
-		PackedSprite ps = Anims(Sprite<PackedSprite>(name, null, 0f, 0f), anims);
-		ps.SetSize(w, h);
-		return ps;
-	}
-
 	// The map's MapSpec with its prefabs, as the scene holds it (the scene's part is set in Map())
 	static void MapPrefabs()
 	{
@@ -191,14 +177,8 @@ public static partial class Scenes
 
 	static SuperSprite LoserPrefab(string name)
 	{
-		SuperSprite loser = Obj(name, null, 0f, -150f).AddComponent<SuperSprite>();
-		SuperSpriteAnim anim = new SuperSpriteAnim();
-		anim.name = "Defeat";
-		anim.loopCycles = -1;
-		anim.spriteAnims = new SuperSpriteAnimElement[] { new SuperSpriteAnimElement() };
-		anim.spriteAnims[0].sprite = Anims(Sprite<PackedSprite>(name + "Sprite", loser.gameObject, 0f, 0f), "Defeat");
-		anim.spriteAnims[0].animName = "Defeat";
-		loser.animations = new SuperSpriteAnim[] { anim };
+		SuperSprite loser = Character(name, 0f, -150f);
+		Anim(loser, "Defeat", 1, 4, 10f, -1);
 		return loser;
 	}
 

@@ -60,33 +60,6 @@ public static partial class Scenes
 		ShowParts["TrainAttack"] = ShowTrain;
 	}
 
-	// A character or obstacle: a SuperSprite whose animations play the animations of one blank sprite, its body
-	static SuperSprite Character(string name, float x, float y)
-	{
-		SuperSprite character = Obj(name, null, x, y).AddComponent<SuperSprite>();
-		Sprite<PackedSprite>(name + "Body", character.gameObject, 0f, 0f);
-		return character;
-	}
-
-	// An animation of some steps (one plays NAME, several NAME1, NAME2...), each of frames at fps, looping or not
-	static void Anim(SuperSprite character, string name, int nSteps, int nFrames, float fps, int nLoops)
-	{
-		PackedSprite body = character.GetComponentInChildren<PackedSprite>();
-		SuperSpriteAnim anim = new SuperSpriteAnim();
-		anim.name = name;
-		anim.spriteAnims = new SuperSpriteAnimElement[nSteps];
-		for (int i = 0; i < nSteps; i++)
-		{
-			anim.spriteAnims[i] = new SuperSpriteAnimElement();
-			anim.spriteAnims[i].sprite = body;
-			anim.spriteAnims[i].animName = nSteps == 1 ? name : name + (i + 1);
-			Array.Resize(ref body.textureAnimations, body.textureAnimations.Length + 1);
-			body.textureAnimations[body.textureAnimations.Length - 1] = new TextureAnim(anim.spriteAnims[i].animName, nFrames, fps, nLoops);
-		}
-		Array.Resize(ref character.animations, character.animations.Length + 1);
-		character.animations[character.animations.Length - 1] = anim;
-	}
-
 	static GameObject Rider(string name)
 	{
 		SuperSprite rider = Character(name, -250f, -170f);

@@ -541,7 +541,7 @@ public class MapTests
 			Expect(game, "Scene: Ending", 5f);
 			string screen = game.Show();
 			Assert.Contains("EndTitle \"The South loses the war after 0 months.", screen);
-			Assert.Contains("SouthLoserSprite anim Defeat (playing)", screen);
+			Assert.Contains("SouthLoserBody anim Defeat (playing)", screen);
 			Assert.Equal(10, screen.Split("Bird(Clone) anim").Length - 1);
 			Assert.Equal(0, GameSingleton.Instance.saveData.m_AchievementInfo.nGameWon);
 		}
