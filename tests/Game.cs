@@ -20,6 +20,8 @@ public sealed class Game : IDisposable
 		SaveLoad.currentFilePath = Path.Combine(Folder, "SavedData.cjc");
 		PlayerPrefs.FilePath = Path.Combine(Folder, "PlayerPrefs.txt");
 		UnityEngine.Engine.Reset();
+		// The same random draws in every test, so no draw changes what a test's taps hit
+		UnityEngine.Random.seed = 1;
 		Debug.Output = m_Log;
 		Host.Start();
 		LangManager.GetInstance().ChangeCurrentLanguage("EN");

@@ -132,6 +132,8 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random s_Rand = new System.Random();
+		// Starts the draws again from a seed (the same draws each time), as Unity's
+		public static int seed { set { s_Rand = new System.Random(value); } }
 		// Float range: min and max both included, as Unity's
 		public static float Range(float min, float max) { return min + (float)s_Rand.NextDouble() * (max - min); }
 		// Int range: max excluded, as Unity's
