@@ -467,6 +467,27 @@ public class MapTests
 	}
 
 	[Fact]
+	public void TheStrongComputersArmyCutOffFromTheEnemyByItsOwnArmiesStillMovesAndTheTurnEnds()
+	{
+		using (Game game = new Game())
+		{
+			// The South holds Texas only, whose two neighbours hold big northern armies; the army of Iowa is left to play
+			game.ContinueWar(1861, mi =>
+			{
+				mi.bIsTrainMove = true;
+				mi.NorthCtrl = ControllerMode.Ctrl_IA;
+				mi.NorthDifficulty = GameDifficulty.GDiff_Hard;
+				mi.ArmyArray = Array.ConvertAll(new[] { 17, 21, 5, 18, 15 }, n => new ArmyInfo { nInf = 36, nMapId = n, nSide = ARMY_SIDE.AS_North, bAlreadyPlay = n != 5 });
+				for (int n = 0; n < 25; n++) mi.SetCountrySide(n, n == 20 ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North);
+				mi.nSouthGold = 21;
+			});
+			Expect(game, "North's turn (computer), SelectMove", 10f);
+			Expect(game, "South's turn", 30f);
+			Assert.DoesNotContain("Exception", game.Log);
+		}
+	}
+
+	[Fact]
 	public void ThePauseMenuContinuesOpensTheOptionsAndQuitsToTheTitleMenu()
 	{
 		using (Game game = new Game())

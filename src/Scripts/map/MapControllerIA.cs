@@ -307,7 +307,14 @@ public class MapControllerIA : MapController
 							m_nPathFlags = 1;
 							nNextRailStationEnnemy = ComputeSelectCountryEnnemy(countryArray,ref nNextRailStationEnnemyCountry);
 							m_nPathFlags = EtapeSave;
-							SetPressPosition( nNextRailStationEnnemyCountry );
+							if ( nNextRailStationEnnemy!=-1 ) {
+								SetPressPosition( nNextRailStationEnnemyCountry );
+							}
+							else
+							{
+								int nRandomCountry = Random.Range(0, countryArray.Length);
+								m_PressPosition = countryArray[nRandomCountry].m_Infos.m_vPivot;
+							}
 						}
 					}
 					else if ( nNextRailStationEnnemy!=-1 && ( nNextRailStationEnnemy<nRsRes || nRsRes==-1 ) ) 
