@@ -122,18 +122,20 @@ public class FortCaptureTests
 	{
 		using (Game game = new Game())
 		{
+			GameSingleton.Instance.AddBonus(ARMY_SIDE.AS_North, ShopItemList.SI_LiveUp, 1);
 			game.Run("load FortCapture", "click COMMENCER");
 			Assert.Contains("Enemies: 10/10 standing, delays x1.00", game.Show());
 			Assert.True(WaitFor(game, @"EA_SHOOT", 20f).Success);
-			Assert.True(WaitFor(game, @"hearts 4/5", 3f).Success);
+			Assert.True(WaitFor(game, @"hearts 5/6", 3f).Success);
 			Assert.True(WaitFor(game, @"EA_HIDE", 5f).Success);
 			ShootDownTo(game, 9, 20f);
 			string screen = game.Show();
 			Assert.Contains("Enemies: 9/10 standing, delays x0.94", screen);
 			Assert.Matches(@"enemy \d+ EA_SPAWN, \d waiting", screen);
-			// A new fight starts at the full delays again
-			game.Run("click PauseButton", "click RESTART");
+			// A new fight starts at the full delays and with the hearts of the first start again
+			game.Run("click PauseButton", "click RESTART", "click PauseButton", "click RESTART");
 			Assert.Contains("Enemies: 10/10 standing, delays x1.00", game.Show());
+			Assert.Contains("hearts 6/6", Line(game, "Shooter"));
 		}
 	}
 
@@ -215,7 +217,7 @@ public class FortCaptureTests
 			Assert.Contains("hearts 3/3", Line(game, "Shooter"));
 			// The tuning sliders show the values of these difficulties, and play with them
 			game.Run("click DIFFICULTES ( Player Hard / Enemy Easy )", "click PARAMETRES");
-			Assert.Contains("GUI Box: Heart Lifes :\n  GUI Slider: 3\n  GUI Box: 3 ( 3 )\n  GUI Box: Enemy Count :\n  GUI Slider: 10", game.Show());
+			Assert.Contains("GUI Slider: Heart Lifes 3 from (418, 681) to (633, 681)\n  GUI Box: 3 ( 3 )\n  GUI Box: Enemy Count :\n  GUI Slider: Enemy Count 10 from", game.Show());
 			game.Run("click PLAY WITH DEFAULT VALUES");
 			Assert.Contains("GS_PLAYING", Line(game, "Fort:"));
 			game.Run("click PauseButton");
@@ -231,21 +233,41 @@ public class FortCaptureTests
 		}
 	}
 
+	// A tuning slider moved by the mouse, then applied: the fight plays with its value (the next enemy of a place takes
+	// the time to spawn, 5 s instead of 2)
 	[Fact]
-	public void TheDebugPanelsRoleIsPlayedAgainOnTheNextRun()
+	public void ATuningSliderMovedByTheMouseIsPlayedOnceApplied()
+	{
+		using (Game game = new Game())
+		{
+			game.Run("load FortCapture", "click DIFFICULTES ( Player Easy / Enemy Easy )", "click PARAMETRES");
+			Match slider = Regex.Match(game.Show(), @"GUI Slider: Enemy Time To Spawn 2 from \(\d+, \d+\) to \((\d+), (\d+)\)");
+			game.Run("tap " + slider.Groups[1].Value + " " + slider.Groups[2].Value);
+			Assert.Contains("GUI Slider: Enemy Time To Spawn 5 from", game.Show());
+			game.Run("click APPLY CUSTOM", "click CANCEL", "click COMMENCER");
+			ShootDownTo(game, 9, 20f);
+			Assert.Matches(@"enemy \d+ EA_SPAWN, \d waiting", game.Show());
+			game.Run("wait 4");
+			Assert.Matches(@"enemy \d+ EA_SPAWN, \d waiting", game.Show());
+			Assert.True(WaitFor(game, @"enemy \d+ EA_IDLE, \d waiting", 1.5f).Success);
+		}
+	}
+
+	[Fact]
+	public void TheDebugPanelsRoleAndTheDefendersCustomValuesArePlayedAgainOnTheNextRun()
 	{
 		string sFolder;
 		using (Game game = new Game())
 		{
 			sFolder = game.Folder;
-			game.Run("load FortCapture", "click Player is Defender");
+			game.Run("load FortCapture", "click Player is Defender", "click DIFFICULTES ( Player Easy / Enemy Easy )", "click PARAMETRES", "tap 633 681", "click APPLY CUSTOM");
 		}
 		using (Game game = new Game(sFolder))
 		{
 			game.Run("load FortCapture");
 			Assert.Contains("GUI Grid: Player is Defender | Player is Attacker (0)", game.Show());
 			Assert.Contains("the human is the defender", Line(game, "Fort:"));
-			Assert.Contains("Shooter (North)", game.Show());
+			Assert.Contains("Shooter (North): shown (PA_NONE), bullets 10/10, gauge 1.00, hearts 9/9", game.Show());
 		}
 	}
 }

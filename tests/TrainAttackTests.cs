@@ -332,13 +332,16 @@ public class TrainAttackTests
 			Assert.Contains("hearts 3,", game.Show());
 			game.Run("click DIFFICULTES ( Player Hard / Enemy Normal )", "click PARAMETRES");
 			screen = game.Show();
-			Assert.Contains("GUI Box: Heart Lifes :\n  GUI Slider: 3\n  GUI Box: 3 ( 3 )", screen);
-			Assert.Contains("GUI Box: Wagon Count :\n  GUI Slider: 6", screen);
+			Assert.Contains("GUI Box: Heart Lifes :\n  GUI Slider: Heart Lifes 3 from", screen);
+			Assert.Contains("GUI Box: Wagon Count :\n  GUI Slider: Wagon Count 6 from", screen);
 			Assert.Contains("GUI Box: Obstacle Time Min - Max :", screen);
 			game.Run("click PLAY WITH DEFAULT VALUES", "wait 0.5", "click PauseButton");
 			Assert.Contains("GUI Button: PLAY WITH CUSTOM VALUES", game.Show());
-			game.Run("click CANCEL", "click CANCEL", "click Player Vs Player");
+			// Player Vs Player after the defender's role plays the attacker's values
+			game.Run("click CANCEL", "click CANCEL", "click Player is Defender", "click Player Vs Player");
 			Assert.Contains("Attacker South (player), defender North (player)", game.Show());
+			Assert.Contains("hearts 3,", game.Show());
+			Assert.Contains("EnemyCountLabel \"10 / 10\"", game.Show());
 			game.Run("click COMMENCER", "wait 1", "click PauseButton");
 			float x = LocomotiveX();
 			game.Run("click RESTART", "wait 0.1");

@@ -81,7 +81,7 @@ public class CAP_EnemyActions : EnemyActions {
 				Action(ENEMY_ACTION.EA_NONE) ;
 				break ;
 			case ENEMY_ACTION.EA_SPAWN :
-				if (Time.time > m_fActionStartTime + CAP_Engine.Instance.Params.m_nEnemyAtSameTime) {
+				if (Time.time > m_fActionStartTime + CAP_Engine.Instance.Params.m_fEnemyTimeToSpawn) {
 					Action(ENEMY_ACTION.EA_IDLE) ;
 				}
 				break ;

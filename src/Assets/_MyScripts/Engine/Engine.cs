@@ -599,7 +599,10 @@ public class Engine : MonoBehaviour
                             m_bIsAttackerInNorthArmy = bArmyFieldNewValue;
                             m_attackerCtrl = GAME_CONTROLLER.GC_P1_MOUSE;
                             m_defenderCtrl = GAME_CONTROLLER.GC_P2_KEYBOARD;
+                            m_bIsAttackerHumanPlayer = m_attackerCtrl != GAME_CONTROLLER.GC_AI;
                             SavePlayerParams();
+                            UpdateCurrentParams();
+							UpdateGameTuning();
                             Destroy();
                             Init();
                         }
@@ -906,6 +909,7 @@ public class Engine : MonoBehaviour
             eArmyType = ARMY_SIDE.AS_South;
         }
         int nBonusLives = GameSingleton.Instance.GetBonusCount(eArmyType, ShopItemList.SI_LiveUp);
+        UpdateCountToInstantiate();
         m_nHeartLifeCountToInstanciate += nBonusLives;
     }
 

@@ -92,7 +92,7 @@ public class Settings : MonoBehaviour
 
     public void LoadCustomParams()
     {
-        for (int i = 0; i < m_nDifficultyCount; ++i)
+        for (int i = 0; i < m_customParams.Length; ++i)
         {
             m_customParams[i].Load();
         }
@@ -100,7 +100,7 @@ public class Settings : MonoBehaviour
 
     public void SaveCustomParams()
     {
-        for (int i = 0; i < m_nDifficultyCount; ++i)
+        for (int i = 0; i < m_customParams.Length; ++i)
         {
             m_customParams[i].Save();
         }   
