@@ -64,6 +64,15 @@ public static partial class Scenes
 		engine.m_gaugeSlider = Button<UISlider>("HideGauge", null, -420f, -250f, null, null, null);
 		engine.m_gaugeSlider.defaultValue = 1f;
 		Button<UIButton>("PauseButton", null, 470f, 340f, engine, "OnPause", null);
+		Cursors(engine);
+		// The fort's background (its art for the human attacker or defender), the moving clouds, the wall work's sound
+		engine.m_bkgSprite = Sprite<Sprite>("FortBackground", null, 0f, 0f);
+		engine.m_bkgMaterialArray = new Material[] { new Material(), new Material() };
+		Sprite sky = Sprite<Sprite>("FortSky", null, 0f, 300f);
+		engine.m_skyAnimateBkg = sky.gameObject.AddComponent<AnimateBkg>();
+		engine.m_skyAnimateBkg.m_sprite = sky;
+		engine.m_skyAnimateBkg.m_v2OffsetBySecond = new Vector2(-15f, 0f);
+		engine.m_loopAudioSrc = Sound(engine, "WallWorkSound");
 	}
 
 	// The fort's part of `show`: the sides, the shooter, the enemies by hiding place (points in screen pixels, as `tap` takes them)

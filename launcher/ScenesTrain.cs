@@ -36,9 +36,26 @@ public static partial class Scenes
 		engine.m_jumpBtn = Button<UIButton>("JumpButton", null, 440f, -320f, null, null, null);
 		engine.m_bendDownBtn = Button<UIButton>("DuckButton", null, 340f, -320f, null, null, null);
 		Button<UIButton>("PauseButton", null, 470f, 340f, engine, "OnPause", null);
+		Cursors(engine);
+
+		// The warning before an obstacle, the progress bar's train and rider, the locomotive's smoke, the ride's sounds
+		engine.m_warningObj = Obj("Warning", null, 0f, 0f);
+		engine.m_warningBkgSprite = Sprite<PackedSprite>("WarningBkg", engine.m_warningObj, 0f, 0f);
+		engine.m_warningSprite = Sprite<PackedSprite>("WarningSign", engine.m_warningObj, 0f, 0f);
+		engine.m_miniTrainObj = Sprite<PackedSprite>("MiniTrain", null, 200f, 340f).gameObject;
+		engine.m_miniPlayerSprites = Anims(Sprite<PackedSprite>("MiniRider", null, -150f, 340f), "MiniHero_N", "MiniHero_S");
+		engine.m_smokeChimneySprites = Character("SmokeChimney", 0f, 0f);
+		engine.m_smokeWheelsSprites = Character("SmokeWheels", 0f, 0f);
+		engine.m_runAudioSrc = Sound(engine, "RunSound");
+		engine.m_locoAudioSrc = Sound(engine, "LocoSound");
+		engine.m_windAudioSrc = Sound(engine, "WindSound");
+		engine.m_wheelAudioSrc = Sound(engine, "WheelSound");
+		engine.m_hornAudioSrc = Sound(engine, "HornSound");
 
 		using (UnityEngine.Engine.BuildingAssets())
 		{
+			engine.m_wheelTemplates = new GameObject[] { Sprite<PackedSprite>("LocoWheel", null, 0f, 0f).gameObject, Sprite<PackedSprite>("WagonWheel", null, 0f, 0f).gameObject };
+			engine.m_machinistPrefab = Animated("Machinist", new string[] { "HandsUp" });
 			engine.m_heartLifeTemplate = Sprite<PackedSprite>("HeartLife", null, 0f, 0f).gameObject;
 			engine.m_bulletTemplate = Sprite<PackedSprite>("Bullet", null, 480f, 270f).gameObject;
 			engine.m_enemyCountTemplate = Sprite<PackedSprite>("EnemyCount", null, -440f, 270f).gameObject;
@@ -58,6 +75,22 @@ public static partial class Scenes
 			engine.m_nArrowCount = 5;
 		}
 		ShowParts["TrainAttack"] = ShowTrain;
+	}
+
+	// A looping sound of the scene, on an object of its own
+	static AudioSource Sound(MonoBehaviour owner, string name)
+	{
+		AudioSource source = Obj(name, owner.gameObject, 0f, 0f).AddComponent<AudioSource>();
+		source.clip = Clip(name);
+		source.loop = true;
+		return source;
+	}
+
+	// The mini-games' mouse cursors over an enemy and over nothing
+	static void Cursors(Engine engine)
+	{
+		engine.m_cursorHitTexture = new Texture2D(32, 32);
+		engine.m_cursorNopTexture = new Texture2D(32, 32);
 	}
 
 	static GameObject Rider(string name)

@@ -312,6 +312,32 @@ public class TrainAttackTests
 		}
 	}
 
+	// Quit is the human's defeat on either side: the defender who quits from the pause loses his train
+	[Fact]
+	public void TheDefenderWhoQuitsLosesTheTrain()
+	{
+		using (Game game = FromMap(ARMY_SIDE.AS_North, mi => { SouthAgainstStrongNorth(mi); mi.nShowHelpMask = 0; }))
+		{
+			game.Run("wait 0.5", "click PauseButton", "click HelpQuitButton", "wait 3.1");
+			Assert.Contains("InfoText \"Defeat! / The train has been robbed.\"", game.Show());
+			Assert.Equal(TrainResult.TR_Att_Complete, GameSingleton.Instance.gameContext.m_TrainInfo.Tr);
+			Assert.Equal(0, GameSingleton.Instance.saveData.m_AchievementInfo.nTrainAttackCount);
+		}
+	}
+
+	// The pause pressed while the opening help shows: its OK starts the ride, as the help's own OK does
+	[Fact]
+	public void ThePausePressedUnderTheOpeningHelpStartsTheRideOnItsOk()
+	{
+		using (Game game = FromMap(ARMY_SIDE.AS_South, SouthAgainstStrongNorth))
+		{
+			float x = LocomotiveX();
+			game.Run("click PauseButton", "click HelpOkButton", "wait 1");
+			Assert.DoesNotContain("HelpOkButton", game.Show());
+			Assert.True(LocomotiveX() < x - 300f);
+		}
+	}
+
 	// Job 6: the scene loaded directly opens the debug panel: start screen, difficulties, roles, tuning, battle mode
 	[Fact]
 	public void ALoadedSceneOpensTheDebugPanel()

@@ -449,7 +449,7 @@ public class Engine : MonoBehaviour
     private void OnQuitPress()
     {
         m_bQuitPressed = true;
-        ChangeState(GAME_STATE.GS_LOSE);
+        ChangeState(IsHeroInNorthArmy() == IsHumanPlayerInNorthArmy() ? GAME_STATE.GS_LOSE : GAME_STATE.GS_WIN);
     }
 
     protected virtual bool IsHelp()
@@ -479,7 +479,8 @@ public class Engine : MonoBehaviour
     protected virtual void OnPause()
     {
         m_fPauseStartTime = Time.time;
-        m_nStateBeforePause = m_nState ;
+        if (m_nState != GAME_STATE.GS_STARTING)
+            m_nStateBeforePause = m_nState ;
         ChangeState(m_bIsTestingParams ? GAME_STATE.GS_SETTINGS : GAME_STATE.GS_PAUSE);
     }
 
