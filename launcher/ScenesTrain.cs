@@ -95,11 +95,11 @@ public static partial class Scenes
 
 	static GameObject Rider(string name)
 	{
-		SuperSprite rider = Character(name, -250f, -170f);
+		SuperSprite rider = Character(name, -382f, -170f);
 		Anim(rider, "Run", 1, 8, 12f, -1);
 		Anim(rider, "Shoot", 1, 6, 30f, 0);
 		Anim(rider, "Crouch", 1, 4, 10f, 0);
-		Anim(rider, "Jump", 1, 10, 10f, 0);
+		Anim(rider, "Jump", 1, 7, 10f, 0);
 		foreach (string hit in new string[] { "HitRock", "HitTree", "HitFall", "Win", "Lose" }) Anim(rider, hit, 1, 10, 10f, 0);
 		Anim(rider, "Reload", 1, 4, 10f, -1);
 		return rider.gameObject;

@@ -5,7 +5,7 @@ using Xunit;
 public class TrainAttackTests
 {
 	// Screen points of the rider's jump and duck buttons, and of the rider himself
-	const string JUMP = "952 64", DUCK = "852 64", RIDER = "262 200";
+	const string JUMP = "952 64", DUCK = "852 64", RIDER = "130 200";
 
 	static ATT_Engine Train() { return (ATT_Engine)UnityEngine.Object.FindObjectOfType(typeof(ATT_Engine)); }
 	static ATT_Obstacle Obstacle() { return (ATT_Obstacle)UnityEngine.Object.FindObjectOfType(typeof(ATT_Obstacle)); }
@@ -52,13 +52,13 @@ public class TrainAttackTests
 		for (float fEnd = Time.time + fSeconds; Time.time < fEnd && (until == null || bDucking || !until()); game.Run("wait 0.03"))
 		{
 			float x = Obstacle().IsActivated() ? Obstacle().GetX() : 9999f;
-			if (bAvoidObstacles && !bDucking && x < 650f && x > 600f)
+			if (bAvoidObstacles && !bDucking && x < 520f && x > 470f)
 			{
 				bDucking = Obstacle().GetObstacleType().ToString().StartsWith("OT_TREE");
 				game.Run("press " + (bDucking ? DUCK : JUMP));
 				if (!bDucking) game.Run("release");
 			}
-			else if (bDucking && x < 250f)
+			else if (bDucking && x < 170f)
 			{
 				game.Run("release");
 				bDucking = false;
@@ -124,16 +124,16 @@ public class TrainAttackTests
 			Assert.Contains("hearts 5, bullets 10 of 10", game.Show());
 
 			game.Run("press " + JUMP, "wait 0.3");
-			Assert.Contains("Rider Jump at (262, 295)", game.Show());
+			Assert.Contains("Rider Jump at (130, 311)", game.Show());
 			game.Run("release", "wait 1");
-			Assert.Contains("Rider Run at (262, 214)", game.Show());
+			Assert.Contains("Rider Run at (130, 214)", game.Show());
 			game.Run("press " + DUCK, "wait 0.5");
 			Assert.Contains("Rider Crouch", game.Show());
 			game.Run("release");
 			Assert.Contains("Rider Run", game.Show());
 			game.Run("press " + RIDER, "wait 0.2");
 			Assert.Contains("Rider Crouch", game.Show());
-			game.Run("press 262 260", "release");
+			game.Run("press 130 260", "release");
 			Assert.Contains("Rider Jump", game.Show());
 			game.Run("wait 1");
 
@@ -213,8 +213,6 @@ public class TrainAttackTests
 				}
 				bShot |= game.Show().Contains("ShootEffect anim");
 				bAvoided |= game.Show().Contains("Rider Jump") || game.Show().Contains("Rider Crouch");
-				// A rider fallen into a crack before he met anything else: the player starts the ride again
-				if (game.Show().Contains("GUI Button: RESTART")) game.Run("click RESTART", "wait 1");
 			}
 			Assert.True(bShot && bAvoided, bShot + " " + bAvoided);
 
@@ -252,6 +250,47 @@ public class TrainAttackTests
 			Assert.Contains("GUI Box: CONGRATULATIONS - YOU WIN !!!", game.Show());
 			Assert.Equal(TrainResult.TR_Att_Complete, GameSingleton.Instance.gameContext.m_TrainInfo.Tr);
 			Assert.True(LocomotiveX() < 512f);
+		}
+	}
+
+	// The end once reached stays: a rock already on its way when the rider reaches the locomotive does not hurt him
+	[Fact]
+	public void ARideWonStaysWon()
+	{
+		using (Game game = new Game())
+		{
+			game.Run("load TrainAttack", "wait 0.1", "click Player Vs Player", "click COMMENCER");
+			Ride(game, 25f, true, () => LocomotiveX() < 700f);
+			Obstacle().Launch(ATT_Obstacle.OBSTACLE_TYPE.OT_ROCK_0, 1000f);
+			game.Run("wait 3");
+			Assert.Contains("GUI Box: CONGRATULATIONS - YOU WIN !!!", game.Show());
+			Assert.Contains("hearts 5,", game.Show());
+			Assert.Equal(TrainResult.TR_Att_Complete, GameSingleton.Instance.gameContext.m_TrainInfo.Tr);
+		}
+	}
+
+	// The computer's rider jumps the cracks on his way, at the train's speed
+	[Fact]
+	public void TheComputersRiderJumpsTheCracks()
+	{
+		using (Game game = new Game())
+		{
+			game.Run("load TrainAttack", "wait 0.1", "click Player is Defender", "click COMMENCER");
+			ATT_Player rider = (ATT_Player)UnityEngine.Object.FindObjectOfType(typeof(ATT_Player));
+			int nHearts = rider.GetHeartLifeCount(), nJumps = 0;
+			for (int i = 0; i < 3; i++)
+			{
+				for (float fEnd = Time.time + 8f; Obstacle().IsActivated() && Time.time < fEnd; ) game.Run("wait 0.1");
+				Obstacle().Launch(ATT_Obstacle.OBSTACLE_TYPE.OT_CRACK_0, 2048f);
+				for (bool bJumping = false; Obstacle().IsActivated() && Anim(rider) != "HitFall"; game.Run("wait 0.03"))
+				{
+					if (!bJumping && Anim(rider) == "Jump") nJumps++;
+					bJumping = Anim(rider) == "Jump";
+				}
+			}
+			Assert.Equal(3, nJumps);
+			Assert.Equal(nHearts, rider.GetHeartLifeCount());
+			Assert.DoesNotContain("YOU LOSE", game.Show());
 		}
 	}
 

@@ -1191,7 +1191,8 @@ public class ATT_Engine : Engine
 	private void OnObstacleDetected(ATT_Obstacle.OBSTACLE_TYPE type)
 	{
 		// Notify their respective controllers
-		m_playerActions.OnObstacleDetected(type);
+		if (m_nState == GAME_STATE.GS_PLAYING)
+			m_playerActions.OnObstacleDetected(type);
 	}
 
 	/// <summary>
