@@ -163,9 +163,10 @@ public static partial class Scenes
 				Regiment reg = army.GetRegimentById(i);
 				Units first = null;
 				for (int u = 0; u < reg.GetUnitsCount() && first == null; u++) first = reg.GetUnit(u);
+				Vector2 at = first != null ? Host.ScreenPoint(new Vector3(first.GetPosX(), first.GetPosY())) : Vector2.zero;
 				sb.Append("    ").Append(army.GetArmySide() == ARMY_SIDE.AS_North ? "North " : "South ").Append(BATTLE_UNIT_NAMES[(int)reg.m_UType])
 					.Append(": ").Append(reg.GetSurvivorCount()).Append(" soldiers, formation ").Append(Member(reg, "m_nFormationId"))
-					.Append(first != null ? string.Format(CultureInfo.InvariantCulture, ", at ({0:0}, {1:0})", Host.ScreenPoint(new Vector3(first.GetPosX(), first.GetPosY())).x, Host.ScreenPoint(new Vector3(first.GetPosX(), first.GetPosY())).y) : "")
+					.Append(first != null ? string.Format(CultureInfo.InvariantCulture, ", at ({0:0}, {1:0})", at.x, at.y) : "")
 					.Append(reg.GetMoveMode() != RegMoveMode.Move_Normal ? ", " + reg.GetMoveMode().ToString().Substring(5) : "")
 					.Append(!army.m_bIsIA && i == army.GetActualRegiment() ? ", selected" : "").Append('\n');
 			}
