@@ -225,6 +225,30 @@ public class TrainAttackTests
 		}
 	}
 
+	// The arrow furthest right, with defenders at windows to its left, sends out the defender at its own window
+	[Fact]
+	public void AnArrowSendsOutTheDefenderAtItsWindow()
+	{
+		using (Game game = new Game())
+		{
+			game.Run("load TrainAttack", "wait 0.1", "click Player is Defender", "click COMMENCER", "wait 1");
+			float fArrowX = -9999f, fArrowY = 0f;
+			foreach (UIActionBtn arrow in UnityEngine.Object.FindObjectsOfType(typeof(UIActionBtn)))
+				if (arrow.name == "Arrow(Clone)" && arrow.transform.position.x + 512f > fArrowX)
+				{
+					fArrowX = arrow.transform.position.x + 512f;
+					fArrowY = arrow.transform.position.y + 384f;
+				}
+			ATT_Enemy nearest = null;
+			foreach (ATT_Enemy defender in UnityEngine.Object.FindObjectsOfType(typeof(ATT_Enemy)))
+				if (nearest == null || Mathf.Abs(defender.GetX() - fArrowX) < Mathf.Abs(nearest.GetX() - fArrowX))
+					nearest = defender;
+			Assert.True(fArrowX > 700f && Mathf.Abs(nearest.GetX() - fArrowX) < 20f, fArrowX + " " + nearest.GetX());
+			game.Run("press " + (int)fArrowX + " " + (int)fArrowY, "release");
+			Assert.Equal("JumpOut", Anim(nearest));
+		}
+	}
+
 	// Job 4: pause stops the ride; obstacles cost hearts; the rider wins at the locomotive
 	[Fact]
 	public void PauseStopsTheRideObstaclesCostHeartsAndTheLocomotiveWins()
@@ -388,6 +412,8 @@ public class TrainAttackTests
 			Assert.Contains("GUI Box: === ATTAQUE DU TRAIN ===", screen);
 			Assert.Contains("GUI Grid: Player is Defender | Player is Attacker (1)", screen);
 			Assert.Contains("GUI Grid: Attacker South | Attacker North (1)", screen);
+			game.Run("click PauseButton", "click CONTINUE", "wait 0.5");
+			Assert.Contains("GUI Button: COMMENCER", game.Show());
 			game.Run("click Attacker South");
 			Assert.Contains("SouthRiderBody", game.Show());
 			Assert.Contains("Attacker South (player), defender North (computer)", game.Show());

@@ -479,7 +479,7 @@ public class Engine : MonoBehaviour
     protected virtual void OnPause()
     {
         m_fPauseStartTime = Time.time;
-        if (m_nState != GAME_STATE.GS_STARTING)
+        if (m_nState != GAME_STATE.GS_STARTING || m_bIsInDebug)
             m_nStateBeforePause = m_nState ;
         ChangeState(m_bIsTestingParams ? GAME_STATE.GS_SETTINGS : GAME_STATE.GS_PAUSE);
     }

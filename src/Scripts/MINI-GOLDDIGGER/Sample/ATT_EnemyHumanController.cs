@@ -86,7 +86,7 @@ public class ATT_EnemyHumanController : ATT_EnemyActionsArray
                     {
                         if (!m_bHasEnemyJumpedArray[i])
                         {
-                            float fArrowX = m_arrowBtnArray[i].transform.localPosition.x;
+                            float fArrowX = m_arrowBtnArray[i].transform.localPosition.x + Tools.GetSuperCameraScreenWidth() / 2.0f;
                             
                             float fDistMin = Tools.GetSuperCameraScreenWidth() * ATT_Engine.Instance.Params.m_nWagonCount;
                             int nNumEnemyMin = -1;
