@@ -232,6 +232,14 @@ public class BattleTests
 			Assert.Contains("North Cavalry: 3 soldiers", game.Show());
 			game.Run(Tap(new Vector2(-100f, -100f)));
 			WaitUntil(game, sc => !sc.Contains("North Cavalry"), 6f, "the cavalry lost in the water");
+
+			// Lost while its kind has reserves, a regiment comes back in its own row (the cavalry, in the upper one)
+			LaunchFromMap(4, new int[] { 0, 6, 2 }, new int[] { 6, 0, 0 });
+			game.Run("load Battle", "wait 2.5");
+			Vector2 cav = At(game.Show(), "North Cavalry");
+			game.Run(Tap(cav - new Vector2(15f, 0f)), Tap(new Vector2(-100f, -100f)));
+			Assert.True(cav.y > 100f);
+			Assert.True(At(WaitFor(game, 8f, "North Cavalry: 3 soldiers[^\n]*Intro"), "North Cavalry").y > 50f);
 		}
 	}
 

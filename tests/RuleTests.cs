@@ -38,6 +38,16 @@ public class RuleTests
 		}
 	}
 
+	// Where two segments cross, a vertical one too, and the middle of a segment's part inside a rectangle
+	[Fact]
+	public void SegmentsMeetWhereTheyCrossAndARectangleWhereTheSegmentRunsThroughIt()
+	{
+		Vector2 inter = Vector2.zero;
+		Assert.True(Tools.IsIntersection(new Vector2(0f, 0f), new Vector2(10f, 10f), new Vector2(4f, -5f), new Vector2(4f, 5f), ref inter));
+		Assert.Equal(new Vector2(4f, 4f), inter);
+		Assert.Equal(new Vector2(5f, 5f), Tools.ComputeCollsionPoint(new Rect(0f, 0f, 10f, 10f), new Vector2(5f, -5f), new Vector2(5f, 15f)));
+	}
+
 	// Below 1024x768 the boot scene only says so and offers to quit
 	[Fact]
 	public void ATooSmallScreenStopsAtTheBootWithAQuitButton()

@@ -446,6 +446,7 @@ public class Army
 
 		GameConfig cfg = GameSingleton.Instance.gameConfig;
 		int nRegCount = -1;
+		int nYPosition = m_RegimentArray[nId].m_nYPosition;
 
 		switch( uType )
 		{
@@ -483,7 +484,7 @@ public class Army
 		if( nRegCount > 0 )
 		{
 			m_RegimentArray[nId].SetArmyInfos( this );
-			m_RegimentArray[nId].Initialize( nRegCount , m_RegimentArray[nId].m_nYPosition );
+			m_RegimentArray[nId].Initialize( nRegCount , nYPosition );
 
 			if( nId == m_nSelectedRegiment )
 			{

@@ -128,7 +128,8 @@ public class Battle : MonoBehaviour
     {
         m_BattleState = BattleState.BS_Run;
         m_fInputTimer = Time.time;
-        EndBattle(m_ArmyArray[0].m_bIsIA ? 1 : 0, true);
+        if (m_fBattleEndTimer == -1)
+            EndBattle(m_ArmyArray[0].m_bIsIA ? 1 : 0, true);
         return;
     }
 

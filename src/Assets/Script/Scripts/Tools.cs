@@ -72,9 +72,9 @@ public class Tools {
 
             float w12 = (v2b.x != v2a.x) ? (v2b.y - v2a.y) / (v2b.x - v2a.x) : 0f;
             float w02 = v2a.y - w12 * v2a.x;
-            if (w11 != w12)
+            if (w11 != w12 || v2a.x == v2b.x)
             {
-                float xinverse = (w02 - w01) / (w11 - w12);
+                float xinverse = (v2a.x == v2b.x) ? v2a.x : (w02 - w01) / (w11 - w12);
                 float yinverse = (w11 * xinverse + w01);
                 inter.x = xinverse;
                 inter.y = yinverse;
@@ -204,7 +204,8 @@ public class Tools {
             vRet.x = (inter[0].x + inter[1].x) / 2;
 
             // Compute matched Y
-            Tools.computeYwithX(v1, v2, vRet.x, ref vRet.y);
+            if (!Tools.computeYwithX(v1, v2, vRet.x, ref vRet.y))
+                vRet.y = (inter[0].y + inter[1].y) / 2;
         }
         else if (nInterCnt == 1)
         {
@@ -222,7 +223,8 @@ public class Tools {
             vRet.x = (inter[0].x + inter[1].x) / 2;
 
             // Compute matched Y
-            Tools.computeYwithX(v1, v2, vRet.x, ref vRet.y);
+            if (!Tools.computeYwithX(v1, v2, vRet.x, ref vRet.y))
+                vRet.y = (inter[0].y + inter[1].y) / 2;
         }
         return vRet;
     }
@@ -319,7 +321,7 @@ public class Tools {
 	{		
 		if(xr.Read())
 		{
-			return float.Parse(xr.Value);
+			return float.Parse(xr.Value, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		
 		return 0.0f;		
@@ -433,7 +435,7 @@ public class Tools {
 		/// If attribute is not set, return the default value
 		try
 		{
-			float fValue = float.Parse(xr.GetAttribute(sName));
+			float fValue = float.Parse(xr.GetAttribute(sName), System.Globalization.CultureInfo.InvariantCulture);
 			return fValue;
 		}
 		catch(ArgumentNullException)
@@ -698,7 +700,7 @@ public class Tools {
 		WWW download = new WWW(sPath);
 		yield return download;
 		
-		if(download != null)
+		if(download.error == null)
 		{
 			download.LoadImageIntoTexture(pTexture);
             pSprite.gameObject.renderer.material.mainTexture = pTexture;

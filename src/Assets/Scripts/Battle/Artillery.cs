@@ -16,6 +16,7 @@ public class Artillery:Regiment
 
 	public override void Initialize( int nUnitCount, int nYPos )
 	{
+		base.Initialize( nUnitCount, nYPos );
 		GameConfig cfg = GameSingleton.Instance.gameConfig;
 		BattleAssetHolder BAsset = BattleSingleton.Instance.AssetHolder;
 		BATTLE_SIDE Bs = m_Army.GetBattleSide();
@@ -118,7 +119,7 @@ public class Artillery:Regiment
 	{
 		m_fStartFireTime = -1.0f;
 		m_Army.SetHudCannonValue( -1 );
-		m_fCannonValue = 0.0f;
+		m_fCannonValue = -1.0f;
 	}
 
 	public void CannonFire()

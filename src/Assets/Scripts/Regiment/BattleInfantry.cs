@@ -9,6 +9,7 @@ public class Infantry : Regiment
 	
 	public override void Initialize(int nUnitCount, int nYPos)
 	{
+		base.Initialize(nUnitCount, nYPos);
 		GameConfig cm = GameSingleton.Instance.gameConfig;
 		BattleAssetHolder bah = BattleSingleton.Instance.AssetHolder;
 		

@@ -10,6 +10,7 @@ public class Cavalry : Regiment {
 	}
 
 	public override void Initialize(int nUnitCount, int nYPos) {	
+		base.Initialize(nUnitCount, nYPos);
 		GameConfig gConfig = GameSingleton.Instance.gameConfig;
 		BattleAssetHolder hreAssetHolder = BattleSingleton.Instance.AssetHolder;
 

@@ -728,9 +728,9 @@ public class BattleField
         int i;
         SideInfo SI; SI = new SideInfo();
         
-        for(i=0;i<m_BridgeArray.Length;i++)
+        for(i=0;m_BridgeArray!=null && i<m_BridgeArray.Length;i++)
         {
-            if(m_BridgeArray[i].IsInBridgeGate(vPos,ref SI.RSide))
+            if(m_BridgeArray[i]!=null && m_BridgeArray[i].IsInBridgeGate(vPos,ref SI.RSide))
             {
                 SI.nBridgeId = i;
                 return SI;
@@ -862,9 +862,9 @@ public class BattleField
         float fDist = -1; float ftDist = 0;
         nId         = -1; 
 
-        for(int i=0;i<m_BridgeArray.Length;i++)
+        for(int i=0;m_BridgeArray!=null && i<m_BridgeArray.Length;i++)
         {
-            if( m_BridgeArray[i].GetState() != BRIDGE_State.BRI_BROKEN)
+            if( m_BridgeArray[i]!=null && m_BridgeArray[i].GetState() != BRIDGE_State.BRI_BROKEN)
             {
                 if(Rs==RiverSide.RS_Left)
                     ftDist = System.Math.Abs(m_BridgeArray[i].GetGatePos(GATE_TYPE.GateLeft).y - vPos.y);
