@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -41,7 +42,9 @@ public class MapTests
 				"click AdvancedButton", "click StartDateButton", "click StartDateButton", "click ValidateButton", "click GoButton", "wait 0.2");
 			Assert.Equal("Map", game.Scene);
 			Assert.Contains("HelpText1 \"Take every state of the map to win the war.\"", game.Show());
-			game.Run("click HelpOkButton");
+			// The help's box unticked then ticked again: the help still shows next time
+			game.Run("click HelpShowToggle", "click HelpShowToggle", "click HelpOkButton");
+			Assert.True(War.IsHelpShow(SceneFrom.From_Map));
 			Assert.Contains("InfoText \"1863. / The war is at its height.", game.Show());
 			game.Run("click InfoOkButton", "wait 0.5");
 			string screen = game.Show();
@@ -104,10 +107,16 @@ public class MapTests
 			// In 1861 the North holds both ends of the Illinois - Pennsylvania railway, and three stations
 			game.ContinueWar(1861, null);
 			Expect(game, "TransitionText \"A Northern train is on the move!\"", 3f);
+			// The pause menu opened and closed again leaves the transition its time and the turn's buttons as they were
+			game.Run("wait 0.5", "click MenuButton", "wait 5", "click Continue", "wait 0.1");
+			Assert.Contains("TransitionText \"A Northern train is on the move!\"", game.Show());
+			Assert.Contains("SkipButton [button, disabled]", game.Show());
 			Expect(game, "Train(Clone) at (5", 6f);
 			Assert.EndsWith(", 564)", Line(game.Show(), "Train(Clone) at"));
 			Expect(game, "TransitionText \"The Northerners collect 3 bags of gold!\"", 6f);
 			ToArmySelection(game);
+			// The train's scene is gone from the map with its sprites
+			Assert.Null(GameObject.Find("Sce_Train(Clone)"));
 			Assert.Contains("NorthGold \"5\"", game.Show());
 			Assert.Contains("SouthGold \"2\"", game.Show());
 		}
@@ -252,6 +261,14 @@ public class MapTests
 				Assert.Equal(result == BattleResult.BR_Att_Defeat ? 2 : 3, War.ArmyArray.Length - Array.FindAll(War.ArmyArray, a => a.nSide == ARMY_SIDE.AS_South).Length);
 			}
 		}
+		// A draw: both armies are lost, the others stay
+		using (Game game = BackFromAFight(mi => mi.ArmyArray[0].nMapId = 17, c => Battle(c, BattleResult.BR_Draw)))
+		{
+			ToArmySelection(game);
+			Assert.Null(ArmyIn(17));
+			Assert.Equal(4, War.ArmyArray.Length);
+			Assert.Contains("Army of the South in Louisiana", game.Show());
+		}
 	}
 
 	[Fact]
@@ -314,7 +331,10 @@ public class MapTests
 		{
 			game.ContinueWar(1861, mi => { mi.bIsTrainMove = true; mi.nNorthGold = 14; });
 			ToArmySelection(game);
-			game.Run("click ShopButton", "wait 0.6");
+			// The shop slides open
+			game.Run("click ShopButton");
+			Assert.DoesNotContain("\"Buy\" at (182, 586)", game.Show());
+			game.Run("wait 0.6");
 			Assert.Contains("BuyButton(Clone) [button] \"Buy\" at (182, 586)", game.Show());
 			game.Run("tap 182 586", "wait 0.6");
 			Assert.Contains("InfoText \"New unit! / Choose a free state to place it.\"", game.Show());
@@ -342,6 +362,16 @@ public class MapTests
 			Assert.Contains("Gold of the North: 2, umbrella, Indian protection", game.Show());
 			Assert.Equal(0, War.GetBonusCount(ARMY_SIDE.AS_North, ShopItemList.SI_LiveUp));
 			Assert.DoesNotContain("InfoText", game.Show());
+		}
+		// A map without the windmill sells no umbrella: the Indian protection, in its row, is in stock however many umbrellas
+		using (Game game = new Game())
+		{
+			game.ContinueWar(1861, mi => { mi.bIsTrainMove = true; mi.nNorthGold = 14; mi.nEnvironmentMask &= ~2; mi.AddBonus(ARMY_SIDE.AS_North, ShopItemList.SI_Umbrella, 1); });
+			ToArmySelection(game);
+			game.Run("click ShopButton", "wait 0.6");
+			Assert.DoesNotContain("BonusName \"Umbrella\"", game.Show());
+			Assert.Contains("BonusName \"Indian protection\" at (118, 259)", game.Show());
+			Assert.Contains("BuyButton(Clone) [button] \"Buy\" at (182, 186)", game.Show());
 		}
 	}
 
@@ -606,8 +636,23 @@ public class MapTests
 	{
 		using (Game game = new Game())
 		{
-			game.ContinueWar(1861, null);
+			// On a system that writes numbers with a decimal comma, the map's dotted decimals read the same
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			CultureInfo.CurrentCulture = comma;
+			try
+			{
+				game.ContinueWar(1861, null);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 			MapSpec map = UnityEngine.Object.FindObjectOfType(typeof(MapSpec)) as MapSpec;
+			Assert.Equal(0.333f, map.GetCountry(7).m_Infos.m_fRailWayTime);
+			Assert.Equal(0.5f, map.GetCountry(7).m_Infos.m_fPlainPercent);
 			Assert.Equal(25, map.m_CountryList.Count);
 			for (int nId = 0; nId < 25; nId++)
 				foreach (int nNext in map.GetCountry(nId).m_Infos.m_nNeighbourgArray)

@@ -64,7 +64,7 @@ public class CreditsScript : MonoBehaviour
 		{
 			// handle unicode header
 			char FirstChar = pText[0];
-			if (FirstChar.GetHashCode() == 0xFEFF )
+			if (FirstChar == 0xFEFF )
 			{
 				pText = pText.Substring(1);
 			}

@@ -163,6 +163,7 @@ public class ShopPopup : MonoBehaviour
 				}
 
 				UIListItem NewItem = (UIListItem)ShopList.CreateItem(ShopItemListPrefab);
+				nIndexItem = Cfg.MapBonusInfoArray[nIndx].nMaskId;
 				m_ShopItemArray[nIndexItem] = NewItem.gameObject.GetComponent<ShopItem>();
 				m_ShopItemArray[nIndexItem].Setinformation(Cfg.MapBonusInfoArray[nIndx].nMaskId, Cfg.MapBonusInfoArray[nIndx].nPrice);
 

@@ -168,12 +168,17 @@ public class SaveLoad
 		{
 			// Open a stream to use for deserialize the saved data
 			Stream stream = File.Open(filePath, FileMode.Open);
-			
-			// Deserialize from the FileStrean as a PayerData object
-			BinaryFormatter bf = new BinaryFormatter();
-			bf.Binder = new VersionDeserializationBinder();
-			saveData = (SaveData)bf.Deserialize(stream);
-			stream.Close();
+			try
+			{
+				// Deserialize from the FileStrean as a PayerData object
+				BinaryFormatter bf = new BinaryFormatter();
+				bf.Binder = new VersionDeserializationBinder();
+				saveData = (SaveData)bf.Deserialize(stream);
+			}
+			finally
+			{
+				stream.Close();
+			}
 		}
 		
 		return saveData;

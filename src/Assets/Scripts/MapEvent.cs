@@ -28,7 +28,7 @@ public class MapEvent
 	public void ReadMapEventFromXml(ref XmlReader xr, MapSpec Ms)
 	{
 		int CtryCount = int.Parse(xr.GetAttribute("CtryCount"));
-		fPercent = float.Parse(xr.GetAttribute("Percent"));
+		fPercent = float.Parse(xr.GetAttribute("Percent"), System.Globalization.CultureInfo.InvariantCulture);
 		nTurnModulo = int.Parse(xr.GetAttribute("TurnModulo"));
 		m_bNeedArmyPresent = Tools.ReadBool(xr.GetAttribute("ArmyPresent"), false);
 		mapEventType = (MapEventType)Enum.Parse(typeof(MapEventType), xr.GetAttribute("EventType"));

@@ -202,6 +202,7 @@ public class MapSpec : MonoBehaviour
 	private	ArmyObject[] m_ArmyArray;
 	private float m_TempoTime = -1;
 	private float m_PauseTime = -1;
+	private bool m_bResumeButtons = false;
 	private List<int> m_TempoDeleteArmy = new List<int>();
 	private ArmyInfoPopup m_ArmyInfoPopup; 
 	private ArmyGoldPopup m_ArmyGoldPopup;
@@ -590,6 +591,8 @@ public class MapSpec : MonoBehaviour
 					case BattleResult.BR_Draw:
 						mapInfo.DeleteArmy(gameCtxt.m_BattleInfo.nArmyIdAtt);
 						DeleteArmy(gameCtxt.m_BattleInfo.nArmyIdAtt, true);
+						if(gameCtxt.m_BattleInfo.nArmyIdDef > gameCtxt.m_BattleInfo.nArmyIdAtt)
+							gameCtxt.m_BattleInfo.nArmyIdDef --; //decal
 						mapInfo.DeleteArmy(gameCtxt.m_BattleInfo.nArmyIdDef);
 						DeleteArmy(gameCtxt.m_BattleInfo.nArmyIdDef, true);
 						SetCountrySide(gameCtxt.m_BattleInfo.nMapId, otherSide);
@@ -2750,6 +2753,7 @@ public class MapSpec : MonoBehaviour
 			m_MenuPopup.ShowHide(true);
 			m_ResumeState = m_MapState;
 			m_MapState = MapState.Map_Pause;
+			m_bResumeButtons = m_SkipButton != null && m_SkipButton.controlIsEnabled;
 			EnableButtons(false, false);
 			m_PauseTime = Time.time;
 		}
@@ -2759,9 +2763,11 @@ public class MapSpec : MonoBehaviour
 	{
 		m_MenuPopup.ShowHide(false);
 		m_MapState = m_ResumeState;
-		EnableButtons(true, true);
+		EnableButtons(m_bResumeButtons, true);
 		float fDelta = Time.time - m_PauseTime;
 		m_MoveInfo.fStartTime += fDelta;
+		if(m_TempoTime != -1)
+			m_TempoTime += fDelta;
 	}
 	
 	public void EnableMenuButton(bool bEnable)

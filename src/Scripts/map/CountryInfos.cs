@@ -28,7 +28,7 @@ public class CountryInfos
 		m_sName = xr.GetAttribute( "sName" );
 		m_sTexName = xr.GetAttribute( "sTexName" );
 		m_nId = int.Parse( xr.GetAttribute( "nId" ) );
-		m_fRailWayTime = float.Parse(  xr.GetAttribute( "fRailWayTime" )  );
+		m_fRailWayTime = float.Parse(  xr.GetAttribute( "fRailWayTime" ), System.Globalization.CultureInfo.InvariantCulture  );
 		m_fPlainPercent = Tools.GetXmlFloatAttribute( ref xr, "fPlainPercent", 0);
 		m_fCanyonPercent = Tools.GetXmlFloatAttribute( ref xr, "fCanyonPercent", 0);
 		m_fRiverPercent = Tools.GetXmlFloatAttribute( ref xr, "fRiverPercent", 0);

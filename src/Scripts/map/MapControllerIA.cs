@@ -149,7 +149,7 @@ public class MapControllerIA : MapController
 			nPath = ComputePath( CtrArray, nTarArray, ref nNextPath );
 			if ( bMySide )
 			{
-				if ( nPath<nSmallestPath || nCountryIndex == -1 )
+				if ( nCountryIndex == -1 || ( nPath != -1 && ( nPath<nSmallestPath || nSmallestPath == -1 ) ) )
 				{
 					nSmallestPath = nPath;
 					nCountryIndex = n;

@@ -228,6 +228,8 @@ public class HelpPopup : MonoBehaviour
 		{
 			if(bIsChecked == true)
 				Mp.nShowHelpMask &= ~ (1 << ((int)m_SceneFrom & 0x1f));
+			else
+				Mp.nShowHelpMask |= (1 << ((int)m_SceneFrom & 0x1f));
 		}
 	}
 	

@@ -77,6 +77,7 @@ public class PanelSkin : MonoBehaviour
 
 		//save the corner dimensions
 		float nCornerSizeX = sprite.width;
+		float nCornerSizeY = sprite.height;
 		
 		//1-bottom
 		vPos.z = 1;
@@ -148,7 +149,7 @@ public class PanelSkin : MonoBehaviour
 		{
 			Vector3 vSize = m_vSize;
 			vSize.x += 2 * nCornerSizeX;
-			vSize.y += 2 * nCornerSizeX;
+			vSize.y += 2 * nCornerSizeY;
 			col.size = vSize;
 		}
 	}

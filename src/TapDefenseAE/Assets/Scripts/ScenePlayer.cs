@@ -94,7 +94,7 @@ public class ScenePlayer : MonoBehaviour
 		PackedSprite[] aPsArray = m_PsList.ToArray();
 		foreach (PackedSprite Ps in aPsArray)
 		{
-			Destroy(Ps);
+			Destroy(Ps.gameObject);
 		}
 		m_PsList.Clear();
 	}

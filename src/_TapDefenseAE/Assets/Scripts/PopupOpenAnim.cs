@@ -42,7 +42,7 @@ public class PopupOpenAnim
 		switch (state)
 		{
 		case POPUP_ANIM_STATE.POPST_CLOSE:		vPos = m_v3ClosePosition;	break;
-		case POPUP_ANIM_STATE.POPST_OPENING:	if (m_PopState == POPUP_ANIM_STATE.POPST_CLOSE) {state = POPUP_ANIM_STATE.POPST_OPEN; vPos = m_v3OpenPosition;}
+		case POPUP_ANIM_STATE.POPST_OPENING:	if (m_PopState == POPUP_ANIM_STATE.POPST_OPEN) {state = POPUP_ANIM_STATE.POPST_OPEN; vPos = m_v3OpenPosition;}
 												else vPos = m_v3ClosePosition; break;
 		case POPUP_ANIM_STATE.POPST_OPEN:		vPos = m_v3OpenPosition;		break;
 		case POPUP_ANIM_STATE.POPST_CLOSING:	if (m_PopState == POPUP_ANIM_STATE.POPST_CLOSE) {state = POPUP_ANIM_STATE.POPST_CLOSE; vPos = m_v3ClosePosition;}

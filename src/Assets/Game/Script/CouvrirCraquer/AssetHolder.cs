@@ -35,6 +35,7 @@ public class AssetHolder : MonoBehaviour
 	public IEnumerator LoadMusic (int nId, string sName) {
 		WWW www = new WWW (sName);
 		yield return www;
-		GameAmbArray[0] = www.GetAudioClip(false);
+		GameAmbArray[nId] = www.GetAudioClip(false);
+		www.Dispose();
 	}
 }

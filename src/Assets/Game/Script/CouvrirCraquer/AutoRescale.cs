@@ -49,8 +49,8 @@ public class AutoRescale : MonoBehaviour
 		{
 			_PackedSprite.pixelPerfect = false;
 
-			_PackedSprite.height = _PackedSprite.height;
-			_PackedSprite.width = _PackedSprite.width;
+			_PackedSprite.height = Tools.GetRatioSize(_PackedSprite.height, true);
+			_PackedSprite.width = Tools.GetRatioSize(_PackedSprite.width, false);
 			
 			// Background Replacement
 			if(bIsOnlyBkg)
