@@ -132,6 +132,8 @@ public class FortCaptureTests
 			string screen = game.Show();
 			Assert.Contains("Enemies: 9/10 standing, delays x0.94", screen);
 			Assert.Matches(@"enemy \d+ EA_SPAWN, \d waiting", screen);
+			// Only the fallen one's queue moves to a free place: the other places keep theirs
+			Assert.True(Regex.Matches(screen, @"Place \d[^\n]*waiting").Count >= 3, screen);
 			// A new fight starts at the full delays and with the hearts of the first start again
 			game.Run("click PauseButton", "click RESTART", "click PauseButton", "click RESTART");
 			Assert.Contains("Enemies: 10/10 standing, delays x1.00", game.Show());

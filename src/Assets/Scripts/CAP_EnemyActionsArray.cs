@@ -116,7 +116,7 @@ public class CAP_EnemyActionsArray : EnemyActionsArray {
 				if (newHidingPlace != null) {
 					for (int j = 0 ; j < m_nEnemyCount ; ++j) {
 						CAP_Enemy	enemy = m_actionArray[j].m_enemy;
-						if (i != j && enemy.m_nRankInPlace > 0) {
+						if (i != j && enemy.m_nRankInPlace > 0 && enemy.GetNumHidingPlace() == nNumHidingPlace) {
 							enemy.ChangePlace(newHidingPlace, nNumNewHidingPlace);
 						}
 					}

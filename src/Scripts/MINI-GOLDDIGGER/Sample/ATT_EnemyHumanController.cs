@@ -24,6 +24,7 @@ public class ATT_EnemyHumanController : ATT_EnemyActionsArray
             m_arrowLabelArray = new SpriteText[m_nArrowCount];
             m_bHasEnemyJumpedArray = new bool[m_nArrowCount];
         }
+        m_bUseArrowLabels = !bIsMouseCtrl;
         for (int i = 0; i < m_nArrowCount; ++i)
         {
             m_arrowBtnArray[i] = arrowArray[i].GetComponentInChildren<UIActionBtn>();
@@ -34,8 +35,6 @@ public class ATT_EnemyHumanController : ATT_EnemyActionsArray
             }
             m_bHasEnemyJumpedArray[i] = false;
         }
-
-        m_bUseArrowLabels = !bIsMouseCtrl;
     }
 
     public override void Destroy()

@@ -841,7 +841,7 @@ public class ATT_Engine : Engine
 			}
 
 			if(m_hornAudioSrc != null
-			&& fGameRatio < 0.8f * m_fMaxSfxVolume
+			&& fGameRatio < 0.8f
 			&& Time.time > m_hornLastPlayTime+m_hornLastPlayDelay)
 			{
 				m_hornAudioSrc.volume = fGameRatio * m_fMaxSfxVolume;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-[SerializeField]
+[System.Serializable]
 public class ATT_Params : Params
 {
 	public int m_nEnemyCount = 8;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-[SerializeField]
+[System.Serializable]
 public class Params
 {
     public string m_sPrefix = string.Empty;

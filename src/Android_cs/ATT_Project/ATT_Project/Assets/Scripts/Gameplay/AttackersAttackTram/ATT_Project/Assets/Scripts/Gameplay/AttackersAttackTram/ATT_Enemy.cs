@@ -130,7 +130,7 @@ public class ATT_Enemy : Enemy
 		m_fWagonPosX += (nNumNewWagon - m_nInitialNumWagon) * ATT_Engine.WAGON_SIZE_X;
         SetInitialPosition(nNumEmplacement);
 		m_fInitialTime = Time.time;
-		SetPosX(GetX());
+		SetPosX((GetX() - m_fInitialPosX) - Tools.GetSuperCameraScreenWidth() / 2.0f);
 		m_nInitialNumWagon = nNumNewWagon;
 	}
 
