@@ -142,7 +142,6 @@ public class ShopPopup : MonoBehaviour
 		{
 			Vector3 BegPos = Vector3.zero;
 			m_ShopItemArray = new ShopItem[Cfg.MapBonusInfoArray.Length];
-			int nIndexItem = 0;
 
 			// get environment
 			MapInfo Info = GameSingleton.Instance.GetMapInfo();
@@ -163,7 +162,7 @@ public class ShopPopup : MonoBehaviour
 				}
 
 				UIListItem NewItem = (UIListItem)ShopList.CreateItem(ShopItemListPrefab);
-				nIndexItem = Cfg.MapBonusInfoArray[nIndx].nMaskId;
+				int nIndexItem = Cfg.MapBonusInfoArray[nIndx].nMaskId;
 				m_ShopItemArray[nIndexItem] = NewItem.gameObject.GetComponent<ShopItem>();
 				m_ShopItemArray[nIndexItem].Setinformation(Cfg.MapBonusInfoArray[nIndx].nMaskId, Cfg.MapBonusInfoArray[nIndx].nPrice);
 
@@ -173,7 +172,6 @@ public class ShopPopup : MonoBehaviour
 				{
 					m_ShopItemArray[nIndexItem].SetShopDoneCbk(m_onShopDoneCbk);
 				}
-				++nIndexItem;
 			}
 		}
 	}
