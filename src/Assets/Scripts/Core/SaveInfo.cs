@@ -692,33 +692,33 @@ public class MapInfo : ISerializable
 
 	public bool AddBonus(ARMY_SIDE AS, ShopItemList Si, int nIncr)
 	{
-		int[] nMaskArray = new int[] { 3, 3, 3, 1, 1 };
-		int[] nBitShift = new int[] { 0, 3, 6, 9, 10 };
+		int[] nMaskArray = new int[] { GameConfig.BONUS_ARTAMMNU_MASK, GameConfig.BONUS_HORSESPEED_MASK, GameConfig.BONUS_FORTLIFE_MASK, GameConfig.BONUS_METEO_MASK, GameConfig.BONUS_MAPATTACK_MASK };
+		int[] nBitShift = new int[] { GameConfig.BONUS_ARTAMMNU_SHIFT, GameConfig.BONUS_HORSESPEED_SHIFT, GameConfig.BONUS_FORTLIFE_SHIFT, GameConfig.BONUS_METEO_SHIFT, GameConfig.BONUS_MAPATTACK_SHIFT };
 
 		int nCount = 0;
-		int nSide = (int)Si - 1;
+		int nBonus = (int)Si - 1;
 
 		if( AS == ARMY_SIDE.AS_North ) 
 		{
-			nCount = (int)(nNorthBonusMask & (nMaskArray[nSide] << nBitShift[nSide])) >> nBitShift[nSide];
+			nCount = (int)(nNorthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
 		}
 		else
 		{
-			nCount = (int)(nSouthBonusMask & (nMaskArray[nSide] << nBitShift[nSide])) >> nBitShift[nSide];
+			nCount = (int)(nSouthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
 		}
 		Debug.Log("##### nCount : " + nCount + " ## " + (AS == ARMY_SIDE.AS_North? nNorthBonusMask : nSouthBonusMask));
-		if( (nCount < nMaskArray[nSide] && nIncr > 0) || (nCount > 0 && nIncr < 0) )
+		if( (nCount < nMaskArray[nBonus] && nIncr > 0) || (nCount > 0 && nIncr < 0) )
 		{
 			nCount += nIncr;
 			if (AS == ARMY_SIDE.AS_North)
 			{
-				nNorthBonusMask &= ~(int)(nMaskArray[nSide] << (nBitShift[nSide] & 0x1F));
-				nNorthBonusMask |= nCount << (nBitShift[nSide] & 0x1F);
+				nNorthBonusMask &= ~(int)(nMaskArray[nBonus] << (nBitShift[nBonus] & 0x1F));
+				nNorthBonusMask |= nCount << (nBitShift[nBonus] & 0x1F);
 			}
 			else
 			{
-				nSouthBonusMask &= ~(int)(nMaskArray[nSide] << (nBitShift[nSide] & 0x1F));
-				nSouthBonusMask |= nCount << (nBitShift[nSide] & 0x1F);
+				nSouthBonusMask &= ~(int)(nMaskArray[nBonus] << (nBitShift[nBonus] & 0x1F));
+				nSouthBonusMask |= nCount << (nBitShift[nBonus] & 0x1F);
 			}
 			return true;
 		}
@@ -727,40 +727,40 @@ public class MapInfo : ISerializable
 
 	public int GetBonusCount(ARMY_SIDE AS, ShopItemList Si)
 	{
-		int[] nMaskArray = new int[] { 3, 3, 3, 1, 1 };
-		int[] nBitShift = new int[] { 0, 3, 6, 9, 10 };
+		int[] nMaskArray = new int[] { GameConfig.BONUS_ARTAMMNU_MASK, GameConfig.BONUS_HORSESPEED_MASK, GameConfig.BONUS_FORTLIFE_MASK, GameConfig.BONUS_METEO_MASK, GameConfig.BONUS_MAPATTACK_MASK };
+		int[] nBitShift = new int[] { GameConfig.BONUS_ARTAMMNU_SHIFT, GameConfig.BONUS_HORSESPEED_SHIFT, GameConfig.BONUS_FORTLIFE_SHIFT, GameConfig.BONUS_METEO_SHIFT, GameConfig.BONUS_MAPATTACK_SHIFT };
 
 		int nCount = 0;
-		int nSide = (int)Si - 1;
+		int nBonus = (int)Si - 1;
 
 		if (AS == ARMY_SIDE.AS_North)
 		{
-			nCount = (int)(nNorthBonusMask & (nMaskArray[nSide] << nBitShift[nSide])) >> nBitShift[nSide];
+			nCount = (int)(nNorthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
 		}
 		else
 		{
-			nCount = (int)(nSouthBonusMask & (nMaskArray[nSide] << nBitShift[nSide])) >> nBitShift[nSide];
+			nCount = (int)(nSouthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
 		}
 		return nCount;
 	}
 
 	public bool IsBonusAvailable(ARMY_SIDE AS, ShopItemList Si)
 	{
-		int[] nMaskArray = new int[] { 3, 3, 3, 1, 1 };
-		int[] nBitShift = new int[] { 0, 3, 6, 9, 10 };
+		int[] nMaskArray = new int[] { GameConfig.BONUS_ARTAMMNU_MASK, GameConfig.BONUS_HORSESPEED_MASK, GameConfig.BONUS_FORTLIFE_MASK, GameConfig.BONUS_METEO_MASK, GameConfig.BONUS_MAPATTACK_MASK };
+		int[] nBitShift = new int[] { GameConfig.BONUS_ARTAMMNU_SHIFT, GameConfig.BONUS_HORSESPEED_SHIFT, GameConfig.BONUS_FORTLIFE_SHIFT, GameConfig.BONUS_METEO_SHIFT, GameConfig.BONUS_MAPATTACK_SHIFT };
 
 		int nCount = 0;
-		int nSide = (int)Si - 1;
+		int nBonus = (int)Si - 1;
 
 		if (AS == ARMY_SIDE.AS_North)
 		{
-			nCount = (int)(nNorthBonusMask & (nMaskArray[nSide] << nBitShift[nSide])) >> nBitShift[nSide];
+			nCount = (int)(nNorthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
 		}
 		else
 		{
-			nCount = (int)(nSouthBonusMask & (nMaskArray[nSide] << nBitShift[nSide])) >> nBitShift[nSide];
+			nCount = (int)(nSouthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
 		}
-		if( nCount < nMaskArray[nSide] )
+		if( nCount < nMaskArray[nBonus] )
 		{
 			return true;
 		}
