@@ -185,7 +185,7 @@ public class HelpPopup : MonoBehaviour
 	{
 		if(St != null)
 		{
-			St.gameObject.gameObject.SetActiveRecursively(true);
+			St.gameObject.SetActiveRecursively(true);
 			St.Text = Lg.GetString( sId );
 			St.SetCamera();
 			int nReturn = Mathf.RoundToInt(St.GetDisplayLineCount() * St.characterSize);
@@ -197,7 +197,7 @@ public class HelpPopup : MonoBehaviour
 	public void DisableText(SpriteText St)
 	{
 		if(St != null)
-			St.gameObject.gameObject.SetActiveRecursively(false);
+			St.gameObject.SetActiveRecursively(false);
 	}
 	
 	public void OnPress(IUIObject obj)
@@ -227,9 +227,9 @@ public class HelpPopup : MonoBehaviour
 		if( (bIsChecked && m_ShowToggle.StateNum == 1) || (!bIsChecked && m_ShowToggle.StateNum == 0) )
 		{
 			if(bIsChecked == true)
-				Mp.nShowHelpMask &= ~ (1 << ((int)m_SceneFrom & 0x1f));
+				Mp.nShowHelpMask &= ~ (1 << (int)m_SceneFrom);
 			else
-				Mp.nShowHelpMask |= (1 << ((int)m_SceneFrom & 0x1f));
+				Mp.nShowHelpMask |= (1 << (int)m_SceneFrom);
 		}
 	}
 	

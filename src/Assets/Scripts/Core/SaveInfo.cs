@@ -46,16 +46,16 @@ public struct AchievementInfo
 	}
 	public void GetObjectData(SerializationInfo info, StreamingContext ctxt)
 	{
-		info.AddValue("GameWon", (int)nGameWon);
-		info.AddValue("HardGameWon", (int)nHardGameWon);
-		info.AddValue("SouthGameWon", (int)nSoutGameWon);
-		info.AddValue("NorthGameWon", (int)nNorthGameWon);
-		info.AddValue("DifficultyMaskWon", (int)nDifficultyWon);
-		info.AddValue("HardGameWonRow", (int)nHardGameWonRow);
-		info.AddValue("BattleWon", (int)nBattleWon);
-		info.AddValue("StateCaptured", (int)nCapturedStateCount);
-		info.AddValue("FortCaptured", (int)nCapturedFortCount);
-		info.AddValue("TrainAttack", (int)nTrainAttackCount);
+		info.AddValue("GameWon", nGameWon);
+		info.AddValue("HardGameWon", nHardGameWon);
+		info.AddValue("SouthGameWon", nSoutGameWon);
+		info.AddValue("NorthGameWon", nNorthGameWon);
+		info.AddValue("DifficultyMaskWon", nDifficultyWon);
+		info.AddValue("HardGameWonRow", nHardGameWonRow);
+		info.AddValue("BattleWon", nBattleWon);
+		info.AddValue("StateCaptured", nCapturedStateCount);
+		info.AddValue("FortCaptured", nCapturedFortCount);
+		info.AddValue("TrainAttack", nTrainAttackCount);
 	}
 	public void AddAchievement(GameCenterAchievement GC_Ach, int nAdd)
 	{
@@ -82,7 +82,7 @@ public struct AchievementInfo
 				if (nNorthGameWon >= GConfig.Ach_NorthWin.Value) GS.SetAchWin(GConfig.Ach_NorthWin.Label);
 				break;
 			case GameCenterAchievement.GC_DifficultyWon:
-				nDifficultyWon = nDifficultyWon | (1 << (nAdd & 0x1F));
+				nDifficultyWon = nDifficultyWon | (1 << nAdd);
 				if (nDifficultyWon == GConfig.Ach_AllCharacter.Value) GS.SetAchWin(GConfig.Ach_AllCharacter.Label);
 				break;
 			case GameCenterAchievement.GC_HardGameWonRow:
@@ -147,12 +147,12 @@ public class ArmyInfo
 	}
 	public void GetObjectData(SerializationInfo info, StreamingContext ctxt)
 	{
-		info.AddValue("nCav", (int)nCav);
-		info.AddValue("nInf", (int)nInf);
-		info.AddValue("nArt", (int)nArt);
-		info.AddValue("nMapId", (int)nMapId);
-		info.AddValue("bAlreadyPlay", (bool)bAlreadyPlay);
-		info.AddValue("nSide", (ARMY_SIDE)nSide);
+		info.AddValue("nCav", nCav);
+		info.AddValue("nInf", nInf);
+		info.AddValue("nArt", nArt);
+		info.AddValue("nMapId", nMapId);
+		info.AddValue("bAlreadyPlay", bAlreadyPlay);
+		info.AddValue("nSide", nSide);
 
 	}
 	public void DebugPrint()
@@ -205,13 +205,13 @@ public class OccupiedCountry
 	public OccupiedCountry( SerializationInfo info, StreamingContext ctxt)
 	{
 		nId = (int)info.GetValue("nId", typeof(int));
-		nSide = (ARMY_SIDE)(int)info.GetValue("nSide", typeof(ARMY_SIDE));
+		nSide = (ARMY_SIDE)info.GetValue("nSide", typeof(ARMY_SIDE));
 	}
 	
 	public void GetObjectData(SerializationInfo info, StreamingContext ctxt)
 	{
-		info.AddValue("nId", (int)nId);
-		info.AddValue("nSide", (ARMY_SIDE)nSide);
+		info.AddValue("nId", nId);
+		info.AddValue("nSide", nSide);
 	}
 }
 [Serializable]
@@ -305,24 +305,24 @@ public class MapInfo : ISerializable
 
 	public void GetObjectData(SerializationInfo info, StreamingContext ctxt)
 	{
-		info.AddValue("ArmyArray", (ArmyInfo[])ArmyArray);
-		info.AddValue("Date", (int)nDate);
-		info.AddValue("StartDate", (int)nStartDate);
-		info.AddValue("SideTurn", (ARMY_SIDE)nSideTurn);
-		info.AddValue("EnvironmentMask", (int)nEnvironmentMask);
-		info.AddValue("MeteoMap", (int)nMeteoMapId);
-		info.AddValue("NorthBonus", (int)nNorthBonusMask);
-		info.AddValue("SouthBonus", (int)nSouthBonusMask);
-		info.AddValue("NorthGold", (int)nNorthGold);
-		info.AddValue("SouthGold", (int)nSouthGold);
-		info.AddValue("NorthCtrl", (ControllerMode)NorthCtrl);
-		info.AddValue("SouthCtrl", (ControllerMode)SouthCtrl);
-		info.AddValue("PlayerCtrl", (ControllerMode)PlayerCtrl);
-		info.AddValue("NorthDifficulty", (GameDifficulty)NorthDifficulty);
-		info.AddValue("SouthDifficulty", (GameDifficulty)SouthDifficulty);
-		info.AddValue("OccupiedList", (List<OccupiedCountry>)OccupiedCountryList);
-		info.AddValue("ShowHelpMask", (int)nShowHelpMask);
-		info.AddValue("TrainMove", (bool)bIsTrainMove);
+		info.AddValue("ArmyArray", ArmyArray);
+		info.AddValue("Date", nDate);
+		info.AddValue("StartDate", nStartDate);
+		info.AddValue("SideTurn", nSideTurn);
+		info.AddValue("EnvironmentMask", nEnvironmentMask);
+		info.AddValue("MeteoMap", nMeteoMapId);
+		info.AddValue("NorthBonus", nNorthBonusMask);
+		info.AddValue("SouthBonus", nSouthBonusMask);
+		info.AddValue("NorthGold", nNorthGold);
+		info.AddValue("SouthGold", nSouthGold);
+		info.AddValue("NorthCtrl", NorthCtrl);
+		info.AddValue("SouthCtrl", SouthCtrl);
+		info.AddValue("PlayerCtrl", PlayerCtrl);
+		info.AddValue("NorthDifficulty", NorthDifficulty);
+		info.AddValue("SouthDifficulty", SouthDifficulty);
+		info.AddValue("OccupiedList", OccupiedCountryList);
+		info.AddValue("ShowHelpMask", nShowHelpMask);
+		info.AddValue("TrainMove", bIsTrainMove);
 	}
 	public void DebugPrint()
 	{
@@ -462,16 +462,16 @@ public class MapInfo : ISerializable
 	}
 	public void SetEnvironmentInfo(MapEventInfo Me, bool bIsEnable)
 	{
-		if (bIsEnable) nEnvironmentMask |= 1 << ((int)Me & 0x1F);
-		else nEnvironmentMask &= ~(1 << ((int)Me & 0x1f));
+		if (bIsEnable) nEnvironmentMask |= 1 << (int)Me;
+		else nEnvironmentMask &= ~(1 << (int)Me);
 	}
 	public bool ToogleEnvironmentInfo(MapEventInfo Me)
 	{
 
 		bool bIsEnable = !IsEnvironmentInfoEnable(Me);
 
-		if (bIsEnable) nEnvironmentMask |= 1 << ((int)Me & 0x1F);
-		else nEnvironmentMask &= ~(1 << ((int)Me & 0x1f));
+		if (bIsEnable) nEnvironmentMask |= 1 << (int)Me;
+		else nEnvironmentMask &= ~(1 << (int)Me);
 
 		return bIsEnable;
 	}
@@ -700,11 +700,11 @@ public class MapInfo : ISerializable
 
 		if( AS == ARMY_SIDE.AS_North ) 
 		{
-			nCount = (int)(nNorthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
+			nCount = (nNorthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
 		}
 		else
 		{
-			nCount = (int)(nSouthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
+			nCount = (nSouthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
 		}
 		Debug.Log("##### nCount : " + nCount + " ## " + (AS == ARMY_SIDE.AS_North? nNorthBonusMask : nSouthBonusMask));
 		if( (nCount < nMaskArray[nBonus] && nIncr > 0) || (nCount > 0 && nIncr < 0) )
@@ -712,13 +712,13 @@ public class MapInfo : ISerializable
 			nCount += nIncr;
 			if (AS == ARMY_SIDE.AS_North)
 			{
-				nNorthBonusMask &= ~(int)(nMaskArray[nBonus] << (nBitShift[nBonus] & 0x1F));
-				nNorthBonusMask |= nCount << (nBitShift[nBonus] & 0x1F);
+				nNorthBonusMask &= ~(nMaskArray[nBonus] << nBitShift[nBonus]);
+				nNorthBonusMask |= nCount << nBitShift[nBonus];
 			}
 			else
 			{
-				nSouthBonusMask &= ~(int)(nMaskArray[nBonus] << (nBitShift[nBonus] & 0x1F));
-				nSouthBonusMask |= nCount << (nBitShift[nBonus] & 0x1F);
+				nSouthBonusMask &= ~(nMaskArray[nBonus] << nBitShift[nBonus]);
+				nSouthBonusMask |= nCount << nBitShift[nBonus];
 			}
 			return true;
 		}
@@ -735,11 +735,11 @@ public class MapInfo : ISerializable
 
 		if (AS == ARMY_SIDE.AS_North)
 		{
-			nCount = (int)(nNorthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
+			nCount = (nNorthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
 		}
 		else
 		{
-			nCount = (int)(nSouthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
+			nCount = (nSouthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
 		}
 		return nCount;
 	}
@@ -754,11 +754,11 @@ public class MapInfo : ISerializable
 
 		if (AS == ARMY_SIDE.AS_North)
 		{
-			nCount = (int)(nNorthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
+			nCount = (nNorthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
 		}
 		else
 		{
-			nCount = (int)(nSouthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
+			nCount = (nSouthBonusMask & (nMaskArray[nBonus] << nBitShift[nBonus])) >> nBitShift[nBonus];
 		}
 		if( nCount < nMaskArray[nBonus] )
 		{
