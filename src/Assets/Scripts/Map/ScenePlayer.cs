@@ -168,23 +168,23 @@ public class ScenePlayer : MonoBehaviour
 		}
 		
 		m_SceneSoundArray = new SceneSound[3 + m_AnimVariante];
-		m_SceneSoundArray[0].nSndId = 6;
+		m_SceneSoundArray[0].nSndId = (int)Sce_Sound.Sce_BankHandle;
 		m_SceneSoundArray[0].bPlayed = false;
 		m_SceneSoundArray[0].bLoop = false;
 		m_SceneSoundArray[0].fStartTime = 0.0f;
 		
-		m_SceneSoundArray[1].nSndId = 7;
+		m_SceneSoundArray[1].nSndId = (int)Sce_Sound.Sce_BankLock;
 		m_SceneSoundArray[1].bPlayed = false;
 		m_SceneSoundArray[1].bLoop = false;
 		m_SceneSoundArray[1].fStartTime = 0.26f;
 		
-		m_SceneSoundArray[2].nSndId = 8;
+		m_SceneSoundArray[2].nSndId = (int)Sce_Sound.Sce_BankDoor;
 		m_SceneSoundArray[2].bPlayed = false;
 		m_SceneSoundArray[2].bLoop = false;
 		m_SceneSoundArray[2].fStartTime = 0.46f;
 		if (m_AnimVariante == 1)
 		{
-			m_SceneSoundArray[3].nSndId = 9;
+			m_SceneSoundArray[3].nSndId = (int)Sce_Sound.Sce_BankJoke;
 			m_SceneSoundArray[3].bPlayed = false;
 			m_SceneSoundArray[3].bLoop = false;
 			m_SceneSoundArray[3].fStartTime = 0.65f;
@@ -200,17 +200,17 @@ public class ScenePlayer : MonoBehaviour
 		}
 		
 		m_SceneSoundArray = new SceneSound[3];
-		m_SceneSoundArray[0].nSndId = 6;
+		m_SceneSoundArray[0].nSndId = (int)Sce_Sound.Sce_BankHandle;
 		m_SceneSoundArray[0].bPlayed = false;
 		m_SceneSoundArray[0].bLoop = false;
 		m_SceneSoundArray[0].fStartTime = 0.74f;
 		
-		m_SceneSoundArray[1].nSndId = 7;
+		m_SceneSoundArray[1].nSndId = (int)Sce_Sound.Sce_BankLock;
 		m_SceneSoundArray[1].bPlayed = false;
 		m_SceneSoundArray[1].bLoop = false;
 		m_SceneSoundArray[1].fStartTime = 0.55f;
 		
-		m_SceneSoundArray[2].nSndId = 8;
+		m_SceneSoundArray[2].nSndId = (int)Sce_Sound.Sce_BankDoor;
 		m_SceneSoundArray[2].bPlayed = false;
 		m_SceneSoundArray[2].bLoop = false;
 		m_SceneSoundArray[2].fStartTime = 0.0f;
@@ -238,17 +238,17 @@ public class ScenePlayer : MonoBehaviour
 		AddBorder();
 		
 		m_SceneSoundArray = new SceneSound[3];
-		m_SceneSoundArray[0].nSndId = 1;
+		m_SceneSoundArray[0].nSndId = (int)Sce_Sound.Sce_SndTAttTrain;
 		m_SceneSoundArray[0].bPlayed = false;
 		m_SceneSoundArray[0].bLoop = true;
 		m_SceneSoundArray[0].fStartTime = 0.1f;
 	
-		m_SceneSoundArray[1].nSndId = 2;
+		m_SceneSoundArray[1].nSndId = (int)Sce_Sound.Sce_SndTAttHorse;
 		m_SceneSoundArray[1].bPlayed = false;
 		m_SceneSoundArray[1].bLoop = true;
 		m_SceneSoundArray[1].fStartTime = 0.1f;
 		
-		m_SceneSoundArray[2].nSndId = 3;
+		m_SceneSoundArray[2].nSndId = (int)Sce_Sound.Sce_SndTAttHorse2;
 		m_SceneSoundArray[2].bPlayed = false;
 		m_SceneSoundArray[2].bLoop = false;
 		m_SceneSoundArray[2].fStartTime = 3.1f;
@@ -265,12 +265,12 @@ public class ScenePlayer : MonoBehaviour
 		AddBorder();	
 		
 		m_SceneSoundArray = new SceneSound[2];
-		m_SceneSoundArray[0].nSndId = 4;
+		m_SceneSoundArray[0].nSndId = (int)Sce_Sound.Sce_SndBattleCanon;
 		m_SceneSoundArray[0].bPlayed = false;
 		m_SceneSoundArray[0].bLoop = false;
 		m_SceneSoundArray[0].fStartTime = 0.1f;
 	
-		m_SceneSoundArray[1].nSndId = 5;
+		m_SceneSoundArray[1].nSndId = (int)Sce_Sound.Sce_SndBattleCrow;
 		m_SceneSoundArray[1].bPlayed = false;
 		m_SceneSoundArray[1].bLoop = false;
 		m_SceneSoundArray[1].fStartTime = 0.1f;		
@@ -292,7 +292,7 @@ public class ScenePlayer : MonoBehaviour
 		AddBorder();
 		
 		m_SceneSoundArray = new SceneSound[1];
-		m_SceneSoundArray[0].nSndId = 0;
+		m_SceneSoundArray[0].nSndId = (int)Sce_Sound.Sce_SndFortAttack;
 		m_SceneSoundArray[0].bPlayed = false;
 		m_SceneSoundArray[0].bLoop = false;
 		m_SceneSoundArray[0].fStartTime = 0.5f;
