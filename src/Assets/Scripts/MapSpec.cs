@@ -1376,7 +1376,7 @@ public class MapSpec : MonoBehaviour
 		if(bPlayDeleteAnim)
 		{
 			m_ArmyArray[nDeleteArmy].Ps.transform.Translate(new Vector3(0, 0, -100));
-			m_ArmyArray[nDeleteArmy].Ps.PlayAnim(1);
+			m_ArmyArray[nDeleteArmy].Ps.PlayAnim((int)ARMY_ANIM.Anim_Died);
 			PlaySfx(MapAudio.Aud_DeathUnit, false);
 		}
 		else
@@ -1657,8 +1657,8 @@ public class MapSpec : MonoBehaviour
 			m_MoveInfo.nDestinationInfoMask |= DestOpponentRailStation;
 		if((m_MoveInfo.nDestinationInfoMask & DestOpponentArmyPresent) != 0)
 		{
-			m_ArmyArray[m_PlayingArmy.nId].Ps.PlayAnim(4); //attack possible
-			m_ArmyArray[ndx].Ps.PlayAnim(4);
+			m_ArmyArray[m_PlayingArmy.nId].Ps.PlayAnim((int)ARMY_ANIM.Anim_Attack); //attack possible
+			m_ArmyArray[ndx].Ps.PlayAnim((int)ARMY_ANIM.Anim_Attack);
 		}
 		if((m_MoveInfo.nDestinationInfoMask & (DestOpponentArmyPresent | DestOpponentRailStation)) != 0)
 			EnableButtons(false, true);
@@ -1839,9 +1839,9 @@ public class MapSpec : MonoBehaviour
 		int nSize = map.ArmyArray[nId].GetArmySize();
 		switch(nSize)
 		{
-			case 0: m_ArmyArray[nId].Ps.PlayAnim(0); break;
-			case 1: m_ArmyArray[nId].Ps.PlayAnim(2); break;
-			case 2: m_ArmyArray[nId].Ps.PlayAnim(3); break;
+			case 0: m_ArmyArray[nId].Ps.PlayAnim((int)ARMY_ANIM.Anim_Normal); break;
+			case 1: m_ArmyArray[nId].Ps.PlayAnim((int)ARMY_ANIM.Anim_SizeMedium); break;
+			case 2: m_ArmyArray[nId].Ps.PlayAnim((int)ARMY_ANIM.Anim_SizeBig); break;
 		}
 	}
 	
@@ -2271,8 +2271,8 @@ public class MapSpec : MonoBehaviour
 		else
 			gameCtxt.m_BattleInfo.Br = BattleResult.BR_Def_Retreat;
 		
-		m_ArmyArray[gameCtxt.m_BattleInfo.nArmyIdAtt].Ps.PlayAnim(0);
-		m_ArmyArray[gameCtxt.m_BattleInfo.nArmyIdDef].Ps.PlayAnim(0);
+		m_ArmyArray[gameCtxt.m_BattleInfo.nArmyIdAtt].Ps.PlayAnim((int)ARMY_ANIM.Anim_Normal);
+		m_ArmyArray[gameCtxt.m_BattleInfo.nArmyIdDef].Ps.PlayAnim((int)ARMY_ANIM.Anim_Normal);
 		UpdateFromLastScene();
 	}
 	
@@ -2423,7 +2423,7 @@ public class MapSpec : MonoBehaviour
 	public void OnArmyAnimEvent(SpriteBase sprt)
 	{
 		int nIndex = sprt.CurAnimIndex;
-		if(nIndex == 1)
+		if(nIndex == (int)ARMY_ANIM.Anim_Died)
 		{
 			Destroy(sprt.gameObject);
 			CheckGameEnded();
