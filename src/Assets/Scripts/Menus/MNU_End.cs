@@ -35,9 +35,9 @@ public class MNU_End : MonoBehaviour
         CheckAchievement(m_bIsWin);
         // Start ambiance stuff
         if (m_bIsWin)
-            gc.PlayAmbiance(ah.GameAmbArray[4]);
+            gc.PlayAmbiance(ah.GameAmbArray[(int)GameAmbiance.GA_Menu]);
         else
-            gc.PlayAmbiance(ah.GameAmbArray[2]);
+            gc.PlayAmbiance(ah.GameAmbArray[(int)GameAmbiance.GA_Defeat]);
 
         SetBkg();
         InitAnimatedSpriteArray();

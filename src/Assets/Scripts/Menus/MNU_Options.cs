@@ -55,7 +55,7 @@ public class MNU_Options : MNU_Common
         UpdateWindowed();
 
         AssetHolder ah = GameSingleton.Instance.AssetHolder;
-        GameSingleton.Instance.gameContext.PlayAmbiance(ah.GameAmbArray[4]);
+        GameSingleton.Instance.gameContext.PlayAmbiance(ah.GameAmbArray[(int)GameAmbiance.GA_Menu]);
 
         if(m_creditsScript != null)
         {

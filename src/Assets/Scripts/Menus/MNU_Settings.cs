@@ -89,7 +89,7 @@ public class MNU_Settings : MNU_Common
 		UpdateAdvancedSettings();
 		
 		AssetHolder ah = GameSingleton.Instance.AssetHolder;
-		GameSingleton.Instance.gameContext.PlayAmbiance(ah.GameAmbArray[4]);
+		GameSingleton.Instance.gameContext.PlayAmbiance(ah.GameAmbArray[(int)GameAmbiance.GA_Menu]);
 		
 		GameSingleton.Instance.SetInfoPopupZ(50.0f);
 		OnCloseInfoText();

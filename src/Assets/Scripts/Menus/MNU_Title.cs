@@ -64,7 +64,7 @@ public class MNU_Title : MNU_Common
 
 		AssetHolder ah = GameSingleton.Instance.AssetHolder;
 
-		GameSingleton.Instance.gameContext.PlayAmbiance(ah.GameAmbArray[4]);
+		GameSingleton.Instance.gameContext.PlayAmbiance(ah.GameAmbArray[(int)GameAmbiance.GA_Menu]);
         m_bFreemiumVersion = GameSingleton.IsFreemiumVersion();
 
         if (m_FreemiumBtn != null)
