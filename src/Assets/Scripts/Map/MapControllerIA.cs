@@ -133,7 +133,7 @@ public class MapControllerIA : MapController
 	
 	private int ComputeBestArmyToChoose(Country[] countryArray)
 	{
-		ARMY_SIDE EnemyAs = (ARMY_SIDE)((m_As==0)?1:0);
+		ARMY_SIDE EnemyAs = (m_As == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
 		int nArmyCount = m_MapSpec.GetArmyCount(m_As);
 		int nEnArmyCount = m_MapSpec.GetArmyCount(EnemyAs);
 		int[] nTarArray = m_MapSpec.GetOpponentArray(m_As);
@@ -197,7 +197,7 @@ public class MapControllerIA : MapController
 						}
 					goto case IA_Tactic.IA_Random;
 					case IA_Tactic.IA_Coward:
-						m_nPathFlags = 6;
+						m_nPathFlags = MapSpec.PATHPREF_AVOIDOPPONENT | MapSpec.PATHPREF_REFUSEOPPONENT;
 						if ( ComputeSelectRailStation(countryArray,ref nNextRailStation)!=-1 )
 						{
 							return true;
@@ -230,7 +230,7 @@ public class MapControllerIA : MapController
 			break;
 			case GameDifficulty.GDiff_Medium:
 				m_Tactic = IA_Tactic.IA_RailStation;
-				ARMY_SIDE EnemyAs = (ARMY_SIDE)((m_As==0)?1:0);
+				ARMY_SIDE EnemyAs = (m_As == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
 				int nArmyCount = m_MapSpec.GetArmyCount(m_As);
 				int nEnArmyCount = m_MapSpec.GetArmyCount(EnemyAs);
 				if ( nArmyCount == 1 )
@@ -239,7 +239,7 @@ public class MapControllerIA : MapController
 				}
 				else
 				{
-					m_nPathFlags = nArmyCount <= nEnArmyCount ? 2 : 0;
+					m_nPathFlags = nArmyCount <= nEnArmyCount ? MapSpec.PATHPREF_AVOIDOPPONENT : 0;
 				}
 			break;
 			case GameDifficulty.GDiff_Hard:
@@ -250,7 +250,7 @@ public class MapControllerIA : MapController
 	
 	public bool ComputeEvoTactic( Country[] countryArray )
 	{
-		ARMY_SIDE EnemyAs = (ARMY_SIDE)((m_As==0)?1:0);
+		ARMY_SIDE EnemyAs = (m_As == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
 		int nArmyCount = m_MapSpec.GetArmyCount(m_As);
 		int nEnArmyCount = m_MapSpec.GetArmyCount(EnemyAs);
 		int nRsCount = m_MapSpec.GetRailStationCount(m_As);
@@ -294,7 +294,7 @@ public class MapControllerIA : MapController
 					if ( nRsRes==-1 && nNextRailStationEnnemy==-1 ) // Aucun chemin trouvé, etape 1 - On prend en compte l'ennemi
 					{
 						int EtapeSave = m_nPathFlags;
-						m_nPathFlags = 1;
+						m_nPathFlags = MapSpec.PATHPREF_BIGARMY;
 						nNextRailStationEnnemy = ComputeSelectEnnemy(countryArray,ref nNextRailStationEnnemyCountry);
 						m_nPathFlags = EtapeSave;
 						if ( nNextRailStationEnnemy!=-1 ) {
@@ -304,7 +304,7 @@ public class MapControllerIA : MapController
 						{
 							// Etape 2 - Toujours pas de chemin, on va vers l'ennemi
 							EtapeSave = m_nPathFlags;
-							m_nPathFlags = 1;
+							m_nPathFlags = MapSpec.PATHPREF_BIGARMY;
 							nNextRailStationEnnemy = ComputeSelectCountryEnnemy(countryArray,ref nNextRailStationEnnemyCountry);
 							m_nPathFlags = EtapeSave;
 							if ( nNextRailStationEnnemy!=-1 ) {
@@ -338,7 +338,7 @@ public class MapControllerIA : MapController
 					}
 					else
 					{
-						m_nPathFlags = 6;
+						m_nPathFlags = MapSpec.PATHPREF_AVOIDOPPONENT | MapSpec.PATHPREF_REFUSEOPPONENT;
 						nt1 = ComputeSelectRailStation(countryArray,ref nt2);
 						if ( nt1!=-1 )
 						{
@@ -370,7 +370,7 @@ public class MapControllerIA : MapController
 	{
 		int[] nEnArray = m_MapSpec.GetOpponentArray(m_As);
 		int nSave = m_nPathFlags;
-		m_nPathFlags = m_nPathFlags & 0x1; 
+		m_nPathFlags = m_nPathFlags & MapSpec.PATHPREF_BIGARMY; 
 		int nRes = ComputePath( countryArray, nEnArray, ref nNextPosId );
 		m_nPathFlags = nSave;
 		return nRes;
@@ -380,7 +380,7 @@ public class MapControllerIA : MapController
 	{
 		int[] nEnArray = m_MapSpec.GetOpponentCountryArray(m_As);
 		int nSave = m_nPathFlags;
-		m_nPathFlags = m_nPathFlags & 0x1; 
+		m_nPathFlags = m_nPathFlags & MapSpec.PATHPREF_BIGARMY; 
 		int nRes = ComputePath( countryArray, nEnArray, ref nNextPosId );
 		m_nPathFlags = nSave;
 		return nRes;
