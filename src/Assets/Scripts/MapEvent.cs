@@ -51,36 +51,36 @@ public class MapEvent
 		{
 			int nSprites = int.Parse(xr.GetAttribute("Sprite"));
 			AnimSpriteArray = new AnimatedSprite[nSprites];
-			for (int nSnteCount = 0; nSnteCount < nSprites; nSnteCount++)
+			for (int nSprite = 0; nSprite < nSprites; nSprite++)
 			{
-				AnimSpriteArray[nSnteCount] = new AnimatedSprite();
+				AnimSpriteArray[nSprite] = new AnimatedSprite();
 				if (!Tools.FindStartElement("SPRITE", ref xr))
 					continue;
 				mapSprite = (MapEventSprite)Enum.Parse(typeof(MapEventSprite), xr.GetAttribute("sPriteId"));
 				switch (mapSprite)
 				{
 				case MapEventSprite.Sprite_Indian:
-					AnimSpriteArray[nSnteCount].m_Ps = (PackedSprite)UnityEngine.Object.Instantiate(Ms.IndianPrefab);
+					AnimSpriteArray[nSprite].m_Ps = (PackedSprite)UnityEngine.Object.Instantiate(Ms.IndianPrefab);
 					break;
 				case MapEventSprite.Sprite_Tomahawk:
-					AnimSpriteArray[nSnteCount].m_Ps = (PackedSprite)UnityEngine.Object.Instantiate(Ms.TomahawkPrefab);
+					AnimSpriteArray[nSprite].m_Ps = (PackedSprite)UnityEngine.Object.Instantiate(Ms.TomahawkPrefab);
 					break;
 				case MapEventSprite.Sprite_Mexican:
-					AnimSpriteArray[nSnteCount].m_Ps = (PackedSprite)UnityEngine.Object.Instantiate(Ms.MexicanPrefab);
+					AnimSpriteArray[nSprite].m_Ps = (PackedSprite)UnityEngine.Object.Instantiate(Ms.MexicanPrefab);
 					break;
 				case MapEventSprite.Sprite_Bomb:
-					AnimSpriteArray[nSnteCount].m_Ps = (PackedSprite)UnityEngine.Object.Instantiate(Ms.BombPrefab);
+					AnimSpriteArray[nSprite].m_Ps = (PackedSprite)UnityEngine.Object.Instantiate(Ms.BombPrefab);
 					break;
 				case MapEventSprite.Sprite_Renfort:
-					AnimSpriteArray[nSnteCount].m_Ps = (PackedSprite)UnityEngine.Object.Instantiate(Ms.RenfortPrefab);
+					AnimSpriteArray[nSprite].m_Ps = (PackedSprite)UnityEngine.Object.Instantiate(Ms.RenfortPrefab);
 					break;
 				case MapEventSprite.Sprite_UnitRenfort:
-					AnimSpriteArray[nSnteCount].m_Ps = (PackedSprite)UnityEngine.Object.Instantiate(Ms.RenfortArmyPrefab);
-					AnimSpriteArray[nSnteCount].m_Ps.gameObject.SetActiveRecursively(false);
+					AnimSpriteArray[nSprite].m_Ps = (PackedSprite)UnityEngine.Object.Instantiate(Ms.RenfortArmyPrefab);
+					AnimSpriteArray[nSprite].m_Ps.gameObject.SetActiveRecursively(false);
 					break;
 				}
 				if (m_MainCamera != null)
-					Tools.SetParentCamera(AnimSpriteArray[nSnteCount].m_Ps.gameObject, m_MainCamera.gameObject);
+					Tools.SetParentCamera(AnimSpriteArray[nSprite].m_Ps.gameObject, m_MainCamera.gameObject);
 				// Find all keyframes
 				while (xr.Read() && !(xr.Name.ToUpper() == "SPRITE" && xr.NodeType == XmlNodeType.EndElement))
 				{
@@ -88,9 +88,9 @@ public class MapEvent
 						continue;
 					AnimKey Key = new AnimKey();
 					Key.ReadFromXml(ref xr);
-					AnimSpriteArray[nSnteCount].AddKeyFrame(Key);	
+					AnimSpriteArray[nSprite].AddKeyFrame(Key);	
 				}
-				AnimSpriteArray[nSnteCount].PlayAnim(true);
+				AnimSpriteArray[nSprite].PlayAnim(true);
 			}
 		}
 

@@ -2850,7 +2850,7 @@ public class MapSpec : MonoBehaviour
 			MapInfo gInfo = GameSingleton.Instance.GetMapInfo();
 			string sTxt = string.Empty;
 			string sCamp = string.Empty;
-			int date = 0;
+			int nCount = 0;
 			LangManager lang = LangManager.GetInstance();
 			switch(TType)
 			{
@@ -2912,15 +2912,15 @@ public class MapSpec : MonoBehaviour
 					sTxt = lang.GetString("str_trans_03");
 					sCamp = lang.GetString(m_TurnSide == ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
 					sTxt = sTxt.Replace("%CAMP%", sCamp);
-					date = GetRailStationCount(m_TurnSide);
-					sTxt = sTxt.Replace("%COUNT%", date.ToString());
+					nCount = GetRailStationCount(m_TurnSide);
+					sTxt = sTxt.Replace("%COUNT%", nCount.ToString());
 					break;
 				case TransitionType.Trans_TrainRobed:
 					sTxt = lang.GetString("str_trans_03");
 					sCamp = lang.GetString(m_TurnSide != ARMY_SIDE.AS_North ? "str_nordistes" : "str_sudistes");
 					sTxt = sTxt.Replace("%CAMP%", sCamp);
-					date = GetRailStationCount(m_TurnSide);
-					sTxt = sTxt.Replace("%COUNT%", date.ToString());
+					nCount = GetRailStationCount(m_TurnSide);
+					sTxt = sTxt.Replace("%COUNT%", nCount.ToString());
 					break;
 				case TransitionType.Trans_Weather:
 					sTxt = lang.GetString("str_trans_11");

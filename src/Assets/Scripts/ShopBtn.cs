@@ -71,8 +71,8 @@ public class ShopBtn : MonoBehaviour
 				}
 			}
 			
-			float fSin = Mathf.Cos(fCurTime * m_fSpeed );
-			fAngle = fSin * fLimite * fBalanceFraction * m_fMaxAngle;
+			float fCos = Mathf.Cos(fCurTime * m_fSpeed );
+			fAngle = fCos * fLimite * fBalanceFraction * m_fMaxAngle;
 			Ps.transform.rotation = Quaternion.AngleAxis(fAngle, Vector3.forward);
 		}
 	}

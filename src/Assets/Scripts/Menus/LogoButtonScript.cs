@@ -3,7 +3,7 @@ using UnityEngine;
 public class LogoButtonScript : MonoBehaviour 
 {
 	public const float TIMEBEFORESKIP = 2.0f;
-	private float m_nTimer = -1.0f;
+	private float m_fTimer = -1.0f;
 	public bool bIsLoadScene = false;
 	
 	void Start()
@@ -13,11 +13,11 @@ public class LogoButtonScript : MonoBehaviour
 	
 	void Update()
 	{
-		if(m_nTimer != -1)
+		if(m_fTimer != -1)
 		{
 			if(gameObject.active)
 			{
-				if(Time.time - m_nTimer > TIMEBEFORESKIP)
+				if(Time.time - m_fTimer > TIMEBEFORESKIP)
 				{
 					Reset();
 					if(bIsLoadScene)
@@ -39,12 +39,12 @@ public class LogoButtonScript : MonoBehaviour
 	
 	void Reset()
 	{
-		m_nTimer = -1;
+		m_fTimer = -1;
 	}
 	
 	void StartTimer()
 	{
-		m_nTimer = Time.time;
+		m_fTimer = Time.time;
 	}
 	
 	void OnEnable()

@@ -237,8 +237,8 @@ public class MNU_End : MonoBehaviour
         GameSingleton gs = GameSingleton.Instance;
         GameContext gc = gs.gameContext;
         MapInfo mi = gs.GetMapInfo();
-        ARMY_SIDE ark = gc.m_EndInfo.ArmySide;
-        bool bHard = (((ark==ARMY_SIDE.AS_North)?mi.SouthDifficulty:mi.NorthDifficulty)==GameDifficulty.GDiff_Hard);
+        ARMY_SIDE army = gc.m_EndInfo.ArmySide;
+        bool bHard = (((army==ARMY_SIDE.AS_North)?mi.SouthDifficulty:mi.NorthDifficulty)==GameDifficulty.GDiff_Hard);
         if(bWin)
         {
             gs.AddAchievement(GameCenterAchievement.GC_GameWon,1);
@@ -246,13 +246,13 @@ public class MNU_End : MonoBehaviour
             if(bHard)
                 gs.AddAchievement(GameCenterAchievement.GC_HardGameWon,1);
 
-            if(ark==ARMY_SIDE.AS_North)
+            if(army==ARMY_SIDE.AS_North)
                 gs.AddAchievement(GameCenterAchievement.GC_NorthGameWon,1);
             else
                 gs.AddAchievement(GameCenterAchievement.GC_SoutGameWon,1);
 
 
-            int dif = ((ark==ARMY_SIDE.AS_North)?0:3) + (int)((ark==ARMY_SIDE.AS_North)?mi.NorthDifficulty:mi.SouthDifficulty);
+            int dif = ((army==ARMY_SIDE.AS_North)?0:3) + (int)((army==ARMY_SIDE.AS_North)?mi.NorthDifficulty:mi.SouthDifficulty);
             gs.AddAchievement(GameCenterAchievement.GC_DifficultyWon, dif);
         }
 
