@@ -253,23 +253,23 @@ public class Tools {
     // sFileName : fileName wit no extension
     // extension : extension file (starting with '.')
     // bFromResource : Get back information to know if the file was loaded from a Unity resource
-    //                  In that case, Json cannot be modified easily in real time
+    //                  In that case, the file cannot be modified easily in real time
     public static string LoadTextFile(string sFileName, string extension, ref bool bFromResource)
     {
         bFromResource = false;
-        string json = string.Empty;
+        string sText = string.Empty;
 
         string sPath = Application.dataPath + "/../" + sFileName + extension;
-        FileInfo jsonInfo = new FileInfo(sPath);
-        if (jsonInfo.Exists)
+        FileInfo fileInfo = new FileInfo(sPath);
+        if (fileInfo.Exists)
         {
-            // Load json file as text by opening a steam reader
+            // Load the file as text by opening a stream reader
             StreamReader reader = null;
             reader = File.OpenText(sPath);
 
             if (reader != null && reader.EndOfStream == false)
             {
-                json = reader.ReadToEnd();
+                sText = reader.ReadToEnd();
             }
             reader.Close();
 
@@ -279,11 +279,11 @@ public class Tools {
         {
             //Second tentative
             //Maybe a Unity Resource
-            TextAsset Taj = Resources.Load(sFileName) as TextAsset;
+            TextAsset txtAsset = Resources.Load(sFileName) as TextAsset;
 
-            if (Taj != null)
+            if (txtAsset != null)
             {
-                json = Taj.ToString();
+                sText = txtAsset.ToString();
                 bFromResource = true;
             }
             else
@@ -292,7 +292,7 @@ public class Tools {
             }
         }
 
-        return json;
+        return sText;
     }
 
 	// --------------------------------------
