@@ -390,9 +390,9 @@ public enum ShopItemList
 //===== Define a delegate type. =====//
 
 public delegate string GetAssetPathDelegate(UnityEngine.Object asset);
-public delegate string GUIDFromPathDelegate(string guid);
+public delegate string GUIDFromPathDelegate(string path);
 public delegate UnityEngine.Object AssetLoaderDelegate(string path, System.Type type);
-public delegate string PathFromGUIDDelegate(string path);
+public delegate string PathFromGUIDDelegate(string guid);
 public delegate UnityEngine.Object LoadAssetDelegate(string path, System.Type type);
 
 public delegate void OnEndCallback();
