@@ -311,7 +311,7 @@ public class ShopItem : MonoBehaviour
 			TranslationScript translate = m_BonusLabel.GetComponent<TranslationScript>();
 			if (translate != null)
 			{
-				string sItem = string.Format("{0:00}", (int)(nSpriteId+1));
+				string sItem = string.Format("{0:00}", nSpriteId+1);
 				translate.m_sTextID = "str_battle_bonus_" + sItem + "_name";
 			}
 		}

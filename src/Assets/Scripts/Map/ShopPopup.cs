@@ -101,7 +101,7 @@ public class ShopPopup : MonoBehaviour
 		}
 		if (m_GoldPopup != null && bHasChangeState && !bIsInit)
 		{
-            m_GoldPopup.SetState((POPUP_ANIM_STATE)(m_bIsShow ? POPUP_ANIM_STATE.POPST_OPENING : POPUP_ANIM_STATE.POPST_CLOSING));
+            m_GoldPopup.SetState(m_bIsShow ? POPUP_ANIM_STATE.POPST_OPENING : POPUP_ANIM_STATE.POPST_CLOSING);
 		}
 	}
 	public void SetBtnAnim()

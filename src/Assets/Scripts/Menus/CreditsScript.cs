@@ -26,7 +26,7 @@ public class CreditsScript : MonoBehaviour
 		if (m_bIsScrolling)
 		{
 			float fPasseTime = (Time.time - m_fTimer);
-			float posMoved = (float)(fPasseTime * PIXEL_BY_SECOND);
+			float posMoved = fPasseTime * PIXEL_BY_SECOND;
 			float newy = START_Y + posMoved;
 			if (newy != m_y)
 			{
@@ -87,8 +87,8 @@ public class CreditsScript : MonoBehaviour
 			}
 			creditsText.Text = newText;
             START_Y = (-(SuperCamera.ScreenSize.height  * 0.5f) - 16.0f);
-			SIZE_Y = (float)(creditsText.GetDisplayLineCount() * creditsText.characterSize * 
-				creditsText.lineSpacing * creditsText.transform.localScale.y) + (float)(SuperCamera.ScreenSize.height);
+			SIZE_Y = (creditsText.GetDisplayLineCount() * creditsText.characterSize * 
+				creditsText.lineSpacing * creditsText.transform.localScale.y) + SuperCamera.ScreenSize.height;
 			txtAsset = null;
 		}
 		else

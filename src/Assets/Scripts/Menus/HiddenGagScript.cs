@@ -38,8 +38,8 @@ public class HiddenGagScript : MonoBehaviour
     {
         if (m_bIsActive && m_sprites != null && m_box != null)
         {
-            float fLeft = (((float)SuperCamera.ScreenSize.width) * 0.5f) + (transform.localPosition.x + m_box.center.x);
-            float fTop = (((float)SuperCamera.ScreenSize.height) * 0.5f) + (transform.localPosition.y + m_box.center.y);
+            float fLeft = (SuperCamera.ScreenSize.width * 0.5f) + (transform.localPosition.x + m_box.center.x);
+            float fTop = (SuperCamera.ScreenSize.height * 0.5f) + (transform.localPosition.y + m_box.center.y);
             Rect BoxRect = new Rect(fLeft - (m_box.size.x * 0.5f), fTop - (m_box.size.y * 0.5f), m_box.size.x, m_box.size.y);
             if (Input.GetMouseButtonDown(0) && BoxRect.Contains(UIManager.GetMousePosition()) && !m_sprites.IsAnimating())
             {
