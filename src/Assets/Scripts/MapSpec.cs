@@ -2457,7 +2457,7 @@ public class MapSpec : MonoBehaviour
 		{
 			//No train or army but may be a 0 gold to buy new units with 0 country owned, then no other chance to go back in the game
 			GameConfig gConfig = gameInst.gameConfig;
-			int price = gConfig.MapBonusInfoArray[0].nPrice;
+			int price = gConfig.MapBonusInfoArray[(int)ShopItemList.SI_NewUnit].nPrice;
 			for(int i=0; i<2; i++) //Check for North and South 
 			{
 				int nGold = gameInst.GetArmyMoney((ARMY_SIDE)i);

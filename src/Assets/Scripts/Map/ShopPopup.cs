@@ -189,7 +189,7 @@ public class ShopPopup : MonoBehaviour
 				{
 					if (m_ShopItemArray[nIndx] != null)
 					{
-						bool bIsInStock = (nIndx == 0)? Game.IsFreeCountry(Army) : Game.IsBonusAvailable(Army, (ShopItemList)nIndx);
+						bool bIsInStock = (nIndx == (int)ShopItemList.SI_NewUnit)? Game.IsFreeCountry(Army) : Game.IsBonusAvailable(Army, (ShopItemList)nIndx);
 						m_ShopItemArray[nIndx].CheckEnable(nMoney, bIsInStock);
 						m_ShopItemArray[nIndx].UpdateForArmy (Army);
 					}
