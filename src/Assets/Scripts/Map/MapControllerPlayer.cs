@@ -13,7 +13,6 @@ public class MapControllerPlayer : MapController
 		}
 		int nWidth = Screen.width;
 		int nHeight = Screen.height;
-		bool bRetVal = false;
 		Vector2 vPos = Vector2.zero;
 		
 		if ( Application.platform == RuntimePlatform.IPhonePlayer ) 
@@ -21,12 +20,10 @@ public class MapControllerPlayer : MapController
 			if ( Input.touchCount > 0 )
 			{
 				vPos = Tools.GetTouchPosition(Input.touches[0].position);
-				bRetVal = true;
 			}
 		} 
 		else 
 		{
-			bRetVal = true;
 			vPos = (Vector2)Input.mousePosition - new Vector2(nWidth/2, nHeight/2);
 			ComputePosWithMapSprite(vPos);
 			vPos = Tools.GetTouchPosition(Input.mousePosition);
