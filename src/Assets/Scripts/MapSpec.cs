@@ -914,7 +914,6 @@ public class MapSpec : MonoBehaviour
 	{
 		m_MoveInfo.bIsEnable = false;
 		m_TurnStep = MapTurnStep.Step_MoveTrain;
-		float fTime = Time.time;
 		int i=0;
 		bool bHaveOwn = false;
 		List<int> freeList = new List<int>();
@@ -1057,7 +1056,6 @@ public class MapSpec : MonoBehaviour
 	{
 		ARMY_SIDE otherSide = (m_TurnSide == ARMY_SIDE.AS_North) ? ARMY_SIDE.AS_South : ARMY_SIDE.AS_North;
 		MapInfo gameInfo = GameSingleton.Instance.GetMapInfo();
-		GameContext gameCtxt = GameSingleton.Instance.gameContext;
 		m_MoveInfo.nDestinationInfoMask = 0;
 		for(int i=0; i<Rw.CountryIdArray.Length; i++)
 		{
@@ -1406,7 +1404,6 @@ public class MapSpec : MonoBehaviour
 		gameInfo.AddArmy(nMapId, As);
 		int nCount = m_ArmyArray.Length +1;
 		Array.Resize(ref m_ArmyArray, nCount);
-		Country country = GetCountry(nMapId);
 		InstantiateArmy(nCount-1, gameInfo);
 	}
 	
@@ -2221,7 +2218,6 @@ public class MapSpec : MonoBehaviour
 	
 	public bool LaunchFortAttack(int nAttId, int nMapId, int nMapIdFrom)
 	{
-		MapInfo gameInfo = GameSingleton.Instance.GetMapInfo();
 		GameContext gameCtxt = GameSingleton.Instance.gameContext;
 		gameCtxt.m_FromScene = SceneFrom.From_Map;
 		gameCtxt.m_FortInfo.AttackerSide = m_TurnSide;
@@ -2283,7 +2279,6 @@ public class MapSpec : MonoBehaviour
 	
 	public void LaunchTrainAttack(bool bIsDebug)
 	{
-		MapInfo gameInfo = GameSingleton.Instance.GetMapInfo();	
 		GameContext gameCtxt = GameSingleton.Instance.gameContext;
 		gameCtxt.m_FromScene = SceneFrom.From_Map;
 		gameCtxt.m_bIsDebugLaunch = bIsDebug;

@@ -254,7 +254,6 @@ public class MapControllerIA : MapController
 		int nArmyCount = m_MapSpec.GetArmyCount(m_As);
 		int nEnArmyCount = m_MapSpec.GetArmyCount(EnemyAs);
 		int nRsCount = m_MapSpec.GetRailStationCount(m_As);
-		int nEnRsCount = m_MapSpec.GetRailStationCount(EnemyAs);
 		int nRsRes = -1;
 		int nNextRailStation = -1;
 		int nNextRailStationEnnemy = -1;

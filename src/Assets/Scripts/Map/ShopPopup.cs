@@ -69,7 +69,6 @@ public class ShopPopup : MonoBehaviour
 		m_bIsShow = bIsShow;
 		if (m_Box != null)
 		{
-			float fWidth = Screen.width;
             POPUP_ANIM_STATE newState = POPUP_ANIM_STATE.POPST_COUNT;
 			if (bIsInit)
 			{

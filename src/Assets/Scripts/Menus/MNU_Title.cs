@@ -96,8 +96,6 @@ public class MNU_Title : MNU_Common
 	
 	void OnPlayButton()
 	{
-		GameSingleton gameSingleton = GameSingleton.Instance;
-		
 		if (m_popupPanel != null)
 		{
 			m_popupPanel.BringIn();
