@@ -139,7 +139,6 @@ public class ShopPopup : MonoBehaviour
 
 		if (ShopItemListPrefab != null && ShopList != null)
 		{
-			Vector3 BegPos = Vector3.zero;
 			m_ShopItemArray = new ShopItem[Cfg.MapBonusInfoArray.Length];
 
 			// get environment

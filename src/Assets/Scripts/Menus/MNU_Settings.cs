@@ -62,9 +62,7 @@ public class MNU_Settings : MNU_Common
 			m_titleSprites.PlayAnim(LangManager.GetInstance().GetCurrentLanguageName() == "FR" ? "FR" : "EN");
 		}
 		
-		LangManager lang = LangManager.GetInstance();
 		MapInfo mapInfo = GameSingleton.Instance.GetMapInfo();
-		GameContext gameContext = GameSingleton.Instance.gameContext;			
 				
 		// Update various UI elements
         UpdateDifficultyText();
