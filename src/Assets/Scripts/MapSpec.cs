@@ -2595,15 +2595,15 @@ public class MapSpec : MonoBehaviour
 		bool bIsFound = false;
 		while(!bIsFound)
 		{
-			int[] idLen = idList.ToArray();
-			if(idLen.Length == 0)
+			int[] idArray = idList.ToArray();
+			if(idArray.Length == 0)
 			{
 				break;
 			}
 			idList.Clear();
-			for( i=0; i<idLen.Length; i++)
+			for( i=0; i<idArray.Length; i++)
 			{
-				Country country = GetCountry(idLen[i]);
+				Country country = GetCountry(idArray[i]);
 				int nCurr = country.m_Infos.m_nId;
 				float fDist = pNode[nCurr].fDistance + 1;
 				for(int j=0; j<country.m_Infos.m_nNeighbourgArray.Length; j++)
@@ -2791,11 +2791,11 @@ public class MapSpec : MonoBehaviour
 	public static int PlaySfx(MapAudio MAud, bool bLoop = false)
 	{
 		GameSingleton gameInst = GameSingleton.Instance;
-		AssetHolder assHolder = gameInst.AssetHolder;
+		AssetHolder assetHolder = gameInst.AssetHolder;
 		int nAud = (int)MAud;
-		if(assHolder.MapSfxArray.Length > nAud && assHolder.MapSfxArray[nAud] != null)
+		if(assetHolder.MapSfxArray.Length > nAud && assetHolder.MapSfxArray[nAud] != null)
 		{
-			int nChannel = gameInst.PlaySfx(assHolder.MapSfxArray[nAud], bLoop);
+			int nChannel = gameInst.PlaySfx(assetHolder.MapSfxArray[nAud], bLoop);
 			switch(MAud)
 			{
 				case MapAudio.Aud_Train:

@@ -416,8 +416,7 @@ public class ScenePlayer : MonoBehaviour
 					PackedSprite AnimSprite = aPsArray[2];
 					if (nStepAnim != m_AnimStep)
 					{
-						PackedSprite Psa = aPsArray[2];
-						AnimSprite.PlayAnim(Psa.CurAnimIndex == 0 ? 1 : 0);
+						AnimSprite.PlayAnim(AnimSprite.CurAnimIndex == 0 ? 1 : 0);
 						m_AnimStep = nStepAnim;	
 					}
 					fOffset = -(1 - fElapsedTime / FORT_ANIM_TIMEARRAY[2]) * FORT_FLAG_MOVE;//0 - 1
