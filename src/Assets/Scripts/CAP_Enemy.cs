@@ -104,7 +104,7 @@ public class CAP_Enemy : Enemy {
 				if (bForceAnim) {
 					m_sprites.StopAnim();
 				}
-				CAP_Engine.Instance.PlaySfx(13);
+				CAP_Engine.Instance.PlaySfx((int)CAP_Engine.GAME_SOUNDS.GS_E_HIDE);
 				m_sprites.PlayAnim("Hide");
 				return true ;
 			}
@@ -118,7 +118,7 @@ public class CAP_Enemy : Enemy {
 				if (bForceAnim) {
 					m_sprites.StopAnim();
 				}
-				CAP_Engine.Instance.PlaySfx(12);
+				CAP_Engine.Instance.PlaySfx((int)CAP_Engine.GAME_SOUNDS.GS_E_SHOW);
 				m_sprites.PlayAnim("Show");
 				return true ;
 			}

@@ -244,7 +244,7 @@ public class ATT_Engine : Engine
 			m_wheelAudioSrc.volume = m_fMaxSfxVolume;
 
 		AssetHolder holder = GameSingleton.Instance.AssetHolder;
-		GameSingleton.Instance.gameContext.PlayAmbiance(holder.GameAmbArray[1]);
+		GameSingleton.Instance.gameContext.PlayAmbiance(holder.GameAmbArray[(int)GameAmbiance.GA_Train]);
 	}	
 
 	/// <summary>
