@@ -8,7 +8,7 @@ public class CAP_Settings : Settings
 
 	public override void Init()
 	{
-        m_nDifficultyCount = 9;
+        m_nDifficultyCount = (int)PARAMS_TYPE.PT_COUNT;
         m_originParams = new CAP_Params[m_nDifficultyCount * (int)PARAMS_SIDE.PS_COUNT];
         m_customParams = new CAP_Params[m_nDifficultyCount * (int)PARAMS_SIDE.PS_COUNT];
         for (int i = 0; i < m_nDifficultyCount; ++i)

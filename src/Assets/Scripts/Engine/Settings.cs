@@ -70,7 +70,7 @@ public class Settings : MonoBehaviour
 
     int GetParamsIdx(Engine.GAME_DIFFICULTY nPlayerDif, Engine.GAME_DIFFICULTY nEnemyDif, bool bIsHumanAttacker)
     {
-        return (int)nPlayerDif * 3 + (int)nEnemyDif + (bIsHumanAttacker ? 0 : 9);
+        return (int)nPlayerDif * 3 + (int)nEnemyDif + (bIsHumanAttacker ? 0 : (int)PARAMS_TYPE.PT_COUNT);
     }
 
     public Params[] m_originParams;

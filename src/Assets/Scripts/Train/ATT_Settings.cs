@@ -9,13 +9,10 @@ public class ATT_Settings : Settings
 	
 	public override void Init()
 	{
-		m_nDifficultyCount = 9;
+		m_nDifficultyCount = (int)PARAMS_TYPE.PT_COUNT;
 		
-		// origin and custom
-		int nOrigin = 2;
-		
-		m_originParams = new ATT_Params[m_nDifficultyCount * nOrigin];
-		m_customParams = new ATT_Params[m_nDifficultyCount * nOrigin];
+		m_originParams = new ATT_Params[m_nDifficultyCount * (int)PARAMS_SIDE.PS_COUNT];
+		m_customParams = new ATT_Params[m_nDifficultyCount * (int)PARAMS_SIDE.PS_COUNT];
 		
 		for (int i = 0; i < m_nDifficultyCount; i++)
 		{
@@ -94,7 +91,7 @@ public class ATT_Settings : Settings
 
 		ATT_Params param;
 		
-		param = (ATT_Params)m_originParams[0];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_E_E];
 		param.m_nEnemyCount = 6;
 		param.m_nEnemyByWagonMax = 2;
 		param.m_fEnemyIdleDelayMin = 3f;
@@ -112,7 +109,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 0.8f;
 		param.m_fHorseSpeedRatio = 0.8f;
 		
-		param = (ATT_Params)m_originParams[1];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_E_N];
 		param.m_nEnemyCount = 10;
 		param.m_nEnemyByWagonMax = 2;
 		param.m_fEnemyIdleDelayMin = 2f;
@@ -130,7 +127,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 0.8f;
 		param.m_fHorseSpeedRatio = 0.8f;
 		
-		param = (ATT_Params)m_originParams[2];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_E_H];
 		param.m_nEnemyCount = 15;
 		param.m_nEnemyByWagonMax = 3;
 		param.m_fEnemyIdleDelayMin = 1.5f;
@@ -148,7 +145,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 0.8f;
 		param.m_fHorseSpeedRatio = 0.8f;
 		
-		param = (ATT_Params)m_originParams[3];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_N_E];
 		param.m_nEnemyCount = 6;
 		param.m_nEnemyByWagonMax = 2;
 		param.m_fEnemyIdleDelayMin = 5f;
@@ -166,7 +163,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 0.9f;
 		param.m_fHorseSpeedRatio = 0.9f;
 		
-		param = (ATT_Params)m_originParams[4];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_N_N];
 		param.m_nEnemyCount = 10;
 		param.m_nEnemyByWagonMax = 2;
 		param.m_fEnemyIdleDelayMin = 1f;
@@ -184,7 +181,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 0.9f;
 		param.m_fHorseSpeedRatio = 0.9f;
 		
-		param = (ATT_Params)m_originParams[5];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_N_H];
 		param.m_nEnemyCount = 15;
 		param.m_nEnemyByWagonMax = 3;
 		param.m_fEnemyIdleDelayMin = 1f;
@@ -202,7 +199,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 0.9f;
 		param.m_fHorseSpeedRatio = 0.9f;
 		
-		param = (ATT_Params)m_originParams[6];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_H_E];
 		param.m_nEnemyCount = 6;
 		param.m_nEnemyByWagonMax = 2;
 		param.m_fEnemyIdleDelayMin = 3f;
@@ -220,7 +217,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 1f;
 		param.m_fHorseSpeedRatio = 1f;
 		
-		param = (ATT_Params)m_originParams[7];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_H_N];
 		param.m_nEnemyCount = 10;
 		param.m_nEnemyByWagonMax = 2;
 		param.m_fEnemyIdleDelayMin = 2f;
@@ -238,7 +235,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 1f;
 		param.m_fHorseSpeedRatio = 1f;
 
-		param = (ATT_Params)m_originParams[8];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_H_H];
 		param.m_nEnemyCount = 15;
 		param.m_nEnemyByWagonMax = 3;
 		param.m_fEnemyIdleDelayMin = 1.5f;
@@ -262,7 +259,7 @@ public class ATT_Settings : Settings
 		}
 		
 
-		param = (ATT_Params)m_originParams[0 + m_nDifficultyCount];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_E_E + m_nDifficultyCount];
 		param.m_nEnemyCount = 16;
 		param.m_fAiShootRange = 130f;
 		param.m_fAiShootDelay = 0.6f;
@@ -271,7 +268,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 0.8f;
 		param.m_fHorseSpeedRatio = 0.8f;
 
-		param = (ATT_Params)m_originParams[1 + m_nDifficultyCount];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_E_N + m_nDifficultyCount];
 		param.m_nEnemyCount = 12;
 		param.m_fAiShootRange = 130f;
 		param.m_fAiShootDelay = 0.6f;
@@ -280,7 +277,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 0.9f;
 		param.m_fHorseSpeedRatio = 0.9f;
 		
-		param = (ATT_Params)m_originParams[2 + m_nDifficultyCount];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_E_H + m_nDifficultyCount];
 		param.m_nEnemyCount = 8;
 		param.m_fAiShootRange = 130f;
 		param.m_fAiShootDelay = 0.6f;
@@ -289,7 +286,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 1f;
 		param.m_fHorseSpeedRatio = 1f;
 		
-		param = (ATT_Params)m_originParams[3 + m_nDifficultyCount];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_N_E + m_nDifficultyCount];
 		param.m_nEnemyCount = 16;
 		param.m_fAiShootRange = 80f;
 		param.m_fAiShootDelay = 0.6f;
@@ -298,7 +295,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 0.8f;
 		param.m_fHorseSpeedRatio = 0.8f;
 		
-		param = (ATT_Params)m_originParams[4 + m_nDifficultyCount];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_N_N + m_nDifficultyCount];
 		param.m_nEnemyCount = 12;
 		param.m_fAiShootRange = 80f;
 		param.m_fAiShootDelay = 0.6f;
@@ -307,7 +304,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 0.9f;
 		param.m_fHorseSpeedRatio = 0.9f;
 		
-		param = (ATT_Params)m_originParams[5 + m_nDifficultyCount];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_N_H + m_nDifficultyCount];
 		param.m_nEnemyCount = 8;
 		param.m_fAiShootRange = 80f;
 		param.m_fAiShootDelay = 0.6f;
@@ -316,7 +313,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 1f;
 		param.m_fHorseSpeedRatio = 1f;
 		
-		param = (ATT_Params)m_originParams[6 + m_nDifficultyCount];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_H_E + m_nDifficultyCount];
 		param.m_nEnemyCount = 16;
 		param.m_fAiShootRange = 50f;
 		param.m_fAiShootDelay = 0.6f;
@@ -325,7 +322,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 0.8f;
 		param.m_fHorseSpeedRatio = 0.8f;
 		
-		param = (ATT_Params)m_originParams[7 + m_nDifficultyCount];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_H_N + m_nDifficultyCount];
 		param.m_nEnemyCount = 12;
 		param.m_fAiShootRange = 50f;
 		param.m_fAiShootDelay = 0.6f;
@@ -334,7 +331,7 @@ public class ATT_Settings : Settings
 		param.m_fTrainSpeedRatio = 0.9f;
 		param.m_fHorseSpeedRatio = 0.9f;
 		
-		param = (ATT_Params)m_originParams[8 + m_nDifficultyCount];
+		param = (ATT_Params)m_originParams[(int)PARAMS_TYPE.PT_H_H + m_nDifficultyCount];
 		param.m_nEnemyCount = 8;
 		param.m_fAiShootRange = 50f;
 		param.m_fAiShootDelay = 0.6f;
@@ -344,7 +341,7 @@ public class ATT_Settings : Settings
 		param.m_fHorseSpeedRatio = 1f;
 
 		// copy origin to custom
-		for (int i = 0; i < m_nDifficultyCount * nOrigin; i++)
+		for (int i = 0; i < m_nDifficultyCount * (int)PARAMS_SIDE.PS_COUNT; i++)
 		{
 			m_customParams[i].Copy(m_originParams[i]);
 		}
