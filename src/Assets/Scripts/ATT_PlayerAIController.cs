@@ -80,8 +80,8 @@ public class ATT_PlayerAIController : ATT_PlayerActions
 				ShootAtPosition(m_v2EnemyPos + v2Rnd);
 				Action(PLAYER_ACTION.PA_SHOOT);
 
-				float	fDelad = ATT_Engine.Instance.Params.m_fAiShootDelay + Random.Range(0.0f, ATT_Engine.Instance.Params.m_fAiShootRandom);
-				m_fNextShootTime = Time.time + fDelad;
+				float	fDelay = ATT_Engine.Instance.Params.m_fAiShootDelay + Random.Range(0.0f, ATT_Engine.Instance.Params.m_fAiShootRandom);
+				m_fNextShootTime = Time.time + fDelay;
 			}
 		}
 		else

@@ -101,12 +101,12 @@ public class CAP_EnemyActionsArray : EnemyActionsArray {
 				m_actionArray[i].m_enemy.m_nRankInPlace = -1 ;
 				int		nRand = Random.Range(0, nHidingPlaceCount) ;
 				for (int j = 0 ; j < nHidingPlaceCount ; ++j) {
-					int						nEnemy = (nRand + j) % nHidingPlaceCount ;
-					if (nEnemy != nNumHidingPlace) {
-						CAP_HidingPlace		place = CAP_Engine.Instance.GetHidingPlace(nEnemy) ;
+					int						nNumPlace = (nRand + j) % nHidingPlaceCount ;
+					if (nNumPlace != nNumHidingPlace) {
+						CAP_HidingPlace		place = CAP_Engine.Instance.GetHidingPlace(nNumPlace) ;
 						if (place.m_nEnemyCount == 0) {
 							newHidingPlace = place ;
-							nNumNewHidingPlace = nEnemy ;
+							nNumNewHidingPlace = nNumPlace ;
 							break ;
 						}
 					}

@@ -276,7 +276,7 @@ public class ATT_Engine : Engine
 	{
 		UpdateHeartLifes();
 
-		int nWagonGroupCount = 0;
+		int nWagonGroup = 0;
 		float fWagonPosX = 0f;
 		GameObject instObj = null;
 
@@ -347,15 +347,15 @@ public class ATT_Engine : Engine
 				// Choose wagon group
 				if (i == 0)
 				{
-					nWagonGroupCount = 0; // // Loco
+					nWagonGroup = 0; // // Loco
 				}
 				else if (i == 1)
 				{
-					nWagonGroupCount = nWagonTemplateCount - 1; // // Last wagon
+					nWagonGroup = nWagonTemplateCount - 1; // // Last wagon
 				}
 				else
 				{
-					nWagonGroupCount = UnityEngine.Random.Range( 1, nWagonTemplateCount-1);
+					nWagonGroup = UnityEngine.Random.Range( 1, nWagonTemplateCount-1);
 				}
 
 				// // Init
@@ -363,9 +363,9 @@ public class ATT_Engine : Engine
 					+ Tools.GetSuperCameraScreenWidth() * 0.5f;
 				
 				// Instanciation
-				instObj = InstantiateGameObject ( m_wagonTemplates[nWagonGroupCount] );
+				instObj = InstantiateGameObject ( m_wagonTemplates[nWagonGroup] );
 				m_wagonArray[i] = (ATT_Wagon)instObj.AddComponent("ATT_Wagon");
-				m_wagonArray[i].Init( fWagonPosX, i, nWagonGroupCount );
+				m_wagonArray[i].Init( fWagonPosX, i, nWagonGroup );
 			}
 		}
 

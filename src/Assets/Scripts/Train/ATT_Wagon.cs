@@ -11,7 +11,7 @@ public class ATT_Wagon : MonoBehaviour
 	/// Places the wagon in the train and finds its placements: the template's "Window" children,
 	/// or its "Roof" children for a wagon without windows. The locomotive (index 0) has none.
 	/// </summary>
-	public void Init(float fPosX, int nIndex, int nGroupCount)
+	public void Init(float fPosX, int nIndex, int nGroup)
 	{
 		Vector3 pos = transform.localPosition;
 		m_fInitialPosX = pos.x = fPosX - Tools.GetSuperCameraScreenWidth() * 0.5f;
