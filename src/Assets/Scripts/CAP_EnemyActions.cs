@@ -31,7 +31,7 @@ public class CAP_EnemyActions : EnemyActions {
 		m_fNextShootDelay = Random.Range(CAP_Engine.Instance.Params.m_fEnemyShootDelayMin, CAP_Engine.Instance.Params.m_fEnemyShootDelayMax);
 		m_fNextHideDelay = Random.Range(CAP_Engine.Instance.Params.m_fEnemyHideDelayMin, CAP_Engine.Instance.Params.m_fEnemyHideDelayMax);
 
-		Action((ENEMY_ACTION)(m_enemy.IsVisible() ? ENEMY_ACTION.EA_IDLE : ENEMY_ACTION.EA_NONE)) ;
+		Action(m_enemy.IsVisible() ? ENEMY_ACTION.EA_IDLE : ENEMY_ACTION.EA_NONE) ;
 	}
 
 	public override void	Destroy()	{

@@ -411,12 +411,10 @@ public class ATT_Engine : Engine
 					int nEnemyGroup = nFirstIndex;
 
 					// Prepare instanciation
-					float fTemp = (float)i / (float)nEnemyGroupCount;
-					float fAddition = 0f;
-					int nWagonNum = Mathf.FloorToInt( fTemp );
+					int nWagonNum = Mathf.FloorToInt( (float)i / (float)nEnemyGroupCount );
 					
 					// Calc pos				
-					fWagonPosX = ((float)nWagonNum + fAddition) * ATT_Engine.WAGON_SIZE_X
+					fWagonPosX = nWagonNum * ATT_Engine.WAGON_SIZE_X
 						+ Tools.GetSuperCameraScreenWidth() * 0.5f;
 					
 					// Instanciation
@@ -915,19 +913,19 @@ public class ATT_Engine : Engine
 		ATT_Params paramsMax = (ATT_Params)m_settings.m_maxParams;
 
 		m_gameTuning = new GameTuning(17);
-		m_gameTuning.AddVariable("Heart Lifes", (float)paramsOrigin.m_nHeartLifeCount, paramsCurrent.m_nHeartLifeCount, paramsMin.m_nHeartLifeCount, paramsMax.m_nHeartLifeCount	, TuningVariable.VAR_TYPE.VT_INT);
+		m_gameTuning.AddVariable("Heart Lifes", paramsOrigin.m_nHeartLifeCount, paramsCurrent.m_nHeartLifeCount, paramsMin.m_nHeartLifeCount, paramsMax.m_nHeartLifeCount	, TuningVariable.VAR_TYPE.VT_INT);
 		m_gameTuning.AddVariable("Player Shoot Delay", paramsOrigin.m_fPlayerShootDelay, paramsCurrent.m_fPlayerShootDelay, paramsMin.m_fPlayerShootDelay, paramsMax.m_fPlayerShootDelay);
 		m_gameTuning.AddVariable("AI Shoot Range", paramsOrigin.m_fAiShootRange, paramsCurrent.m_fAiShootRange, paramsMin.m_fAiShootRange, paramsMax.m_fAiShootRange);
 		m_gameTuning.AddVariable("AI Shoot Delay", paramsOrigin.m_fAiShootDelay, paramsCurrent.m_fAiShootDelay, paramsMin.m_fAiShootDelay, paramsMax.m_fAiShootDelay);
 		m_gameTuning.AddVariable("AI Shoot Random", paramsOrigin.m_fAiShootRandom, paramsCurrent.m_fAiShootRandom, paramsMin.m_fAiShootRandom, paramsMax.m_fAiShootRandom);
 		m_gameTuning.AddVariable("AI Jump Range", paramsOrigin.m_fAiJumpRange, paramsCurrent.m_fAiJumpRange, paramsMin.m_fAiJumpRange, paramsMax.m_fAiJumpRange);
-		m_gameTuning.AddVariable("Enemy Count", (float)paramsOrigin.m_nEnemyCount, paramsCurrent.m_nEnemyCount, paramsMin.m_nEnemyCount, paramsMax.m_nEnemyCount, TuningVariable.VAR_TYPE.VT_INT);
-		m_gameTuning.AddVariable("Enemy By Wagon Max", (float)paramsOrigin.m_nEnemyByWagonMax, paramsCurrent.m_nEnemyByWagonMax, paramsMin.m_nEnemyByWagonMax, paramsMax.m_nEnemyByWagonMax, TuningVariable.VAR_TYPE.VT_INT);
+		m_gameTuning.AddVariable("Enemy Count", paramsOrigin.m_nEnemyCount, paramsCurrent.m_nEnemyCount, paramsMin.m_nEnemyCount, paramsMax.m_nEnemyCount, TuningVariable.VAR_TYPE.VT_INT);
+		m_gameTuning.AddVariable("Enemy By Wagon Max", paramsOrigin.m_nEnemyByWagonMax, paramsCurrent.m_nEnemyByWagonMax, paramsMin.m_nEnemyByWagonMax, paramsMax.m_nEnemyByWagonMax, TuningVariable.VAR_TYPE.VT_INT);
 		m_gameTuning.AddVariable("Enemy Idle Delay Min", paramsOrigin.m_fEnemyIdleDelayMin, paramsCurrent.m_fEnemyIdleDelayMin, paramsMin.m_fEnemyIdleDelayMin, paramsMax.m_fEnemyIdleDelayMin,TuningVariable.VAR_TYPE.VT_FLOAT,true);
 		m_gameTuning.AddVariable("Max", paramsOrigin.m_fEnemyIdleDelayMax, paramsCurrent.m_fEnemyIdleDelayMax, paramsMin.m_fEnemyIdleDelayMax, paramsMax.m_fEnemyIdleDelayMax);
-		m_gameTuning.AddVariable("Player Bullet Count", (float)paramsOrigin.m_nBulletCount, paramsCurrent.m_nBulletCount, paramsMin.m_nBulletCount, paramsMax.m_nBulletCount, TuningVariable.VAR_TYPE.VT_INT);
+		m_gameTuning.AddVariable("Player Bullet Count", paramsOrigin.m_nBulletCount, paramsCurrent.m_nBulletCount, paramsMin.m_nBulletCount, paramsMax.m_nBulletCount, TuningVariable.VAR_TYPE.VT_INT);
 		m_gameTuning.AddVariable("Bullet Reload Time", paramsOrigin.m_fBulletReloadTime, paramsCurrent.m_fBulletReloadTime, paramsMin.m_fBulletReloadTime, paramsMax.m_fBulletReloadTime);
-		m_gameTuning.AddVariable("Wagon Count", (float)paramsOrigin.m_nWagonCount, paramsCurrent.m_nWagonCount, paramsMin.m_nWagonCount, paramsMax.m_nWagonCount, TuningVariable.VAR_TYPE.VT_INT);
+		m_gameTuning.AddVariable("Wagon Count", paramsOrigin.m_nWagonCount, paramsCurrent.m_nWagonCount, paramsMin.m_nWagonCount, paramsMax.m_nWagonCount, TuningVariable.VAR_TYPE.VT_INT);
 		m_gameTuning.AddVariable("Obstacle Time Min", paramsOrigin.m_fObstacleMinTime, paramsCurrent.m_fObstacleMinTime, paramsMin.m_fObstacleMinTime, paramsMax.m_fObstacleMinTime, TuningVariable.VAR_TYPE.VT_FLOAT, true);
 		m_gameTuning.AddVariable("Max", paramsOrigin.m_fObstacleMaxTime, paramsCurrent.m_fObstacleMaxTime, paramsMin.m_fObstacleMaxTime, paramsMax.m_fObstacleMaxTime);
 		m_gameTuning.AddVariable("Train Speed Ratio", paramsOrigin.m_fTrainSpeedRatio, paramsCurrent.m_fTrainSpeedRatio, paramsMin.m_fTrainSpeedRatio, paramsMax.m_fTrainSpeedRatio);
