@@ -15,10 +15,10 @@ public class ATT_Player : Player
 	private float			m_fInitialPosX;
 	private float			m_fInitialPosY;
 	
-	protected ATT_Engine.StumbleDelegate	m_onStumbleCkb;
-	protected ATT_Engine.TreeDelegate		m_onTreeCkb;
-	protected ATT_Engine.FallDelegate		m_onFallCkb;
-	protected ATT_Engine.RunDelegate		m_onRunCkb;
+	protected ATT_Engine.StumbleDelegate	m_onStumbleCbk;
+	protected ATT_Engine.TreeDelegate		m_onTreeCbk;
+	protected ATT_Engine.FallDelegate		m_onFallCbk;
+	protected ATT_Engine.RunDelegate		m_onRunCbk;
 	
 	public void Init(int nHeartLifeCount)
 	{
@@ -49,30 +49,30 @@ public class ATT_Player : Player
 	public void Destroy()
 	{
 		m_spritesArray = null;
-		m_onStumbleCkb = null;
-		m_onTreeCkb = null;
-		m_onFallCkb = null;
-		m_onRunCkb = null;
+		m_onStumbleCbk = null;
+		m_onTreeCbk = null;
+		m_onFallCbk = null;
+		m_onRunCbk = null;
 	}
 	
 	public void SetOnStumbleDelegate(ATT_Engine.StumbleDelegate cbk)
 	{
-		m_onStumbleCkb = cbk;
+		m_onStumbleCbk = cbk;
 	}
 	
 	public void SetOnTreeDelegate(ATT_Engine.TreeDelegate cbk)
 	{
-		m_onTreeCkb = cbk;
+		m_onTreeCbk = cbk;
 	}
 	
 	public void SetOnFallDelegate(ATT_Engine.FallDelegate cbk)
 	{
-		m_onFallCkb = cbk;
+		m_onFallCbk = cbk;
 	}
 	
 	public void SetOnRunDelegate(ATT_Engine.RunDelegate cbk)
 	{
-		m_onRunCkb = cbk;
+		m_onRunCbk = cbk;
 	}
 	
 	public float GetX()
@@ -110,9 +110,9 @@ public class ATT_Player : Player
 
 			m_sprites.PlayAnim("Run");
 
-			if (m_onRunCkb != null)
+			if (m_onRunCbk != null)
 			{
-				m_onRunCkb();
+				m_onRunCbk();
 			}
 			return true;
 		}
@@ -197,9 +197,9 @@ public class ATT_Player : Player
 		}
 
 		--m_nHeartLifeCount;
-		if (m_onFallCkb != null)
+		if (m_onFallCbk != null)
 		{
-			m_onFallCkb(m_nHeartLifeCount);
+			m_onFallCbk(m_nHeartLifeCount);
 		}
 	}
 	
@@ -214,9 +214,9 @@ public class ATT_Player : Player
 		}
 
 		--m_nHeartLifeCount;
-		if (m_onStumbleCkb != null)
+		if (m_onStumbleCbk != null)
 		{
-			m_onStumbleCkb(m_nHeartLifeCount);
+			m_onStumbleCbk(m_nHeartLifeCount);
 		}
 	}
 	
@@ -231,9 +231,9 @@ public class ATT_Player : Player
 		}
 		
 		--m_nHeartLifeCount;
-		if (m_onTreeCkb != null)
+		if (m_onTreeCbk != null)
 		{
-			m_onTreeCkb(m_nHeartLifeCount);
+			m_onTreeCbk(m_nHeartLifeCount);
 		}
 	}
 	

@@ -461,16 +461,16 @@ public class CAP_Engine : Engine
 	/// <summary>
 	/// Called when player is hurt by enemy
 	/// </summary>
-	private void OnPlayerHit(int nHearLifeCount)
+	private void OnPlayerHit(int nHeartLifeCount)
 	{		
 		for(int i = 0; i < m_nHeartLifeCountToInstanciate; i++)
 		{
-			m_heartLifeArray[i].PlayAnim((i < nHearLifeCount ? "Full" : "Empty"));
+			m_heartLifeArray[i].PlayAnim((i < nHeartLifeCount ? "Full" : "Empty"));
 		}
 		
 		PlaySfx((int)GAME_SOUNDS.GS_HEARTLIFE_LOST);
 		//If player has no more HP he lose
-		if(nHearLifeCount == 0)
+		if(nHeartLifeCount == 0)
 		{
 			ChangeState(GAME_STATE.GS_LOSE);
 			PlaySfx((int)GAME_SOUNDS.GS_LOSE);

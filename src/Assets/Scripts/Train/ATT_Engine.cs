@@ -27,11 +27,11 @@ public class ATT_Engine : Engine
 	
 	public delegate void EnemyJumpDelegate();
 
-	public delegate void StumbleDelegate(int nHearLifeCount);
+	public delegate void StumbleDelegate(int nHeartLifeCount);
 	
-	public delegate void TreeDelegate(int nHearLifeCount);
+	public delegate void TreeDelegate(int nHeartLifeCount);
 	
-	public delegate void FallDelegate(int nHearLifeCount);
+	public delegate void FallDelegate(int nHeartLifeCount);
 	
 	public delegate void RunDelegate();
 
@@ -1157,20 +1157,20 @@ public class ATT_Engine : Engine
 	/// <summary>
 	/// Updates the heart lifes.
 	/// </summary>
-	/// <param name='nHearLifeCount'>
-	/// N hear life count.
+	/// <param name='nHeartLifeCount'>
+	/// N heart life count.
 	/// </param>
 	/// <param name='fNewSpeed'>
 	/// F new speed.
 	/// </param>
-	private void UpdateHeartLifes(int nHearLifeCount, float fNewSpeed)
+	private void UpdateHeartLifes(int nHeartLifeCount, float fNewSpeed)
 	{
 		for (int i=0; i<m_nHeartLifeCountToInstanciate; ++i)
 		{
-			m_heartLifeArray[i].PlayAnim((i<nHearLifeCount) ? "Full":"Empty" );
+			m_heartLifeArray[i].PlayAnim((i<nHeartLifeCount) ? "Full":"Empty" );
 		}
 
-		if(nHearLifeCount==0)
+		if(nHeartLifeCount==0)
 		{
 			ChangeState(GAME_STATE.GS_LOSE);
 		}
@@ -1363,32 +1363,32 @@ public class ATT_Engine : Engine
 	/// <summary>
 	/// Raises the stumble detected event.
 	/// </summary>
-	/// <param name='nHearLifeCount'>
-	/// N hear life count.
+	/// <param name='nHeartLifeCount'>
+	/// N heart life count.
 	/// </param>
-	private void OnStumbleDetected(int nHearLifeCount)
+	private void OnStumbleDetected(int nHeartLifeCount)
 	{
 		// Sfx
 		PlaySfx((int)GAME_SOUNDS.GS_P_HIT_ROCK);
 		SetRunSoundVolume(0f);
-		UpdateHeartLifes(nHearLifeCount, 0.5f);
+		UpdateHeartLifes(nHeartLifeCount, 0.5f);
 	}
 	
 	/// <summary>
 	/// Raises the tree detected event.
 	/// </summary>
-	/// <param name='nHearLifeCount'>
-	/// N hear life count.
+	/// <param name='nHeartLifeCount'>
+	/// N heart life count.
 	/// </param>
-	private void OnTreeDetected(int nHearLifeCount)
+	private void OnTreeDetected(int nHeartLifeCount)
 	{
 		// Sfx
 		PlaySfx((int)GAME_SOUNDS.GS_P_HIT_TREE);
 		SetRunSoundVolume(0f);
-		UpdateHeartLifes(nHearLifeCount, 0.5f);
+		UpdateHeartLifes(nHeartLifeCount, 0.5f);
 	}
 
-	private void OnFallDetected(int nHearLifeCount)
+	private void OnFallDetected(int nHeartLifeCount)
 	{
 		// Sfx
 		PlaySfx((int)GAME_SOUNDS.GS_P_HIT_FALL);
