@@ -194,13 +194,13 @@ public class ATT_EnemyActions : EnemyActions
     {
         float fX = m_enemy.GetX();
         float fY = m_enemy.GetY();
-        Vector2 robotPos = SuperCamera.RemapScreenPos(new Vector2(
+        Vector2 playerPos = SuperCamera.RemapScreenPos(new Vector2(
             m_fPlayerPosX - Tools.GetSuperCameraScreenWidth() * 0.5f,
             m_fPlayerPosY - Tools.GetSuperCameraScreenHeight() * 0.5f));
         Vector2 enemyPos = SuperCamera.RemapScreenPos(new Vector3(
             fX - Tools.GetSuperCameraScreenWidth() * 0.5f,
             fY - Tools.GetSuperCameraScreenHeight() * 0.5f));
-        Debug.DrawLine(robotPos, enemyPos, Color.green);
+        Debug.DrawLine(playerPos, enemyPos, Color.green);
         if (Mathf.Abs(fX - m_fPlayerPosX) < 100.0f &&
             Mathf.Abs(fY - m_fPlayerPosY) < 100.0f)
         {
