@@ -300,9 +300,9 @@ public class Army
 				bPlaySound = true;
 
 				BattleAssetHolder BAsset = BattleSingleton.Instance.AssetHolder;
-				if( BAsset.BattleSfxArray[7] != null )
+				if( BAsset.BattleSfxArray[(int)BattleSound.BSnd_Retreat] != null )
 				{
-					m_RegimentArray[i].PlaySound( BAsset.BattleSfxArray[7] );
+					m_RegimentArray[i].PlaySound( BAsset.BattleSfxArray[(int)BattleSound.BSnd_Retreat] );
 				}
 			}
 		}
@@ -339,9 +339,9 @@ public class Army
 			m_RegimentArray[m_nSelectedRegiment].Reorganize( false );
 			
 			BattleAssetHolder BAsset = BattleSingleton.Instance.AssetHolder;
-			if( !m_bIsIA && BAsset.BattleSfxArray[9] != null )
+			if( !m_bIsIA && BAsset.BattleSfxArray[(int)BattleSound.BSnd_Formation] != null )
 			{
-				m_RegimentArray[m_nSelectedRegiment].PlaySound( BAsset.BattleSfxArray[9] );
+				m_RegimentArray[m_nSelectedRegiment].PlaySound( BAsset.BattleSfxArray[(int)BattleSound.BSnd_Formation] );
 			}
 		}
 	}

@@ -138,9 +138,9 @@ public class Artillery:Regiment
 				}
 
 				//Sound
-				if( BAsset.BattleSfxArray[0] != null )
+				if( BAsset.BattleSfxArray[(int)BattleSound.BSnd_ArtFire] != null )
 				{
-					PlaySound( BAsset.BattleSfxArray[0] );
+					PlaySound( BAsset.BattleSfxArray[(int)BattleSound.BSnd_ArtFire] );
 				}
 			}
 

@@ -487,13 +487,13 @@ public class BattleField
                          }
                          
                          nAnimStart     = 0; 
-                         if(bat.BattleSfxArray[1]!=null)
-                            PlaySfx(bat.BattleSfxArray[1]);
+                         if(bat.BattleSfxArray[(int)BattleSound.BSnd_ArtHit]!=null)
+                            PlaySfx(bat.BattleSfxArray[(int)BattleSound.BSnd_ArtHit]);
                     }
                     else if(bWasBridge == true)
                     {
-                        if(bat.BattleSfxArray[1]!=null)
-                          PlaySfx(bat.BattleSfxArray[1]);
+                        if(bat.BattleSfxArray[(int)BattleSound.BSnd_ArtHit]!=null)
+                          PlaySfx(bat.BattleSfxArray[(int)BattleSound.BSnd_ArtHit]);
                     }
                     
                     if(bat.BattleExplosion!=null)

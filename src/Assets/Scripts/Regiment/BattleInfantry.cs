@@ -119,9 +119,9 @@ public class Infantry : Regiment
 			
 			BattleAssetHolder bah = BattleSingleton.Instance.AssetHolder;
 			
-			if(bah.BattleSfxArray[5] != null)
+			if(bah.BattleSfxArray[(int)BattleSound.BSnd_InfHit] != null)
 			{
-	            this.PlaySound(bah.BattleSfxArray[5]);
+	            this.PlaySound(bah.BattleSfxArray[(int)BattleSound.BSnd_InfHit]);
 			}
 			
 		}

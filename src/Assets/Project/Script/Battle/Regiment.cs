@@ -578,16 +578,16 @@ public class Regiment {
 							}
 							BattleAssetHolder AssetHolder = BattleSingleton.Instance.AssetHolder;
 							switch(m_UType) {
-							case UNIT_TYPE.UType_Infantry:	if(AssetHolder.BattleSfxArray[6] != null) {
-																PlaySound(AssetHolder.BattleSfxArray[6]);
+							case UNIT_TYPE.UType_Infantry:	if(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_InfHitten] != null) {
+																PlaySound(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_InfHitten]);
 															}
 															break;
-							case UNIT_TYPE.UType_Cavalry:	if(AssetHolder.BattleSfxArray[4] != null) {
-																PlaySound(AssetHolder.BattleSfxArray[4]);
+							case UNIT_TYPE.UType_Cavalry:	if(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_CavHitten] != null) {
+																PlaySound(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_CavHitten]);
 															}
 															break;
-							case UNIT_TYPE.UType_Artillry:	if(AssetHolder.BattleSfxArray[2] != null) {
-																PlaySound(AssetHolder.BattleSfxArray[2]);
+							case UNIT_TYPE.UType_Artillry:	if(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_ArtHitten] != null) {
+																PlaySound(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_ArtHitten]);
 															}
 															break;
 							}
@@ -793,16 +793,16 @@ public class Regiment {
 
 		if(bPlaySound == true && bIsSelect == true && m_Army.m_bIsIA == false) {
 			switch(m_UType) {
-			case UNIT_TYPE.UType_Infantry:		if(AssetHolder.BattleSfxArray[10] != null) {
-													PlaySound(AssetHolder.BattleSfxArray[10]);
+			case UNIT_TYPE.UType_Infantry:		if(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_SelInf] != null) {
+													PlaySound(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_SelInf]);
 												}
 												break;
-			case UNIT_TYPE.UType_Cavalry:		if(AssetHolder.BattleSfxArray[11] != null) {
-													PlaySound(AssetHolder.BattleSfxArray[11]);
+			case UNIT_TYPE.UType_Cavalry:		if(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_SelCav] != null) {
+													PlaySound(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_SelCav]);
 												}
 												break;
-			case UNIT_TYPE.UType_Artillry:		if(AssetHolder.BattleSfxArray[12] != null) {
-													PlaySound(AssetHolder.BattleSfxArray[12]);
+			case UNIT_TYPE.UType_Artillry:		if(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_SelArt] != null) {
+													PlaySound(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_SelArt]);
 												}
 												break;
 			}
@@ -834,8 +834,8 @@ public class Regiment {
 			m_bIsEnnemyTargetTime = Time.time;
 
 			BattleAssetHolder AssetHolder = BattleSingleton.Instance.AssetHolder;
-			if(AssetHolder.BattleSfxArray[8] != null) {
-				PlaySound(AssetHolder.BattleSfxArray[8]);
+			if(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_Attack] != null) {
+				PlaySound(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_Attack]);
 			}
 		}
 	}
