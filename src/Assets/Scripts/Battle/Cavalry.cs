@@ -164,8 +164,8 @@ public class Cavalry : Regiment {
 				}
 			}
 			BattleAssetHolder bah = BattleSingleton.Instance.AssetHolder;
-			if (bah.BattleSfxArray [(int)BATTLE_SFX.SFX_CAV_FIRE] != null) {
-				this.PlaySound (bah.BattleSfxArray [(int)BATTLE_SFX.SFX_CAV_FIRE]);
+			if (bah.BattleSfxArray [(int)BattleSound.BSnd_CavHit] != null) {
+				this.PlaySound (bah.BattleSfxArray [(int)BattleSound.BSnd_CavHit]);
 			}
 		}
 	}

@@ -37,8 +37,3 @@ public enum UNIT_MOVE_CAP {
 	MOVE_DOWN		= ARROW_MASK.AM_Down,
 	MOVE_CAV		= MOVE_UP | MOVE_DOWN,
 }
-
-// Battle sounds named apart from BattleSound (indexes of BattleAssetHolder.BattleSfxArray)
-public enum BATTLE_SFX {
-	SFX_CAV_FIRE	= (int)BattleSound.BSnd_CavHit,
-}
