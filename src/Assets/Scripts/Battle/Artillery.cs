@@ -23,7 +23,7 @@ public class Artillery:Regiment
 		ARMY_SIDE As = m_Army.GetArmySide();
 
 		m_UnitInfo = cfg.UnitInfoArray[ (int)UNIT_TYPE.UType_Artillry ];
-		m_nMoveMask = (0x1 << 2) | (0x1 << 3);
+		m_nMoveMask = ARROW_MASK.AM_Up | ARROW_MASK.AM_Down;
 
 		float fPos = (int)Bs == 0 ? GetUnitXLeft() : GetUnitXRight();
 		float fYPos = GetYPos( nYPos );

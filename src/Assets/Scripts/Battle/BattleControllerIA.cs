@@ -298,7 +298,7 @@ public class BattleControllerIA : BattleController {
 					if ( ( nMoveMask != 0 ) && ( !t_isInLineOfFire ) )
 					{
 						Strat.m_LastSubAction = SubAction.Act_Move;
-						if ( ( nMoveMask & ( 1 << 4 ) ) != 0 ) {
+						if ( ( nMoveMask & (int)MoveActions.MA_Unit_In_Range ) != 0 ) {
 							Strat.m_LastSubAction = SubAction.Act_MoveAndFire;
 						}
 					}

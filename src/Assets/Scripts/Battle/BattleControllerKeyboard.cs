@@ -106,10 +106,10 @@ public class BattleControllerKeyboard : BattleController {
 			fMoveV = Input.GetAxis("Player2_Vertical");
 			break;
 		}
-		if ( fMoveH > 0f )		  { nReturn |= 1;	}
-		if ( fMoveH < 0f )		  { nReturn |= 2;	}
-		if ( fMoveV > 0f )		  { nReturn |= 4;	}
-		if ( fMoveV < 0f )		  { nReturn |= 8;	}
+		if ( fMoveH > 0f )		  { nReturn |= ARROW_MASK.AM_Right;	}
+		if ( fMoveH < 0f )		  { nReturn |= ARROW_MASK.AM_Left;	}
+		if ( fMoveV > 0f )		  { nReturn |= ARROW_MASK.AM_Up;	}
+		if ( fMoveV < 0f )		  { nReturn |= ARROW_MASK.AM_Down;	}
 		return nReturn;
 	}
 }

@@ -172,15 +172,15 @@ public class BattleControllerTouchPadMulti : BattleController
 				
 				if(Mathf.Abs(fTouchXOffset ) > 2f * Mathf.Abs(fTouchYOffset) )
 				{
-					iRetMask = fTouchXOffset < 0 ? 2 : 1;
+					iRetMask = fTouchXOffset < 0 ? ARROW_MASK.AM_Left : ARROW_MASK.AM_Right;
 				}else if(Mathf.Abs(fTouchYOffset ) > 2f * Mathf.Abs(fTouchXOffset) )
 				{
-					iRetMask = fTouchYOffset < 0 ? 8 : 4;
+					iRetMask = fTouchYOffset < 0 ? ARROW_MASK.AM_Down : ARROW_MASK.AM_Up;
 				}
 				else
 				{
-					iRetMask |= fTouchXOffset < 0 ? 2 : 1;
-					iRetMask |= fTouchYOffset < 0 ? 8 : 4;
+					iRetMask |= fTouchXOffset < 0 ? ARROW_MASK.AM_Left : ARROW_MASK.AM_Right;
+					iRetMask |= fTouchYOffset < 0 ? ARROW_MASK.AM_Down : ARROW_MASK.AM_Up;
 				}
 			}
 			

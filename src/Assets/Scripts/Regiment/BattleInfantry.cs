@@ -88,7 +88,7 @@ public class Infantry : Regiment
 	
 	public override void ClearMoveMask()
 	{
-		m_nLastMoveMask = 0;
+		m_nLastMoveMask = ARROW_MASK.AM_Nothing;
 	}
 	
 	public override void Fire()
@@ -171,11 +171,11 @@ public class Infantry : Regiment
 	
 	public override float GetUnitSpeed()
 	{
-		if((m_nLastMoveMask & 0x0001) != 0)
+		if((m_nLastMoveMask & ARROW_MASK.AM_Right) != 0)
 		{
 			return -m_UnitInfo.fUnitSpeed;
 		}
-		else if((m_nLastMoveMask & 0x0002) != 0)
+		else if((m_nLastMoveMask & ARROW_MASK.AM_Left) != 0)
 		{
 			return m_UnitInfo.fUnitSpeed;
 		}

@@ -275,26 +275,26 @@ public class Regiment {
 			int nLastMask = 0;
 
 			if(dpos.y > 0) {
-				nLastMask |= 4;
-				if(( moveMask & 4 ) == 0) {
+				nLastMask |= ARROW_MASK.AM_Up;
+				if(( moveMask & ARROW_MASK.AM_Up ) == 0) {
 					dpos.y = 0;
 				}
 			}
 			if(dpos.y < 0) {
-				nLastMask |= 8;
-				if(( moveMask & 8 ) == 0) {
+				nLastMask |= ARROW_MASK.AM_Down;
+				if(( moveMask & ARROW_MASK.AM_Down ) == 0) {
 					dpos.y = 0;
 				}
 			}
 			if(dpos.x > 0) {
-				nLastMask |= 1;
-				if(( moveMask & 1 ) == 0){
+				nLastMask |= ARROW_MASK.AM_Right;
+				if(( moveMask & ARROW_MASK.AM_Right ) == 0){
 					dpos.x = 0;
 				}
 			}
 			if(dpos.x < 0) {
-				nLastMask |= 2;
-				if(( moveMask & 2 ) == 0) {
+				nLastMask |= ARROW_MASK.AM_Left;
+				if(( moveMask & ARROW_MASK.AM_Left ) == 0) {
 					dpos.x = 0;
 				}
 			}
