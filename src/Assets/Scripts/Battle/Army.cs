@@ -622,7 +622,7 @@ public class Army
 
 		Vector2 vPos = Vector2.zero;
 
-		vPos.x = (int)GetBattleSide() == 0 ? Regiment.GetMapMinX() : Regiment.GetMapMaxX();
+		vPos.x = GetBattleSide() == BATTLE_SIDE.BS_Left ? Regiment.GetMapMinX() : Regiment.GetMapMaxX();
 
 		return vPos;
 	}

@@ -25,7 +25,7 @@ public class Artillery:Regiment
 		m_UnitInfo = cfg.UnitInfoArray[ (int)UNIT_TYPE.UType_Artillry ];
 		m_nMoveMask = ARROW_MASK.AM_Up | ARROW_MASK.AM_Down;
 
-		float fPos = (int)Bs == 0 ? GetUnitXLeft() : GetUnitXRight();
+		float fPos = Bs == BATTLE_SIDE.BS_Left ? GetUnitXLeft() : GetUnitXRight();
 		float fYPos = GetYPos( nYPos );
 		m_vPosition = new Vector3( fPos, fYPos, UNIT_Z );
 		
@@ -161,8 +161,8 @@ public class Artillery:Regiment
 		BATTLE_SIDE B_side = m_Army.GetBattleSide();
 
 		float dist = fSpeed * ( m_UnitInfo.fFireRange * m_fCannonValue ) / m_UnitInfo.fFireSpeed;
-		float fP = ( ((int)B_side == 0 ) ? -1 : -1 ) * dist + vTgt.x;
-		float fU = GetUnitX() + ((int)B_side == 0 ? GetfireOffsetX() : -GetfireOffsetX());
+		float fP = ( (B_side == BATTLE_SIDE.BS_Left ) ? -1 : -1 ) * dist + vTgt.x;
+		float fU = GetUnitX() + (B_side == BATTLE_SIDE.BS_Left ? GetfireOffsetX() : -GetfireOffsetX());
 		float fDiffX = Mathf.Abs( fP - fU );
 		float fMaxDist = fDiffX / m_UnitInfo.fFireRange;
 
@@ -190,10 +190,10 @@ public class Artillery:Regiment
 			}
 
 			vLocalPos.y += GetfireOffsetY();
-			vLocalPos.x += ((int)B_side == 0 ? GetfireOffsetX() : -GetfireOffsetX());
+			vLocalPos.x += (B_side == BATTLE_SIDE.BS_Left ? GetfireOffsetX() : -GetfireOffsetX());
 
 			Vector3 vTarget = vLocalPos;
-			vTarget.x += ((int)B_side == 0 ? m_fLastFireRange : -m_fLastFireRange);
+			vTarget.x += (B_side == BATTLE_SIDE.BS_Left ? m_fLastFireRange : -m_fLastFireRange);
 
 			BattleShot bshot = new BattleShot( BAsset.BattleCannonBall, vLocalPos, vDir,
 										m_UnitInfo.fFireSpeed, fSpeed, 

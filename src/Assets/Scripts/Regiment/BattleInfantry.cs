@@ -16,9 +16,9 @@ public class Infantry : Regiment
 		BATTLE_SIDE battleSide = m_Army.GetBattleSide();
 		ARMY_SIDE armySide = m_Army.GetArmySide();
 		
-		m_UnitInfo = cm.UnitInfoArray[0];
+		m_UnitInfo = cm.UnitInfoArray[(int)UNIT_TYPE.UType_Infantry];
 		
-		float xPos = ((int)battleSide == 0)? this.GetUnitXLeft() : this.GetUnitXRight();
+		float xPos = (battleSide == BATTLE_SIDE.BS_Left)? this.GetUnitXLeft() : this.GetUnitXRight();
 		float yPos = this.GetYPos(nYPos);
 		m_vPosition = new Vector3(xPos, yPos, 0);
 		
@@ -32,7 +32,7 @@ public class Infantry : Regiment
 		InitTargetPs();
 
         PackedSprite unitPsPrefab;
-		if((int)armySide == 0)
+		if(armySide == ARMY_SIDE.AS_North)
 		{
             unitPsPrefab = bah.NorthInfPrefab;
 		}
@@ -100,7 +100,7 @@ public class Infantry : Regiment
 		if((curTime - m_fLastFireTime) > m_UnitInfo.fFireRate)
 		{
 			m_fLastFireTime = curTime;
-			int nCol = ((int)m_Army.GetBattleSide() == 0)? (reg.nCols - 1) : (0);
+			int nCol = (m_Army.GetBattleSide() == BATTLE_SIDE.BS_Left)? (reg.nCols - 1) : (0);
 			for(int i = 0; i < m_UnitArray.Length; i ++)
 			{
 				int j = i % reg.nCols;
@@ -151,14 +151,14 @@ public class Infantry : Regiment
 				{
 					_vPosition.y = _vPosition.y + m_UnitInfo.vFireOffset.y;
 					
-					_vPosition.x = ( ((int)bSide) == 0 )? 
+					_vPosition.x = ( bSide == BATTLE_SIDE.BS_Left )? 
 					(_vPosition.x + m_UnitInfo.vFireOffset.x) : (_vPosition.x - m_UnitInfo.vFireOffset.x);
 				}
 				else
 				{
 					_vPosition.y = _vPosition.y + m_UnitInfo.vFireOffset2.y;
 					
-					_vPosition.x = ( ((int)bSide) == 0 )? 
+					_vPosition.x = ( bSide == BATTLE_SIDE.BS_Left )? 
 					(_vPosition.x + m_UnitInfo.vFireOffset2.x) : (_vPosition.x - m_UnitInfo.vFireOffset2.x);
 				}
 				BattleShot shot = new BattleShot(bah.BattleBullet, _vPosition, _vDirector, 
@@ -186,7 +186,7 @@ public class Infantry : Regiment
 	{
 		GameConfig cm = GameSingleton.Instance.gameConfig;
 		RegFormation reg = cm.InfantryFormation[m_nFormationId];
-		int nCol = ((int)m_Army.GetBattleSide() == 0)? (reg.nCols - 1) : (0);
+		int nCol = (m_Army.GetBattleSide() == BATTLE_SIDE.BS_Left)? (reg.nCols - 1) : (0);
 		for(int i = 0; i < m_UnitArray.Length; i ++)
 		{
 			int j = i % reg.nCols;
@@ -202,7 +202,7 @@ public class Infantry : Regiment
 	{
 		GameConfig cm = GameSingleton.Instance.gameConfig;
 		RegFormation reg = cm.InfantryFormation[m_nFormationId];
-		int nCol = ((int)m_Army.GetBattleSide() == 0)? (reg.nCols - 1) : (0);
+		int nCol = (m_Army.GetBattleSide() == BATTLE_SIDE.BS_Left)? (reg.nCols - 1) : (0);
 		int j = nUnit % reg.nCols;
 		if(m_UnitArray[nUnit] != null)
 		{
@@ -219,7 +219,7 @@ public class Infantry : Regiment
 	{
 		GameConfig cm = GameSingleton.Instance.gameConfig;
 		RegFormation reg = cm.InfantryFormation[m_nFormationId];
-		int nCol = ((int)m_Army.GetBattleSide() == 0)? (reg.nCols - 1) : (0);
+		int nCol = (m_Army.GetBattleSide() == BATTLE_SIDE.BS_Left)? (reg.nCols - 1) : (0);
 		for(int i = 0; i < m_UnitArray.Length; i ++)
 		{
 			int j = i % reg.nCols;
@@ -235,7 +235,7 @@ public class Infantry : Regiment
 	{
 		GameConfig cm = GameSingleton.Instance.gameConfig;
 		RegFormation reg = cm.InfantryFormation[m_nFormationId];
-		int nCol = ((int)m_Army.GetBattleSide() == 0)? (reg.nCols - 1) : (0);
+		int nCol = (m_Army.GetBattleSide() == BATTLE_SIDE.BS_Left)? (reg.nCols - 1) : (0);
 		int j = nUnit % reg.nCols;
 		if(m_UnitArray[nUnit] != null)
 		{
