@@ -176,7 +176,7 @@ public class Artillery:Regiment
 
 	public void OnArtAnimEvent( SpriteBase sprt, int a_frame )
 	{
-		if( sprt.CurAnimIndex == 5 && a_frame == 4 )
+		if( sprt.CurAnimIndex == (int)UNIT_ANIM.Anim_Fire && a_frame == 4 )
 		{
 			BattleAssetHolder BAsset = BattleSingleton.Instance.AssetHolder;
 			BATTLE_SIDE B_side = m_Army.GetBattleSide();

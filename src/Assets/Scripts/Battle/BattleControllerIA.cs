@@ -25,7 +25,7 @@ public class BattleControllerIA : BattleController {
 
 		m_SelectedTroupArray = new UNIT_TYPE[ 3 ];
 
-		m_RegStratInfos = new RegStrategieInfo[ 3 ];
+		m_RegStratInfos = new RegStrategieInfo[ (int)UNIT_TYPE.UType_Count ];
 		Reset();
 	}
 	public override void Destroy() {
@@ -35,7 +35,7 @@ public class BattleControllerIA : BattleController {
 	
 	// Reset the vars for a new battle
 	public override void Reset() {
-		for ( int n = 0; n < 3; n++ )
+		for ( int n = 0; n < (int)UNIT_TYPE.UType_Count; n++ )
 		{
 			if ( m_RegStratInfos[n] == null ){
 				m_RegStratInfos[n] = new RegStrategieInfo();
@@ -110,7 +110,7 @@ public class BattleControllerIA : BattleController {
 			{
 				int t_alea = Random.Range( 0, t_typeCount );
 				int j = 0;
-				for ( int i = 0; i < 3; i++ )
+				for ( int i = 0; i < (int)UNIT_TYPE.UType_Count; i++ )
 				{
 					if ( ( t_aliveType & (1 << i) ) != 0 )
 					{
@@ -189,7 +189,7 @@ public class BattleControllerIA : BattleController {
 		float fDist = -1f;
 		bool bHasFirstTarget = false;
 		BATTLE_SIDE t_armySide = pArmy.GetBattleSide();
-		for ( int i = 0; i < 3; i++ )
+		for ( int i = 0; i < (int)UNIT_TYPE.UType_Count; i++ )
 		{
 			Vector2 targPos = pOpponent.GetRegimentDistanceTo( (UNIT_TYPE)i, uPos );
 			if ( targPos != Vector2.zero ) {

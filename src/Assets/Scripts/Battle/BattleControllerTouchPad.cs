@@ -27,12 +27,12 @@ public class BattleControllerTouchPad : BattleController {
 		
 		InitObject();
 		
-		m_RegStratInfos = new RegStrategieInfo[ 3 ];
+		m_RegStratInfos = new RegStrategieInfo[ (int)UNIT_TYPE.UType_Count ];
 		Reset();
 	}
 	
 	override public void Reset() {
-		for ( int n = 0; n < 3; n++ )
+		for ( int n = 0; n < (int)UNIT_TYPE.UType_Count; n++ )
 		{
 			if ( m_RegStratInfos[n] == null ){
 				m_RegStratInfos[n] = new RegStrategieInfo();
@@ -42,7 +42,7 @@ public class BattleControllerTouchPad : BattleController {
 			
 			m_RegStratInfos[n].m_StratMove = RegStrategieMove.RSMove_None;
 
-			m_RegStratInfos[n].m_fTimeBeetwentwoShoot = ( n == 2 ) ? 2.0f : 0.2f;
+			m_RegStratInfos[n].m_fTimeBeetwentwoShoot = ( n == (int)UNIT_TYPE.UType_Artillry ) ? 2.0f : 0.2f;
 		}
 	}
 	
