@@ -39,7 +39,7 @@ public class Regiment {
 	public Regiment			m_pTargetReg;
 
 	public const float		TARGETENNEMY_SHOWTIME = 0.4f;
-	public float			m_bIsEnnemyTargetTime = -1;
+	public float			m_fEnnemyTargetTime = -1;
 	public int				m_nYPosition = 1;
 
 	public Regiment() {
@@ -48,9 +48,9 @@ public class Regiment {
 	// called by Army
 	public virtual bool Update(BattleField map) {
 
-		if(m_bIsEnnemyTargetTime != -1 && Time.time - m_bIsEnnemyTargetTime > TARGETENNEMY_SHOWTIME) {
+		if(m_fEnnemyTargetTime != -1 && Time.time - m_fEnnemyTargetTime > TARGETENNEMY_SHOWTIME) {
 
-			m_bIsEnnemyTargetTime = -1;
+			m_fEnnemyTargetTime = -1;
 			DisableTargetPosition();
 		}
 
@@ -817,7 +817,7 @@ public class Regiment {
 			m_PsTarget.gameObject.SetActiveRecursively(true);
 			m_bIsTargetPosition = true;
 			m_PsTarget.PlayAnim(0);
-			m_bIsEnnemyTargetTime = -1;
+			m_fEnnemyTargetTime = -1;
 		}
 	}
 
@@ -831,7 +831,7 @@ public class Regiment {
 			m_PsTarget.transform.localPosition = new Vector3(vPos.x, vPos.y, 100);
 			m_PsTarget.gameObject.SetActiveRecursively(true);
 			m_PsTarget.PlayAnim(1);
-			m_bIsEnnemyTargetTime = Time.time;
+			m_fEnnemyTargetTime = Time.time;
 
 			BattleAssetHolder AssetHolder = BattleSingleton.Instance.AssetHolder;
 			if(AssetHolder.BattleSfxArray[(int)BattleSound.BSnd_Attack] != null) {
@@ -858,7 +858,7 @@ public class Regiment {
 
 	public void DisableTargetPosition(bool bForce) {
 		if(m_PsTarget != null) {
-			if(bForce == true || m_bIsEnnemyTargetTime == -1) {
+			if(bForce == true || m_fEnnemyTargetTime == -1) {
 				m_PsTarget.gameObject.SetActiveRecursively(false);
 				m_bIsTargetPosition = false;
 			}
