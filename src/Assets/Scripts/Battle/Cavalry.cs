@@ -12,7 +12,7 @@ public class Cavalry : Regiment {
 	public override void Initialize(int nUnitCount, int nYPos) {	
 		base.Initialize(nUnitCount, nYPos);
 		GameConfig gConfig = GameSingleton.Instance.gameConfig;
-		BattleAssetHolder hreAssetHolder = BattleSingleton.Instance.AssetHolder;
+		BattleAssetHolder assetHolder = BattleSingleton.Instance.AssetHolder;
 
 		BATTLE_SIDE Bs = m_Army.GetBattleSide ();
 		ARMY_SIDE As = m_Army.GetArmySide ();
@@ -37,9 +37,9 @@ public class Cavalry : Regiment {
 		//Create the collection of units
 		PackedSprite cavPrefab;
 		if (As == ARMY_SIDE.AS_North) {
-			cavPrefab = hreAssetHolder.NorthCavPrefab;
+			cavPrefab = assetHolder.NorthCavPrefab;
 		} else {
-			cavPrefab = hreAssetHolder.SouthCavPrefab;
+			cavPrefab = assetHolder.SouthCavPrefab;
 		}
 		m_nForceUnitCount = nUnitCount;
 		int nCount = m_nForceUnitCount == -1 ? gConfig.BattleCavUnitsCount : m_nForceUnitCount;
