@@ -156,7 +156,7 @@ public class Artillery:Regiment
 		}
 	}
 
-	public override RegimentAction ComputeFire( Vector2 vTgt, float m_fHitPrecision, float fSpeed )
+	public override RegimentAction ComputeFire( Vector2 vTgt, float fHitPrecision, float fSpeed )
 	{
 		BATTLE_SIDE B_side = m_Army.GetBattleSide();
 

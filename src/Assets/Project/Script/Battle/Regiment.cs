@@ -869,7 +869,7 @@ public class Regiment {
 		DisableTargetPosition(false);
 	}
 
-	public virtual RegimentAction ComputeFire(Vector2 vTgt, float m_fHitPrecision, float fSpeed) {
+	public virtual RegimentAction ComputeFire(Vector2 vTgt, float fHitPrecision, float fSpeed) {
 		return RegimentAction.ActR_Count;
 	}
 
