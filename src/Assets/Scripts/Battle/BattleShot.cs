@@ -105,8 +105,7 @@ public class BattleShot
 	public void Update () {
 
 		float fFrom  = Time.time - m_Infos.fStartTime;
-		Vector3 vResult = fFrom * m_Infos.fSpeed * m_Infos.vDir + m_Infos.vStartPos;
-		Vector3 vPos = vResult;
+		Vector3 vPos = fFrom * m_Infos.fSpeed * m_Infos.vDir + m_Infos.vStartPos;
 		this.MoveTo (vPos);
 
 		//Value Check!

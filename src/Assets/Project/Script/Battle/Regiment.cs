@@ -912,43 +912,35 @@ public class Regiment {
 	}
 
 	public float GetUnitMinX() {
-		float fRes = Tools.ConvertWidthToIPhoneResolution(UNIT_MIN_X);
-		return fRes;
+		return Tools.ConvertWidthToIPhoneResolution(UNIT_MIN_X);
 	}
 
 	public float GetUnitMaxX() {
-		float fRes = Tools.ConvertWidthToIPhoneResolution(UNIT_MAX_X);
-		return fRes;
+		return Tools.ConvertWidthToIPhoneResolution(UNIT_MAX_X);
 	}
 	
 	public static float GetMapMinX() {
-		float fRes = Tools.ConvertWidthToIPhoneResolution(MAP_MIN_X);
-		return fRes;
+		return Tools.ConvertWidthToIPhoneResolution(MAP_MIN_X);
 	}
 
 	public static float GetMapMaxX() {
-		float fRes = Tools.ConvertWidthToIPhoneResolution(MAP_MAX_X);
-		return fRes;
+		return Tools.ConvertWidthToIPhoneResolution(MAP_MAX_X);
 	}
 
 	public static float GetUnitMinY() {
-		float fRes = UNIT_MIN_Y;
-		return fRes;
+		return UNIT_MIN_Y;
 	}
 	
 	public static float GetUnitMaxY() {
-		float fRes = UNIT_MAX_Y;
-		return fRes;
+		return UNIT_MAX_Y;
 	}
 
 	public float GetUnitXLeft() {
-		float fRes = Tools.ConvertWidthToIPhoneResolution(UNIT_XLeft);
-		return fRes;
+		return Tools.ConvertWidthToIPhoneResolution(UNIT_XLeft);
 	}
 	
 	public float GetUnitXRight() {
-		float fRes = Tools.ConvertWidthToIPhoneResolution(UNIT_XRight);
-		return fRes;
+		return Tools.ConvertWidthToIPhoneResolution(UNIT_XRight);
 	}
 
 }
