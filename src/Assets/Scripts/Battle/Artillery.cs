@@ -127,7 +127,6 @@ public class Artillery:Regiment
 		if( m_fCannonValue != -1.0f )
 		{
 			BattleAssetHolder BAsset = BattleSingleton.Instance.AssetHolder;
-			BATTLE_SIDE B_side = m_Army.GetBattleSide();
 			m_fLastFireRange = ( m_UnitInfo.fFireRange * m_fCannonValue );
 
 			for( int i=0; i < m_UnitArray.Length; ++i )

@@ -56,7 +56,6 @@ public class BattleController
         GameConfig gameConfig = GameSingleton.Instance.gameConfig;
         Regiment reg = pArmy.GetRegiment(uType);
         RegStrategieInfo info = m_RegStratInfos[(int)uType];
-        float nLocaltime = Time.time;
         if (info.m_StratMove == RegStrategieMove.RSMove_None)
             return;
         if (reg != null)
@@ -64,7 +63,6 @@ public class BattleController
             BATTLE_SIDE Bs = pArmy.GetBattleSide();
             Vector2 vTgt = Vector2.zero;
             Rect rTgt = new Rect();
-            float fTolerance = 0;
             vTgt = info.m_TargetPos;
             float fMoveValue = (float)(gameConfig.UnitInfoArray[(int)uType].fUnitSpeed * Time.deltaTime * 1.5);
 			rTgt.width = fMoveValue;

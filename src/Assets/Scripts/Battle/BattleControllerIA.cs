@@ -358,7 +358,6 @@ public class BattleControllerIA : BattleController {
 	public void UpdateWait(Army pArmy, Army pOpponent, UNIT_TYPE uType) {
 		Regiment uReg = pArmy.GetRegiment( uType );
 		RegStrategieInfo Strat = m_RegStratInfos[(int)uType];
-		float t_time = Time.time;
 		if ( uReg != null )
 		{
 			int nMoveMask = 0;
