@@ -105,9 +105,9 @@ public class BattleControllerTouchPadMulti : BattleController
 				m_bSelectPress = false;
 				pArmy.ChangeSelection(1);
 			}
-			if(m_ActionBtnArray[0] != null)
+			if(m_ActionBtnArray[(int)TPMultiBattleBtnType.Btn_Fire] != null)
 			{
-				if(m_ActionBtnArray[0].controlState == UIButton.CONTROL_STATE.ACTIVE)
+				if(m_ActionBtnArray[(int)TPMultiBattleBtnType.Btn_Fire].controlState == UIButton.CONTROL_STATE.ACTIVE)
 				{
 					m_bFirePress = true;
 					pArmy.Fire();
